@@ -1,0 +1,9 @@
+/// <summary>
+/// A floor and id pair with a pending state flag.
+/// </summary>
+public struct DireccionPendiente
+{
+    public int piso;
+    public string id;
+    public bool estado;
+}
