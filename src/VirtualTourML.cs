@@ -670,7 +670,7 @@ public class VirtualTourML : MonoBehaviour
 					string dynamicData = ((int)getDistancePath()).ToString();
 					string staticData2 = this.placePiso;
 					string staticData = sceneDataContainer.dataBigSurface[sceneDataContainer.sesion_big_surface_id].sesion_company_name;
-					roleScene.talk("DESTINATION_MULTI", dynamicData, staticData2, staticData); // path generado
+					roleScene.talk("DESTINATION_MULTI", new string[] { dynamicData, staticData2, staticData }); // path generado
 				}
 				if (pathCompute)
 				{

@@ -243,6 +243,11 @@ public class VirtualTourMiverioSample : MonoBehaviour
         }
     }
 
+    private void restartRefreshSide()
+    {
+        refreshListSide = false;
+    }
+
     /// <summary>
     /// The position is a percent of the view height. A pull from 0 to 10 percent hides the hint.
     /// Past 10 percent the hint shows, and letting go (no touches) reloads the open category.

@@ -1,0 +1,98 @@
+// Stand-in for the Unity engine: navigation (UnityEngine.AI), plain: paths run straight to the destination.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.AI
+{
+    public struct NavMeshHit
+    {
+        public Vector3 position;
+        public int mask;
+        public bool hit;
+    }
+
+    public struct NavMeshQueryFilter
+    {
+        public int areaMask { get; set; }
+        public int agentTypeID { get; set; }
+    }
+
+    public class NavMeshPath
+    {
+        public Vector3[] corners { get; internal set; } = new Vector3[0];
+    }
+
+    public class NavMeshData : Component { }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+        static readonly List<string> areas = new List<string> { "Walkable", "Not Walkable", "Jump" };
+        static readonly Dictionary<int, float> costs = new Dictionary<int, float>();
+
+        /// <summary>Stable index per area name: the three built-in areas first, others from 3 up in order of asking.</summary>
+        public static int GetAreaFromName(string areaName)
+        {
+            if (!areas.Contains(areaName)) areas.Add(areaName);
+            return areas.IndexOf(areaName);
+        }
+        public static void SetAreaCost(int areaIndex, float cost) => costs[areaIndex] = cost;
+
+        /// <summary>Every point is on the mesh: the hit is the point itself, in the lowest area of the mask.</summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            int area = 0;
+            while (area < 31 && areaMask != 0 && (areaMask & (1 << area)) == 0) area++;
+            hit = new NavMeshHit { position = sourcePosition, mask = 1 << area, hit = areaMask != 0 };
+            return hit.hit;
+        }
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, NavMeshQueryFilter filter) =>
+            SamplePosition(sourcePosition, out hit, maxDistance, filter.areaMask);
+
+        /// <summary>The mesh has no edges here: the point itself is returned.</summary>
+        public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask) =>
+            SamplePosition(sourcePosition, out hit, 0, areaMask);
+    }
+
+    /// <summary>Walks straight to its destination at its speed, turning to face where it goes.</summary>
+    public class NavMeshAgent : MonoBehaviour
+    {
+        Vector3 target;
+        public float speed = 3.5f;
+        public float angularSpeed = 120f;
+        public float stoppingDistance;
+        public bool isStopped;
+        public int areaMask = NavMesh.AllAreas;
+        public bool hasPath { get; private set; }
+
+        public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
+        public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
+        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, target) : 0;
+        public NavMeshPath path => new NavMeshPath { corners = hasPath ? new[] { transform.position, target } : new Vector3[0] };
+
+        public bool SetDestination(Vector3 target)
+        {
+            if (!isOnNavMesh)
+            {
+                Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.");
+                return false;
+            }
+            this.target = target;
+            hasPath = true;
+            return true;
+        }
+        public void Resume() => isStopped = false;
+        public bool Warp(Vector3 newPosition) { transform.position = newPosition; return true; }
+
+        void Update()
+        {
+            if (!hasPath || isStopped) return;
+            Vector3 to = target - transform.position;
+            if (to.magnitude <= Math.Max(stoppingDistance, 1e-4f)) { hasPath = false; return; }
+            transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
+            var flat = new Vector3(to.x, 0, to.z);
+            if (flat.sqrMagnitude > 1e-8f)
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * Time.deltaTime);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xunit;
+
+public class RulesTests
+{
+    [Fact]
+    public void UtmOfAKnownPointIsReducedToItsLastDigits()
+    {
+        // Bogotá, lon -74.05 lat 4.65, on the International 1924 ellipsoid the formula's constants
+        // belong to: UTM zone 18, easting 605374.54 m, northing 514052.49 m.
+        double[] xy = new Ubicar_Dalveza().getXY(-74.05, 4.65);
+        Assert.Equal(5374.54, xy[0], 0.5);
+        Assert.Equal(4052.49, xy[1], 0.5);
+    }
+}
