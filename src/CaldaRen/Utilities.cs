@@ -59,7 +59,7 @@ namespace CaldaRen
 				int index = word.LastIndexOf('@');
 				while (index > -1)
 				{
-					msj = msj.Remove(index, 1).Insert(index - 1, value[valuesNum - 1]);
+					msj = msj.Remove(index, 1).Insert(index, value[valuesNum - 1]);
 					valuesNum--;
 					index = word.LastIndexOf('@', index - 1);
 				}

@@ -1,0 +1,54 @@
+// The start: touch gestures fed to the engine stand-in's Input, one frame each.
+using UnityEngine;
+
+public static class Touches
+{
+    static Touch T(int id, Vector2 p, Vector2 d, TouchPhase ph) => new Touch { fingerId = id, position = p, deltaPosition = d, phase = ph, tapCount = 1, deltaTime = Time.unscaledDeltaTime };
+
+    public static void Tap(Vector2 p)
+    {
+        Input.QueueTouches(T(0, p, Vector2.zero, TouchPhase.Began));
+        Input.QueueTouches(T(0, p, Vector2.zero, TouchPhase.Ended));
+        EngineHost.RunFrames(2);
+    }
+
+    public static void Drag(Vector2 from, Vector2 to, int frames)
+    {
+        Vector2 step = (to - from) / frames;
+        Input.QueueTouches(T(0, from, Vector2.zero, TouchPhase.Began));
+        for (int i = 1; i <= frames; i++) Input.QueueTouches(T(0, from + step * i, step, TouchPhase.Moved));
+        Input.QueueTouches(T(0, to, Vector2.zero, TouchPhase.Ended));
+        EngineHost.RunFrames(frames + 2);
+    }
+
+    /// <summary>Two fingers moving apart (positive) or together (negative) by delta pixels in all.</summary>
+    public static void Pinch(float delta, int frames)
+    {
+        Vector2 c = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        float step = delta / 2f / frames;
+        for (int i = 0; i <= frames; i++)
+        {
+            float off = 200 + step * i;
+            TouchPhase ph = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+            Vector2 d = i == 0 ? Vector2.zero : new Vector2(step, 0);
+            Input.QueueTouches(T(0, c + new Vector2(off, 0), d, ph), T(1, c - new Vector2(off, 0), -d, ph));
+        }
+        EngineHost.RunFrames(frames + 1);
+    }
+
+    /// <summary>Two fingers turning round the screen centre by the given degrees.</summary>
+    public static void Twist(float degrees, int frames)
+    {
+        Vector2 c = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Vector2 prev0 = c + new Vector2(200, 0), prev1 = c - new Vector2(200, 0);
+        for (int i = 0; i <= frames; i++)
+        {
+            Vector2 r = (Vector2)(Quaternion.Euler(0, 0, degrees * i / frames) * new Vector3(200, 0, 0));
+            Vector2 p0 = c + r, p1 = c - r;
+            TouchPhase ph = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+            Input.QueueTouches(T(0, p0, p0 - prev0, ph), T(1, p1, p1 - prev1, ph));
+            prev0 = p0; prev1 = p1;
+        }
+        EngineHost.RunFrames(frames + 1);
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void HandshakeFillsTheSessionAndOpensTheVenueScene()
+    {
+        Harness.Start("type_serv", "1", "big_surface_id", "100", "place_id", "1001");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
+        SceneDataContainer data = GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>();
+        Assert.Equal("1", data.sesionServType);
+        Assert.Equal("100", data.sesion_big_surface_id);
+        Assert.Equal("1001", data.local_objetivo_dalveza);
+        Assert.NotEmpty(data.dataBigSurface["100"].placesOfThisBigSurface);
+        EngineHost.Step();
+        Assert.NotNull(GameObject.Find("SceneController").GetComponent<RoleScene>().GetComponent<VirtualTourSL>());
+    }
+
+    [Fact]
+    public void UnknownPlaceEndsInTheErrorMessage()
+    {
+        Harness.Start("type_serv", "1", "big_surface_id", "100", "place_id", "999999");
+        Assert.True(Harness.RunUntil(() => GameObject.Find("lbl_mensage_tock")?.GetComponent<UnityEngine.UI.Text>().text == errorTypes.getError(4)));
+        Assert.Equal("Piso1", Harness.Scene);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void IosSpeechPermissionAnswersTwiceThenRecords()
+    {
+        Harness.Start("type_serv", "1", "big_surface_id", "100", "place_id", "1001");
+        EngineHost.Step();
+        SceneController sc = GameObject.Find("SceneController").GetComponent<SceneController>();
+        sc.verifyMicrophoneAuthorizationSpeech();
+        EngineHost.Step();
+        Assert.True(sc.authSpeech && sc.authMic);
+    }
+}
