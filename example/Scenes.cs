@@ -15,6 +15,7 @@ public static partial class Scenes
         RegisterExplorers();
         RegisterViews();
         RegisterOthers();
+        RegisterDemos();
     }
 
     /// <summary>A venue's scene from its bundle: RoleScene on "SceneController" with its inspector values and the loader UI it looks up.</summary>
@@ -44,6 +45,7 @@ public static partial class Scenes
     static partial void RegisterExplorers();
     static partial void RegisterViews();
     static partial void RegisterOthers();
+    static partial void RegisterDemos();
 
     /// <summary>The first scene: the session hand-over from the host.</summary>
     static void Piso1()

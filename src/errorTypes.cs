@@ -7,6 +7,8 @@ public class errorTypes {
 		switch (errorCode) {
 			case 1:
 				return "Sin conexión a internet";
+			case 2:
+				return "No se pudo obtener tu ubicación";
 			case 3:
 				return "El servidor tardó demasiado en responder";
 			case 4:

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,10 @@ public static class Harness
     public static void StartScene(string scene, params string[] session)
     {
         EngineHost.Reset();
+        // The code's static events outlive a scene, as in the app; a test starts without the last test's listeners.
+        foreach (Type t in new[] { typeof(DelegateManager), typeof(ErrorManager) })
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "vt-tests-" + Guid.NewGuid().ToString("N"));
         var values = new Dictionary<string, string>();
         for (int i = 0; i + 1 < session.Length; i += 2) values[session[i]] = session[i + 1];

@@ -36,4 +36,16 @@ public class StartTests
         EngineHost.Step();
         Assert.True(sc.authSpeech && sc.authMic);
     }
+
+    [Fact]
+    public void LocationOffShowsItsErrorAndRetryGoesOn()
+    {
+        Harness.Start("type_serv", "1", "big_surface_id", "100", "place_id", "1001");
+        Input.location.isEnabledByUser = false;
+        UnityEngine.UI.Text label = GameObject.Find("lbl_mensage_tock").GetComponent<UnityEngine.UI.Text>();
+        Assert.True(Harness.RunUntil(() => label.text == errorTypes.getError(2)));
+        Input.location.isEnabledByUser = true;
+        GameObject.Find("btn_aceptar").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
+    }
 }

@@ -54,6 +54,7 @@ namespace UnityEngine
         /// <summary>Clears the world, the time and the input (between tests).</summary>
         public static void Reset()
         {
+            foreach (GameObject r in roots.ToArray()) DestroyNow(r);
             roots.Clear(); destroyQueue.Clear(); hostMessages.Clear(); pendingTasks.Clear(); Exceptions.Clear();
             pendingScene = null; activeScene = string.Empty; QuitRequested = false; building = 0;
             Time.Reset(); Input.Reset();
