@@ -11,4 +11,12 @@ public class RulesTests
         Assert.Equal(5374.54, xy[0], 0.5);
         Assert.Equal(4052.49, xy[1], 0.5);
     }
+
+    [Fact]
+    public void SpokenPhraseTakesEachValueInPlaceOfItsAt()
+    {
+        Harness.Start();
+        string said = Harness.Printed(() => CaldaRen.Utilities.textToSpeech("DESTINATION_SINGLE", UnityEngine.GameObject.Find("SceneController"), new[] { "25", "Piso 1" }));
+        Assert.Contains("[speech] Tu destino está a 25 metros, en Piso 1", said);
+    }
 }
