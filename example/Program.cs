@@ -21,6 +21,7 @@ public static class Program
             if (key == "scene") scene = args[i + 1]; else session[key] = args[i + 1];
         }
         Start(session, scene);
+        EngineHost.Step();
         Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " - type 'help' for commands");
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
@@ -69,13 +70,16 @@ public static class Program
             case "drag": Touches.Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4)), w.Length > 5 ? int.Parse(w[5]) : 10); break;
             case "pinch": Touches.Pinch(F(1), w.Length > 2 ? int.Parse(w[2]) : 10); break;
             case "twist": Touches.Twist(F(1), w.Length > 2 ? int.Parse(w[2]) : 10); break;
-            case "gps": Input.location.SetFix(F(1), F(2)); break;
+            case "gps": if (w[1] == "on" || w[1] == "off") Input.location.isEnabledByUser = w[1] == "on"; else Input.location.SetFix(F(1), F(2)); break;
+            case "qr": Scenes.QrImage(rest); break;
+            case "where": Console.WriteLine(rest + " " + Find(rest).transform.position + " " + Find(rest).transform.eulerAngles); break;
+            case "uidrag": Scenes.UiDrag(Find(w[1]), new Vector2(F(2), F(3))); EngineHost.Step(); break;
             case "compass": Input.compass.trueHeading = Input.compass.magneticHeading = F(1); break;
             case "back": Input.PressKey(KeyCode.Escape); EngineHost.Step(); break;
             case "frames": EngineHost.RunFrames(int.Parse(w[1])); break;
             case "wait": EngineHost.RunSeconds(F(1)); break;
             case "screen": Console.Write(Screen()); break;
-            case "help": Console.WriteLine("send OBJ METHOD [ARG] | click NAME | type FIELD TEXT | say TEXT | touch X Y | drag X1 Y1 X2 Y2 [FRAMES] | pinch DELTA [FRAMES] | twist DEG [FRAMES] | gps LAT LON | compass DEG | back | frames N | wait SECONDS | screen | quit"); break;
+            case "help": Console.WriteLine("send OBJ METHOD [ARG] | click NAME | type FIELD TEXT | say TEXT | touch X Y | drag X1 Y1 X2 Y2 [FRAMES] | pinch DELTA [FRAMES] | twist DEG [FRAMES] | gps LAT LON | gps on/off | qr TEXT | where NAME | compass DEG | uidrag NAME DX DY | back | frames N | wait SECONDS | screen | quit"); break;
             default: Console.WriteLine("? unknown command " + w[0]); break;
         }
     }
@@ -94,6 +98,8 @@ public static class Program
         var s = new System.Text.StringBuilder("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
         foreach (Text t in Object.FindObjectsOfType<Text>())
             if (!string.IsNullOrEmpty(t.text) && t.GetComponentInParent<InputField>() == null) s.Append("  [" + t.name + "] " + t.text + "\n");
+        foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>())
+            if (!string.IsNullOrEmpty(t.text) && t.GetComponent<MeshRenderer>()?.enabled != false) s.Append("  {" + t.name + "} " + t.text.Replace("\n", " ") + "\n");
         foreach (InputField f in Object.FindObjectsOfType<InputField>()) s.Append("  <" + f.name + "> " + f.text + "\n");
         string buttons = string.Join(", ", Object.FindObjectsOfType<Button>().Select(b => b.name));
         if (buttons.Length > 0) s.Append("  buttons: " + buttons + "\n");

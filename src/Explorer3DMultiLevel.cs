@@ -1086,7 +1086,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 // marker in showNearTooltip.
                 letreroInstance.name = locales_incializacion_[i].datos_lugar.place_id + "_2_letrero";
 
-                string placeIdLogo = locales_incializacion_[i].datos_lugar.place_id + "logo";
+                string placeIdLogo = locales_incializacion_[i].datos_lugar.place_id + "_2logo";
                 placeLogo.name = placeIdLogo;
             }
 

@@ -295,8 +295,9 @@ public class Explorer3DSingleLevel : MonoBehaviour
     public void launchScene(string idCompany) {
         SceneDataContainer sDContainer_ = GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>();
         sDContainer_.sesion_big_surface_id = idCompany;
-        // The id is stored before the load starts so the loaded scene reads the new venue.
-        StartCoroutine(roleScene.loadNewScena(GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>().urlEstructure + idCompany + "-scene.lvl"));
+        // The id is stored before the load starts so the loaded scene reads the new venue. The
+        // venue's data and bundle version are fetched first; waitForData then loads its scene.
+        StartCoroutine(roleScene.waitForData(idCompany));
     }
 
     /// <summary>

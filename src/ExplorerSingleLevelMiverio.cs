@@ -122,7 +122,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
             // unique "ChivaN" names.
             if (currentChiva != null && _currentChiva.gameObject.name == currentChiva.gameObject.name)
             {
-                sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad + 1].target.GetComponent<places_info>().nameTarget);
+                sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget);
             }
             Debug.Log("Identificador " + _currentChiva.GetComponent<ChivaController>().Identifier);
             // The button is found as "selectChiva" + Identifier, and Identifier is one more than
@@ -141,7 +141,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 _currentChiva.transform.Find("prefabBannerColor/myLastStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad - 1].target.GetComponent<places_info>().nameTarget;
                 if (currentChiva != null && _currentChiva.gameObject.name == currentChiva.gameObject.name)
                 {
-                    sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad - 1].target.GetComponent<places_info>().nameTarget);
+                    sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget);
                 }
                 Debug.Log("Identificador " + _currentChiva.GetComponent<ChivaController>().Identifier);
                 GameObject.Find("selectChiva" + _currentChiva.GetComponent<ChivaController>().Identifier).transform.Find("textContainer/localSelection").GetComponent<UnityEngine.UI.Text>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad - 1].target.GetComponent<places_info>().nameTarget;
@@ -154,7 +154,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 _currentChiva.transform.Find("prefabBannerColor/myLastStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad + 1].target.GetComponent<places_info>().nameTarget;
                 if (currentChiva != null && _currentChiva.gameObject.name == currentChiva.gameObject.name)
                 {
-                    sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad - 1].target.GetComponent<places_info>().nameTarget);
+                    sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget);
                 }
                 GameObject.Find("selectChiva" + _currentChiva.GetComponent<ChivaController>().Identifier).transform.Find("textContainer/localSelection").GetComponent<UnityEngine.UI.Text>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad + 1].target.GetComponent<places_info>().nameTarget;
                 Debug.Log("Identificador " + _currentChiva.GetComponent<ChivaController>().Identifier);

@@ -66,6 +66,11 @@ public class QRScannerManager : MonoBehaviour
         catch { Debug.Log("No hay datos QR de la sesion anterior"); }
     }
 
+    void OnDestroy()
+    {
+        DelegateManager.onReceiveDataFromServer -= onDataFromServer;
+    }
+
 
     void Update()
     {

@@ -328,7 +328,7 @@ public class RoleScene : MonoBehaviour
                 dataFromMainScene.dataBigSurface.Add(idCompany, new DataBigSurface(nextBigSurfacePlaces, bigSurfaceInfo.company_name_short, string.Empty, string.Empty, bigSurfaceInfo.company_logo_url, string.Empty));
             }
 
-            SceneManager.LoadScene("arScene");
+            SceneManager.LoadScene("ArScene");
         }
     }
 

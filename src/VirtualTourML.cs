@@ -758,8 +758,7 @@ public class VirtualTourML : MonoBehaviour
 						estDirecionPendiente.piso = 0;
 						estDirecionPendiente.id = null;
 					}
-
-					if (cameraFinish)// Cuando el destino ha sido alcanzado.
+					else if (cameraFinish)// Cuando el destino ha sido alcanzado.
 					{
 						if (runDone == true)
 						{
@@ -1402,7 +1401,7 @@ public class VirtualTourML : MonoBehaviour
 				banner.tag = "letreros";
 				banner.name = locales_incializacion_ [i].datos_lugar.place_id + "_2_letrero";
 
-				string tempLogoImageName = locales_incializacion_ [i].datos_lugar.place_id + "logo";
+				string tempLogoImageName = locales_incializacion_ [i].datos_lugar.place_id + "_2logo";
 				tempLogoContainerId.name = tempLogoImageName;
 			}
 		}
@@ -3553,7 +3552,7 @@ public class VirtualTourML : MonoBehaviour
 		string nextBigSurfaceId = dataContainer.colaRecorridos.companyId2;
 		// The previous-scene map records the surface being left. A back move to the recorded
 		// surface removes the entry instead of adding a loop.
-		if (!SceneDataContainer.sesionDataPreferences.ContainsKey(nextBigSurfaceId))
+		if (!SceneDataContainer.sesionDataPreferences.ContainsKey(roleScene.bigSurface.ToString()))
 		{
 			roleScene.registerLastScene(nextBigSurfaceId, roleScene.bigSurface.ToString());
 		}

@@ -2679,7 +2679,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         uiLoader.SetActive(true);
         mainLoaderAnimation.startAnimation();
         string nextCompanyId = sceneDataContainer.colaRecorridos.companyId2;
-        if (!SceneDataContainer.sesionDataPreferences.ContainsKey(nextCompanyId))
+        if (!SceneDataContainer.sesionDataPreferences.ContainsKey(roleScene.bigSurface.ToString()))
         {
             roleScene.registerLastScene(nextCompanyId, roleScene.bigSurface.ToString());
         }

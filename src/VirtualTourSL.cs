@@ -2568,7 +2568,7 @@ public class VirtualTourSL : MonoBehaviour
         // The queued next scene comes from colaRecorridos. A new surface is recorded as the last
         // scene. When it is the same scene, or on going back, the stored entry is removed instead.
         string _scene_id = sceneDataContainer.colaRecorridos.companyId2;
-        if(!SceneDataContainer.sesionDataPreferences.ContainsKey(_scene_id)){
+        if(!SceneDataContainer.sesionDataPreferences.ContainsKey(roleScene.bigSurface.ToString())){
             roleScene.registerLastScene(_scene_id, roleScene.bigSurface.ToString());    
         }else{
             if(SceneDataContainer.sesionDataPreferences[roleScene.bigSurface.ToString()] != _scene_id && !isBack)

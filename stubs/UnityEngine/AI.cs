@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: navigation (UnityEngine.AI), plain: paths run straight to the destination.
+// Stand-in for the Unity engine: navigation (UnityEngine.AI), plain: paths run along x, then along z, to the destination.
 using System;
 using System.Collections.Generic;
 
@@ -54,7 +54,7 @@ namespace UnityEngine.AI
             SamplePosition(sourcePosition, out hit, 0, areaMask);
     }
 
-    /// <summary>Walks straight to its destination at its speed, turning to face where it goes.</summary>
+    /// <summary>Walks its path at its speed, turning to face where it goes.</summary>
     public class NavMeshAgent : MonoBehaviour
     {
         Vector3 target;
@@ -67,8 +67,18 @@ namespace UnityEngine.AI
 
         public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
         public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, target) : 0;
-        public NavMeshPath path => new NavMeshPath { corners = hasPath ? new[] { transform.position, target } : new Vector3[0] };
+        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, Next) + Vector3.Distance(Next, target) : 0;
+        public NavMeshPath path => new NavMeshPath { corners = !hasPath ? new Vector3[0] : Next == target ? new[] { transform.position, target } : new[] { transform.position, Next, target } };
+
+        /// <summary>Paths run as corridors do: along x (climbing to the destination's floor) to a corner, then along z.</summary>
+        Vector3 Next
+        {
+            get
+            {
+                Vector3 p = transform.position;
+                return Math.Abs(target.x - p.x) > 0.5f && Math.Abs(target.z - p.z) > 0.5f ? new Vector3(target.x, target.y, p.z) : target;
+            }
+        }
 
         public bool SetDestination(Vector3 target)
         {
@@ -89,8 +99,9 @@ namespace UnityEngine.AI
             if (!hasPath || isStopped) return;
             Vector3 to = target - transform.position;
             if (to.magnitude <= Math.Max(stoppingDistance, 1e-4f)) { hasPath = false; return; }
-            transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
-            var flat = new Vector3(to.x, 0, to.z);
+            Vector3 next = Next;
+            transform.position = Vector3.MoveTowards(transform.position, next, speed * Time.deltaTime);
+            var flat = new Vector3(next.x - transform.position.x, 0, next.z - transform.position.z);
             if (flat.sqrMagnitude > 1e-8f)
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * Time.deltaTime);
         }

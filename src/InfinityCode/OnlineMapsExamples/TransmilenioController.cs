@@ -219,7 +219,7 @@ namespace InfinityCode.OnlineMapsExamples
                 }
             }
             Debug.Log("cantidad build om"+om_buildings.Count);
-            for (int i = 0; i < om_buildings.Count; i++)
+            for (int i = 0; i < om_buildings.Count && i < buildings_data.Length; i++)
             {
                 Transform t = om_buildings[i].transform;               
                 if (t != null)
@@ -507,7 +507,11 @@ namespace InfinityCode.OnlineMapsExamples
         public IEnumerator fakeServer()
         {
             // Replays gps_position_list at one fix per 26.84 s of scaled time, the first at once.
-            // Each round starts a new coroutine rather than looping.
+            // Each round starts a new coroutine rather than looping; the replay ends with the list.
+            if (posForFakeServer >= gps_position_list.Length)
+            {
+                yield break;
+            }
             vectorGPS = gps_position_list[posForFakeServer];
             Debug.Log("Valor tomado del array " + posForFakeServer);
             Debug.Log("Coordenadas " + vectorGPS.ToString());
@@ -861,7 +865,7 @@ namespace InfinityCode.OnlineMapsExamples
             es.distancia_usuario = -0.750f;
             es.coordenadas = points_data.coord;
             Estaciones_List.Add(es);
-            Destroy(usuarioOnlineMaps_gps);
+            Destroy(inst_gps);
         }
 
         public void CrearUn3d(building build_data)

@@ -1,0 +1,78 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DemoTests
+{
+    [Fact]
+    public void LevelButtonDownloadsItsBundleAndOpensItsScene()
+    {
+        Harness.StartScene("LevelPicker");
+        Program.Run("frames 1");
+        Program.Run("click btnLevel3");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Level3", 5));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    static bool Active(string name) => GameObject.Find(name) != null;
+
+    [Fact]
+    public void ShoeDemoGoesExploreDescriptionArAndStepsBack()
+    {
+        string image = Path.Combine(Path.GetTempPath(), "vt-shoe-" + System.Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(image, new Texture2D(40, 30).EncodeToPNG());
+        WebCamTexture.SourceImagePath = image;
+        try
+        {
+            Harness.StartScene("ShoeDemo");
+            Program.Run("frames 1");
+            Program.Run("touch 540 960");
+            Assert.True(Active("camara_descripcion") && !Active("camara_explorar") && !Active("camara_ar"));
+            Program.Run("touch 540 406");
+            Assert.True(Active("camara_ar") && !Active("camara_descripcion") && !Active("luz"));
+            var feed = (WebCamTexture)GameObject.Find("video_ar").GetComponent<VideoTextureExplorer>().WebMat.mainTexture;
+            Assert.True(feed.isPlaying && feed.width == 40 && feed.height == 30);
+            Program.Run("drag 300 1500 330 1500");
+            Assert.Equal(320, GameObject.Find("ar_shoe").transform.eulerAngles.y, 2);
+            Program.Run("back");
+            Assert.True(Active("camara_descripcion") && Active("luz") && !feed.isPlaying);
+            Program.Run("back");
+            Assert.True(Active("camara_explorar") && !Active("camara_descripcion"));
+            Assert.Contains("[host] ReturnToMainActivity", Harness.Printed(() => Program.Run("back")));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        finally { WebCamTexture.SourceImagePath = null; File.Delete(image); }
+    }
+
+    [Fact]
+    public void SnapListSettlesOnTheNearestItemAfterADrag()
+    {
+        Harness.StartScene("Scripts");
+        EngineHost.Step();
+        GameObject scroll = GameObject.Find("scroll");
+        var content = (RectTransform)GameObject.Find("content").transform;
+        Assert.Equal(800, content.anchoredPosition.y);
+        Program.Run("uidrag scroll 0 -650");
+        EngineHost.RunFrames(60);
+        Assert.Equal(200, content.anchoredPosition.y);
+        Assert.Equal(1, scroll.GetComponent<ScrollSnapRect>()._currentitem);
+    }
+
+    [Fact]
+    public void CompassArrowTurnsAgainstTheHeadingAndMarkersLieByTheirCoordinates()
+    {
+        Harness.StartScene("Scripts");
+        Program.Run("compass 90");
+        EngineHost.Step();
+        Assert.Equal(270, GameObject.Find("arrow").transform.eulerAngles.y, 3);
+        Vector3 P(string n) => GameObject.Find(n).transform.position;
+        // North is scene +x, east scene -z, in metres (0.002 degrees of latitude ~ 221 m); the user lies inside the corners.
+        Assert.True(P("t_IzSup").x > P("t_IzInf").x && P("t_DerSup").x > P("t_DerInf").x);
+        Assert.True(P("t_DerSup").z < P("t_IzSup").z && P("t_DerInf").z < P("t_IzInf").z);
+        Assert.InRange(P("t_Us").x, P("t_IzInf").x, P("t_IzSup").x);
+        Assert.InRange(P("t_Us").z, P("t_DerSup").z, P("t_IzSup").z);
+        Assert.InRange(Vector3.Distance(P("t_IzSup"), P("t_IzInf")), 220, 222);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
