@@ -32,7 +32,6 @@ namespace UnityEngine
         public static int NetworkWaitMilliseconds = 15000;
 
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
-        public static bool HasScene(string name) => scenes.ContainsKey(name);
 
         /// <summary>Registers an asset for Resources.Load; a GameObject becomes a prefab outside every scene.</summary>
         public static void RegisterResource(string path, Object asset)
@@ -364,8 +363,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => !string.IsNullOrEmpty(name);
-        public GameObject[] GetRootGameObjects() => EngineHost.AllObjects(true).Where(g => g.transform.parent == null).ToArray();
     }
 
     public static class SceneManager

@@ -4,8 +4,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None, Escape, Return, Space, Backspace }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
+    public enum KeyCode { Escape }
     public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
 
     public struct Touch
@@ -57,7 +57,6 @@ namespace UnityEngine
         public bool enabled;
         public float magneticHeading;
         public float trueHeading;
-        public float headingAccuracy;
     }
 
     public class Gyroscope
@@ -76,17 +75,11 @@ namespace UnityEngine
         public static LocationService location { get; private set; } = new LocationService();
         public static Compass compass { get; private set; } = new Compass();
         public static Gyroscope gyro { get; private set; } = new Gyroscope();
-        public static bool multiTouchEnabled = true;
 
         public static int touchCount => touchesNow.Length;
         public static Touch[] touches => touchesNow.ToArray();
         public static Touch GetTouch(int index) => touchesNow[index];
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
-        public static bool GetMouseButton(int button) => touchesNow.Length > 0 && touchesNow[0].phase != TouchPhase.Ended;
-        public static bool GetMouseButtonDown(int button) => touchesNow.Length > 0 && touchesNow[0].phase == TouchPhase.Began;
-        public static bool GetMouseButtonUp(int button) => touchesNow.Length > 0 && touchesNow[0].phase == TouchPhase.Ended;
-        public static Vector3 mousePosition => touchesNow.Length > 0 ? (Vector3)touchesNow[0].position : Vector3.zero;
 
         /// <summary>Queues the touches of one frame (host side, not part of the engine's API).</summary>
         public static void QueueTouches(params Touch[] frame) => touchFrames.Enqueue(frame);

@@ -23,7 +23,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -33,7 +32,6 @@ namespace UnityEngine
         internal List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 
-        public bool useGUILayout = true;
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
@@ -140,7 +138,6 @@ namespace UnityEngine
                 case null: return !endOfFrame;
                 case WaitForEndOfFrame _: return endOfFrame;
                 case WaitForSeconds _: return !endOfFrame && Time.time + 1e-4f >= resumeAt;
-                case WaitForSecondsRealtime _: return !endOfFrame && Time.unscaledTime + 1e-4f >= resumeAt;
                 case Coroutine c: return !endOfFrame && c.done;
                 case CustomYieldInstruction y: return !endOfFrame && !y.keepWaiting;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
@@ -163,7 +160,6 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 waitingOn = y;
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr) resumeAt = Time.unscaledTime + wr.seconds;
                 if (y is Coroutine c && c.done) continue;
                 return;
             }
@@ -175,13 +171,7 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -189,18 +179,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     public class AsyncOperation : YieldInstruction
@@ -213,11 +191,7 @@ namespace UnityEngine
         internal void RaiseCompleted() => completed?.Invoke(this);
     }
 
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {

@@ -122,7 +122,6 @@ namespace UnityEngine.Networking
         public AsyncOperation Send() => SendWebRequest();
 
         public bool isDone => fetch != null && fetch.done;
-        public long responseCode => isDone ? fetch.code : 0;
         public string error => isDone ? fetch.error : null;
         public Result result => !isDone ? Result.InProgress : fetch.error == null ? Result.Success : fetch.code >= 400 ? Result.ProtocolError : Result.ConnectionError;
         public bool isNetworkError => result == Result.ConnectionError;
@@ -159,7 +158,6 @@ namespace UnityEngine.Networking
                 return decoded;
             }
         }
-        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
     }
 
     public static class UnityWebRequestTexture

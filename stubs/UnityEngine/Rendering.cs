@@ -29,7 +29,6 @@ namespace UnityEngine
         bool ownsMaterial;
         public bool enabled = true;
 
-        public Material sharedMaterial { get => shared; set { shared = value; ownsMaterial = false; } }
         /// <summary>The renderer's own copy of its material, made on first use, as the engine does.</summary>
         public Material material
         {
@@ -95,7 +94,6 @@ namespace UnityEngine
         public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
         public void SetVertexCount(int count) => positionCount = count;
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 
         internal override void AfterClone(Dictionary<Object, Object> map) { base.AfterClone(map); points = (Vector3[])points.Clone(); }

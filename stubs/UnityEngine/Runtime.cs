@@ -15,11 +15,8 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float deltaTime => frameStep * timeScale;
         public static float unscaledDeltaTime => frameStep;
-        public static float fixedDeltaTime = frameStep;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad => time;
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         internal static void Advance() { time += deltaTime; unscaledTime += frameStep; frameCount++; }
         internal static void Reset() { time = 0; unscaledTime = 0; frameCount = 0; timeScale = 1; }
@@ -36,16 +33,11 @@ namespace UnityEngine
         static void Write(string kind, object message) { if (unityLogger.logEnabled && Output != null) Output.WriteLine(kind + message); }
         public static void Log(object message) => Write(string.Empty, message);
         public static void Log(object message, Object context) => Write(string.Empty, message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogException(Exception e) => Write("Exception: ", e);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {
@@ -66,10 +58,7 @@ namespace UnityEngine
             set { dataPath = value; PlayerPrefs.Unload(); }
         }
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static bool isMobilePlatform => true;
         public static void Quit() { EngineHost.QuitRequested = true; }
-        public static void OpenURL(string url) => Console.WriteLine("[open url] " + url);
     }
 
     public static class Screen
@@ -77,10 +66,7 @@ namespace UnityEngine
         public static int width = 1080;
         public static int height = 1920;
         public static float dpi = 420;
-        public static int sleepTimeout;
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     /// <summary>Preferences in a JSON file under persistentDataPath.</summary>
     public static class PlayerPrefs
@@ -102,11 +88,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
-        public static void SetString(string key, string value) { Values[key] = value; Save(); }
-        public static string GetString(string key) => GetString(key, string.Empty);
-        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out string v) ? v : defaultValue;
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     /// <summary>Public fields of serializable types, over System.Text.Json.</summary>
@@ -124,7 +105,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
             return JsonSerializer.Deserialize(json, type, options);
         }
-        public static string ToJson(object obj) => obj == null ? string.Empty : JsonSerializer.Serialize(obj, obj.GetType(), options);
 
         /// <summary>A string field takes a number or a boolean as its text, as the engine's reader does.</summary>
         sealed class LenientString : JsonConverter<string>
