@@ -10,7 +10,7 @@ namespace UnityEngine
     /// <summary>Run by the host when the activity's runOnUiThread is called.</summary>
     public delegate void AndroidJavaRunnable();
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         static readonly Dictionary<string, AndroidJavaHandler> classes = new Dictionary<string, AndroidJavaHandler>();
         readonly AndroidJavaHandler handler;
@@ -42,9 +42,6 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) => Send(methodName, args);
-        public T Call<T>(string methodName, params object[] args) => As<T>(Send(methodName, args));
-        public T Get<T>(string fieldName) => As<T>(Send("get:" + fieldName, new object[0]));
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

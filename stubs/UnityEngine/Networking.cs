@@ -102,14 +102,11 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
-
         HttpFetch fetch;
         public string url;
         public DownloadHandler downloadHandler;
 
         public UnityWebRequest(string url) { this.url = url; }
-        public static UnityWebRequest Get(string url) => new UnityWebRequest(url) { downloadHandler = new DownloadHandlerBuffer() };
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -123,9 +120,8 @@ namespace UnityEngine.Networking
 
         public bool isDone => fetch != null && fetch.done;
         public string error => isDone ? fetch.error : null;
-        public Result result => !isDone ? Result.InProgress : fetch.error == null ? Result.Success : fetch.code >= 400 ? Result.ProtocolError : Result.ConnectionError;
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
+        public bool isNetworkError => isDone && fetch.error != null && fetch.code < 400;
+        public bool isHttpError => isDone && fetch.error != null && fetch.code >= 400;
 
         public void Dispose() { }
     }
@@ -142,7 +138,6 @@ namespace UnityEngine.Networking
         public string text => HttpFetch.Text(data);
     }
 
-    public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
