@@ -10,7 +10,7 @@ public static partial class Scenes
 {
     static readonly Dictionary<string, (double lat, double lon, string[] places)> Venues = new Dictionary<string, (double, double, string[])>
     {
-        ["Venue100"] = (4.6668, -74.0527, new[] { "1001", "1002", "1003", "1004", "1005", "1006" }),
+        ["Venue100"] = (4.6668, -74.0527, new[] { "1001", "1002", "1003", "1004", "1005", "1006", "1007", "1008", "1009" }),
         ["Venue200"] = (4.6950, -74.0860, new[] { "2001", "2002", "2003", "2004", "2005", "2006" }),
         ["Venue685"] = (4.6760, -74.0480, new[] { "6851", "6852", "6853", "6854", "6855", "6856" }),
     };
@@ -19,6 +19,7 @@ public static partial class Scenes
     {
         EngineHost.RegisterResource("prefabs/checkPoint", Prefab("checkPoint"));
         GameObject item = Prefab("itemSelectionPlace", true, typeof(Image), typeof(Button));
+        item.GetComponent<RectTransform>().sizeDelta = new Vector2(250, 100);
         Ui2(item, "lineInterval", typeof(Image));
         GameObject texts = Ui2(item, "textContainer");
         Ui2(texts, "nameSelection", typeof(Text));
@@ -197,7 +198,10 @@ public static partial class Scenes
         GameObject side = Ui2(bar, "sideList", typeof(ScrollRect));
         side.GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 200);
         GameObject sideContent = Ui2(side, "dinamicPanelSelectionPlace", typeof(HorizontalLayoutGroup));
-        side.GetComponent<ScrollRect>().content = sideContent.GetComponent<RectTransform>();
+        RectTransform row = sideContent.GetComponent<RectTransform>();
+        row.anchorMin = row.anchorMax = row.pivot = new Vector2(0, 0.5f);
+        row.anchoredPosition = Vector2.zero;
+        side.GetComponent<ScrollRect>().content = row;
         GameObject floating = Build.Ui("flotatingPanelUserAdjust", adjust);
         bool modes = scene == "Venue685";
         if (!modes)

@@ -44,6 +44,23 @@ public class TourTests
     }
 
     [Fact]
+    public void SideListPagesByPullAndItsSecondPageMovesTheStart()
+    {
+        StartTour("100", "1003", 4.6668, -74.0527);
+        Transform list = Find("dinamicPanelSelectionPlace").transform;
+        Assert.Equal(6, list.childCount);
+        Scenes.UiDrag(Find("sideList"), new Vector2(-300, 0));
+        EngineHost.RunSeconds(1);
+        Assert.Equal(6, list.childCount);
+        string toast = Harness.Printed(() => { Scenes.UiDrag(Find("sideList"), new Vector2(-600, 0)); EngineHost.RunSeconds(1); });
+        Assert.Contains("[toast] No hay mas lugares", toast);
+        Assert.Equal(9, list.childCount);
+        list.GetChild(7).GetComponent<Button>().onClick.Invoke();
+        EngineHost.Step();
+        Assert.True(Dist("flecha", "1008") < 0.1f);
+    }
+
+    [Fact]
     public void CategoryMenuListsPlacesKeepsRowsOnFailureAndRoutesToTheRow()
     {
         StartTour("100", "1003", 4.6668, -74.0527);
