@@ -165,6 +165,20 @@ public class Inicializador : MonoBehaviour
         }
         datos.dataBigSurface[id] = new DataBigSurface(lugares, empresa.company_name_short, fa_company_id, fa_place_from_com_su, empresa.company_logo_url, fa_360_url);
 
+        // The host's companyId names the company of a second tour ("cambio GS"); its place and big
+        // surface are queued, and the tour hands over to them on arrival.
+        if (fa_ser_type == "1" && !string.IsNullOrEmpty(fa_companyId))
+        {
+            WWW siguiente = new WWW(GenerarPath.PathPlaceFromBigCompany(fa_u_id, fa_companyId));
+            yield return siguiente;
+            if (string.IsNullOrEmpty(siguiente.error) && !string.IsNullOrEmpty(siguiente.text))
+            {
+                PlaceFromBigCompany lugar2 = JsonConsultas.placeBigCompany(siguiente.text);
+                datos.colaRecorridos = new Multivirtualtour { idPlace1 = datos.local_objetivo_dalveza, companyId1 = id, idPlace2 = lugar2.place_id, companyId2 = lugar2.bigcompany_id };
+                datos.queue = true;
+            }
+        }
+
         // Same steps as RoleScene.loadNewScena: version 0 is not cached.
         int version;
         int.TryParse(versionAssetBundle, out version);

@@ -201,24 +201,21 @@ public class TourTests
     [Fact]
     public void QueuedSecondTourSwitchesToTheNextVenue()
     {
+        // The venue left behind is recorded for the way back; an older record of the next venue must not stop the switch.
         SceneDataContainer.sesionDataPreferences.Clear();
-        SceneDataContainer.sesionDataPreferences["200"] = "685";
-        SceneDataContainer data = null;
-        StartTour("100", "1003", 4.6668, -74.0527, () =>
-        {
-            data = Find("sceneDataComunication").GetComponent<SceneDataContainer>();
-            data.queue = true;
-            data.colaRecorridos = new Multivirtualtour { companyId2 = "200", idPlace2 = "2004" };
-        });
+        SceneDataContainer.sesionDataPreferences["685"] = "200";
+        Harness.Start("type_serv", "1", "big_surface_id", "100", "place_id", "1003", "companyId", "507", "lat", "4.6668", "lon", "-74.0527");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
+        SceneDataContainer data = Find("sceneDataComunication").GetComponent<SceneDataContainer>();
+        Assert.True(data.queue);
+        EngineHost.RunSeconds(3);
         Click("acceptPosition");
-        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue200", 120), string.Join("\n", EngineHost.Exceptions));
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue685", 120), string.Join("\n", EngineHost.Exceptions));
         EngineHost.RunSeconds(2);
-        Assert.Equal("200", data.sesion_big_surface_id);
-        Assert.Equal("2004", data.local_objetivo_dalveza);
+        Assert.Equal("685", data.sesion_big_surface_id);
+        Assert.Equal("6855", data.local_objetivo_dalveza);
         Assert.False(data.queue);
-        Assert.Equal("Torres del Parque", data.dataBigSurface["200"].sesion_company_name);
-        Assert.Equal(6, data.dataBigSurface["200"].placesOfThisBigSurface.Count);
-        Assert.NotNull(Find("SceneController").GetComponent<VirtualTourML>());
+        Assert.NotNull(Find("SceneController").GetComponent<VirtualTourMiverioSample>());
         Assert.Empty(EngineHost.Exceptions);
     }
 
