@@ -1,4 +1,5 @@
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class StartTests
@@ -47,5 +48,23 @@ public class StartTests
         Input.location.isEnabledByUser = true;
         GameObject.Find("btn_aceptar").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
+    }
+
+    [Fact]
+    public void HostRestartsTheTourAndAnIosActionEndsIt()
+    {
+        Harness.Start("type_serv", "1", "big_surface_id", "100", "place_id", "1001");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
+        EngineHost.Step();
+        EngineHost.UnitySendMessage("SceneController", "restartUnity", "");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Piso1"));
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
+        EngineHost.RunFrames(2);
+        SceneController sc = GameObject.Find("SceneController").GetComponent<SceneController>();
+        sc.sendActionIos(2);
+        EngineHost.Step();
+        Assert.Equal("limpia", Harness.Scene);
+        Assert.True(sc.back_unity);
+        Assert.Single(Object.FindObjectsOfType<SceneDataContainer>());
     }
 }
