@@ -80,6 +80,7 @@ public static partial class Scenes
         World(scene, o, v.places);
         if (scene == "Venue200") Floors(o);
         if (scene == "Venue685") Stations685(o);
+        if (scene == "Venue100") ZoneOf("ColZap", "1003");
         if (GameObject.Find("sceneDataComunication")?.GetComponent<SceneDataContainer>().sesionServType != "1") return;
         TourUi(scene, canvas);
         if (scene == "Venue200") LevelPicker(canvas);
@@ -115,6 +116,20 @@ public static partial class Scenes
         detect.AddComponent<BoxCollider>();
         detect.AddComponent<Rigidbody>();
         W("cam_preview", o + new Vector3(0, 80, -60)).AddComponent<Camera>();
+    }
+
+    /// <summary>A floor zone round a place (SetColorByArea on its trigger, the tile it tints) and the navigator's detector that enters it.</summary>
+    static void ZoneOf(string zone, string place)
+    {
+        Vector3 at = GameObject.Find(place).transform.position;
+        GameObject area = W(zone, at);
+        area.transform.localScale = new Vector3(10, 4, 10);
+        area.AddComponent<BoxCollider>().isTrigger = true;
+        area.AddComponent<SetColorByArea>();
+        W(zone + "1", at - Vector3.up).AddComponent<MeshRenderer>();
+        GameObject detect = Build.Obj("nav_detect_level", GameObject.Find("nav_navegante"));
+        detect.AddComponent<BoxCollider>();
+        detect.AddComponent<Rigidbody>();
     }
 
     /// <summary>The 14 shuttle stations of venue 685 along its boulevard, and the car and shuttle the navigator shows.</summary>

@@ -37,6 +37,7 @@ public class TourTests
             EngineHost.RunSeconds(1);
         });
         Assert.Contains("[speech] Tu destino está a", said);
+        Assert.Contains("[speech] Estás en la zona de zapatos", said);
         Assert.Contains("[speech] Has llegado a tu destino", said);
         Assert.Equal("Zapatos Candelaria Norte", Find("lbl_direccion").GetComponent<Text>().text);
         Assert.NotNull(Find("linerender").GetComponent<LineRenderer>());
