@@ -15,6 +15,7 @@ public static class Build
     public static GameObject Ui(string name, GameObject parent = null, bool active = true)
     {
         var go = new GameObject(name, typeof(RectTransform));
+        if (name == "Canvas") go.AddComponent<Canvas>();
         if (parent != null) go.transform.SetParent(parent.transform, false);
         go.SetActive(active);
         return go;

@@ -92,16 +92,16 @@ public static class Program
         b.onClick.Invoke();
     }
 
-    /// <summary>What the screen shows: the scene, the active texts, fields and buttons.</summary>
+    /// <summary>What the screen shows: the scene, the active texts, fields and buttons under a canvas, and the texts in the world.</summary>
     public static string Screen()
     {
         var s = new System.Text.StringBuilder("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
         foreach (Text t in Object.FindObjectsOfType<Text>())
-            if (!string.IsNullOrEmpty(t.text) && t.GetComponentInParent<InputField>() == null) s.Append("  [" + t.name + "] " + t.text + "\n");
+            if (!string.IsNullOrEmpty(t.text) && t.GetComponentInParent<InputField>() == null && t.GetComponentInParent<Canvas>() != null) s.Append("  [" + t.name + "] " + t.text + "\n");
         foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>())
             if (!string.IsNullOrEmpty(t.text) && t.GetComponent<MeshRenderer>()?.enabled != false) s.Append("  {" + t.name + "} " + t.text.Replace("\n", " ") + "\n");
-        foreach (InputField f in Object.FindObjectsOfType<InputField>()) s.Append("  <" + f.name + "> " + f.text + "\n");
-        string buttons = string.Join(", ", Object.FindObjectsOfType<Button>().Select(b => b.name));
+        foreach (InputField f in Object.FindObjectsOfType<InputField>().Where(f => f.GetComponentInParent<Canvas>() != null)) s.Append("  <" + f.name + "> " + f.text + "\n");
+        string buttons = string.Join(", ", Object.FindObjectsOfType<Button>().Where(b => b.GetComponentInParent<Canvas>() != null).Select(b => b.name));
         if (buttons.Length > 0) s.Append("  buttons: " + buttons + "\n");
         return s.ToString();
     }

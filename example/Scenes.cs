@@ -56,7 +56,7 @@ public static partial class Scenes
         sc.AddComponent<ObtenerCoordenadas>();
         Build.Obj("sceneDataComunication").AddComponent<SceneDataContainer>();
         Build.Obj("coo_usuario");
-        GameObject panel = Build.Ui("panel_emergente_tock");
+        GameObject panel = Build.Ui("panel_emergente_tock", Build.Ui("Canvas"));
         Build.Text("lbl_mensage_tock", panel);
         Build.Button("btn_aceptar", panel, "Reintentar");
         Build.Button("btn_cancelar", panel, "Cancelar");
