@@ -28,7 +28,7 @@ public static partial class Scenes
         GameObject canvas = Build.Ui("Canvas");
         GameObject loader = Build.Ui("viewLoadScene", canvas);
         Build.Ui("mainLoader", loader).AddComponent<MainLoaderController>();
-        Build.Button("btnReload", loader, "Reintentar");
+        Build.Button("btnReload", canvas, "Reintentar");
         Build.Button("btnCancelLoad", loader, "Cancelar");
         foreach (string view in new[] { "view_explorer_single_level", "view_explorer_multi_level", "view_run_single_level", "view_run_multi_level" })
             Build.Ui(view, canvas);
