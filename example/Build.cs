@@ -43,5 +43,4 @@ public static class Build
         return go.AddComponent<InputField>();
     }
 
-    public static T With<T>(GameObject go) where T : Component => go.AddComponent<T>();
 }

@@ -92,7 +92,6 @@ namespace UnityEngine
                 pendingScene = null;
                 DoLoadScene(name);
                 op.doneCheck = () => true;
-                op.RaiseCompleted();
             }
         }
 
@@ -279,7 +278,6 @@ namespace UnityEngine
             try { scenes[name](); }
             finally { building--; }
             AwakenTrees(roots.Where(r => !before.Contains(r)));
-            SceneManager.RaiseLoaded(name);
         }
 
         // ---------- instantiate ----------
@@ -367,8 +365,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
         public static Scene GetActiveScene() => new Scene { name = EngineHost.activeScene };
         /// <summary>The scene is swapped at the end of the current frame.</summary>
         public static void LoadScene(string sceneName) => EngineHost.RequestScene(sceneName);

@@ -58,7 +58,6 @@ namespace UnityEngine
             if (result is IEnumerator routine) StartCoroutine(routine);
             return true;
         }
-        internal bool HasMessage(string name) => FindMethod(GetType(), name) != null;
 
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutineNamed(routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -104,8 +103,6 @@ namespace UnityEngine
                 if (!InvokeMessage(e.method, null)) Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + e.method + " couldn't be called.");
             }
         }
-
-        public static void print(object message) => Debug.Log(message);
 
         internal sealed class InvokeEntry { public string method; public float at; public float rate; }
     }
@@ -187,8 +184,6 @@ namespace UnityEngine
         public bool allowSceneActivation = true;
         public virtual bool isDone => doneCheck();
         public virtual float progress => isDone ? 1f : 0f;
-        public event Action<AsyncOperation> completed;
-        internal void RaiseCompleted() => completed?.Invoke(this);
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }

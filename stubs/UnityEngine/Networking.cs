@@ -108,15 +108,14 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest(string url) { this.url = url; }
 
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation Send()
         {
             fetch = new HttpFetch(url);
             if (downloadHandler != null) downloadHandler.fetch = fetch;
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new AsyncOperation();
             op.doneCheck = () => fetch.done;
             return op;
         }
-        public AsyncOperation Send() => SendWebRequest();
 
         public bool isDone => fetch != null && fetch.done;
         public string error => isDone ? fetch.error : null;
@@ -124,11 +123,6 @@ namespace UnityEngine.Networking
         public bool isHttpError => isDone && fetch.error != null && fetch.code >= 400;
 
         public void Dispose() { }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public abstract class DownloadHandler

@@ -141,8 +141,6 @@ namespace UnityEngine
             if (blank != null) { blank.name = Path.GetFileName(path); return blank; }
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object =>
-            EngineHost.resources.Where(p => p.Key.StartsWith(path.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase) && p.Value is T).Select(p => (T)p.Value).ToArray();
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
 
         /// <summary>Blank placeholder for art (sprites, materials, textures, sounds, animation clips).</summary>
@@ -161,7 +159,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
@@ -172,7 +169,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
         internal override UnityEventBase Copy() { var e = (UnityEvent)Activator.CreateInstance(GetType()); e.listeners.AddRange(listeners); return e; }
@@ -182,7 +178,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
         internal override UnityEventBase Copy() { var e = (UnityEvent<T0>)Activator.CreateInstance(GetType()); e.listeners.AddRange(listeners); return e; }
