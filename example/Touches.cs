@@ -21,7 +21,7 @@ public static class Touches
         EngineHost.RunFrames(frames + 2);
     }
 
-    /// <summary>Two fingers moving apart (positive) or together (negative) by delta pixels in all.</summary>
+    /// <summary>Two fingers moving apart (positive) or together (negative) by delta pixels in all, then lifted.</summary>
     public static void Pinch(float delta, int frames)
     {
         Vector2 c = new Vector2(Screen.width / 2f, Screen.height / 2f);
@@ -33,22 +33,26 @@ public static class Touches
             Vector2 d = i == 0 ? Vector2.zero : new Vector2(step, 0);
             Input.QueueTouches(T(0, c + new Vector2(off, 0), d, ph), T(1, c - new Vector2(off, 0), -d, ph));
         }
-        EngineHost.RunFrames(frames + 1);
+        float end = 200 + step * frames;
+        Input.QueueTouches(T(0, c + new Vector2(end, 0), Vector2.zero, TouchPhase.Ended), T(1, c - new Vector2(end, 0), Vector2.zero, TouchPhase.Ended));
+        EngineHost.RunFrames(frames + 2);
     }
 
-    /// <summary>Two fingers turning round the screen centre by the given degrees.</summary>
+    /// <summary>Two fingers put down, held a frame, turned round the screen centre by the given degrees and lifted.</summary>
     public static void Twist(float degrees, int frames)
     {
         Vector2 c = new Vector2(Screen.width / 2f, Screen.height / 2f);
         Vector2 prev0 = c + new Vector2(200, 0), prev1 = c - new Vector2(200, 0);
+        Input.QueueTouches(T(0, prev0, Vector2.zero, TouchPhase.Began), T(1, prev1, Vector2.zero, TouchPhase.Began));
         for (int i = 0; i <= frames; i++)
         {
             Vector2 r = (Vector2)(Quaternion.Euler(0, 0, degrees * i / frames) * new Vector3(200, 0, 0));
             Vector2 p0 = c + r, p1 = c - r;
-            TouchPhase ph = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+            TouchPhase ph = i == 0 ? TouchPhase.Stationary : TouchPhase.Moved;
             Input.QueueTouches(T(0, p0, p0 - prev0, ph), T(1, p1, p1 - prev1, ph));
             prev0 = p0; prev1 = p1;
         }
-        EngineHost.RunFrames(frames + 1);
+        Input.QueueTouches(T(0, prev0, Vector2.zero, TouchPhase.Ended), T(1, prev1, Vector2.zero, TouchPhase.Ended));
+        EngineHost.RunFrames(frames + 3);
     }
 }

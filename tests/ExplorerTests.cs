@@ -40,7 +40,10 @@ public class ExplorerTests
         Touches.Pinch(300, 10);
         Assert.True(Vector3.Distance(before, cam.localPosition) > 1);
         Touches.Twist(45, 10);
-        Assert.InRange(user.eulerAngles.y, 40, 50);
+        Assert.Equal(45, user.eulerAngles.y, 1);
+        // Lifting the fingers ends the gesture: the next twist turns on from there.
+        Touches.Twist(45, 10);
+        Assert.Equal(90, user.eulerAngles.y, 1);
         Assert.True(Harness.RunUntil(() => !Role.imageLoaderRuning && Role.descargadas == 3));
         Assert.NotNull(GameObject.Find("1002logo").transform.parent.GetComponent<Renderer>().material.mainTexture);
         string printed = Harness.Printed(() => Click("btn_back_explorer"));

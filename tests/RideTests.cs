@@ -23,7 +23,11 @@ public class RideTests
         Assert.Equal("Calle 72", GameObject.Find("E1").transform.Find("lbl_estation_name").GetComponent<TextMesh>().text);
         Assert.True(Harness.RunUntil(() => Object.FindObjectsOfType<BuildingData>().Length == 7, 5));
         Assert.Equal(new[] { 1, 2 }, ride.tramoActual);
-        Assert.StartsWith("Tiempo estimado \n6.83", TimeLeft);
+        // Time left: the rider's way to E7 in map units, as metres (x 0.594), over the zoom's speed.
+        float units = Vector3.Distance(ride.usuario_dinamico.transform.position, GameObject.Find("E2").transform.position);
+        for (int i = 2; i < 7; i++) units += Vector3.Distance(GameObject.Find("E" + i).transform.position, GameObject.Find("E" + (i + 1)).transform.position);
+        float minutes = units * 0.594f / ride.calculoDeTiempoDistancia.Evaluate(OnlineMaps.instance.zoom) / 60;
+        Assert.Equal(minutes, double.Parse(TimeLeft.Split('\n')[1].Replace(" min", ""), System.Globalization.CultureInfo.InvariantCulture), 0.01);
         // The second fix (26.84 s) lies behind the bus: it waits for it.
         Assert.True(Harness.RunUntil(() => !ride.desplazamientoHabilitado, 30));
         Assert.True(Harness.RunUntil(() => ride.desplazamientoHabilitado, 10));

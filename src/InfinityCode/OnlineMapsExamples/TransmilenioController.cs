@@ -566,7 +566,7 @@ namespace InfinityCode.OnlineMapsExamples
                 }
                 GameObject actual = GameObject.Find("E" + tramoActual[1]);
                 float d_full_actual = Vector3.Distance(usuario_dinamico.transform.position, actual.transform.position);
-                float metrosFullRecorridos = distanciaRecorrida + d_full_actual * 0.594f;
+                float metrosFullRecorridos = (distanciaRecorrida + d_full_actual) * 0.594f;
                 // calculoDeTiempoDistancia doubles per zoom level (0.56, 1.12, 2.24, 4.49, 9),
                 // just as world distances do, so dividing by it gives a time that doesn't depend
                 // on zoom. Example at zoom 18: 100 units × 0.594 = 59.4, / 9 = 6.6 s, shown as
