@@ -132,11 +132,18 @@ public static partial class Scenes
         detect.AddComponent<Rigidbody>();
     }
 
-    /// <summary>The 14 shuttle stations of venue 685 along its boulevard, and the car and shuttle the navigator shows.</summary>
+    /// <summary>The 14 shuttle stations of venue 685 along its boulevard, its road and foot areas, and the car and shuttle the navigator shows.</summary>
     static void Stations685(Vector3 o)
     {
         string[] ids = { "fake_zoo", "fake_bolera", "10922", "fake_golf", "fake_kualamana", "fake_zonae", "fake_zonaf", "fake_concha", "10924", "10919", "10921", "10920", "10923", "fake_almirante" };
         for (int i = 0; i < ids.Length; i++) W(ids[i], o + new Vector3(-130 + 20 * i, 0, 0));
+        // The mesh's areas: the boulevard of the stations is the road ("virtualTour"), the rest is on foot ("level1").
+        foreach ((string area, Vector3 size) in new[] { ("virtualTour", new Vector3(300, 1, 4)), ("level1", new Vector3(400, 1, 400)) })
+        {
+            GameObject box = W(area, o);
+            box.transform.localScale = size;
+            box.AddComponent<NavMeshArea>().areaName = area;
+        }
         GameObject nav = GameObject.Find("nav_navegante");
         Build.Obj("userCar", nav);
         Build.Obj("userChiva", nav);

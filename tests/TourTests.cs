@@ -181,7 +181,11 @@ public class TourTests
         Find("inputUserSerchPlace").GetComponent<InputField>().text = "Café";
         Click("dinamicPanelSerchPlaces/itemSelectionPlace");
         Click("btnIUseCar");
+        // By car: the car at speed 6 while on the road, the walker off it.
+        UnityEngine.AI.NavMeshAgent nav = Find("nav_navegante").GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Assert.True(Harness.RunUntil(() => Find("userCar") && nav.speed == 6 && !Find("user_nav"), 90));
         Assert.True(Harness.RunUntil(() => Dist("nav_navegante", "6856") < 0.6f, 90));
+        Assert.True(Find("user_nav") && !Find("userCar"));
         Click("btn_back_run");
         EngineHost.RunSeconds(1);
         Click("btnSerchPlace");
@@ -190,6 +194,7 @@ public class TourTests
         string said = Harness.Printed(() =>
         {
             Click("btnUseChiva");
+            Assert.True(Harness.RunUntil(() => Find("userChiva"), 120));
             Assert.True(Harness.RunUntil(() => Dist("nav_navegante", "6856") < 0.6f, 120));
             EngineHost.RunSeconds(1);
         });

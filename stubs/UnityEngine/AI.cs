@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: navigation (UnityEngine.AI), plain: paths run along x, then along z, to the destination.
+// Stand-in for the Unity engine: navigation (UnityEngine.AI), plain: paths run along x, then along z, to the destination;
+// the scene marks its areas with boxes.
 using System;
 using System.Collections.Generic;
 
@@ -24,6 +25,12 @@ namespace UnityEngine.AI
 
     public class NavMeshData : Component { }
 
+    /// <summary>A box of the scene's mesh in a named area: the object's position and scale (host side, not part of the engine's API).</summary>
+    public class NavMeshArea : Component
+    {
+        public string areaName;
+    }
+
     public static class NavMesh
     {
         public const int AllAreas = -1;
@@ -38,11 +45,20 @@ namespace UnityEngine.AI
         }
         public static void SetAreaCost(int areaIndex, float cost) => costs[areaIndex] = cost;
 
-        /// <summary>Every point is on the mesh: the hit is the point itself, in the lowest area of the mask.</summary>
+        /// <summary>Every point is on the mesh: the hit is the point itself, in the area of the first marked box
+        /// of the mask that holds it seen from above, else in the lowest area of the mask.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             int area = 0;
             while (area < 31 && areaMask != 0 && (areaMask & (1 << area)) == 0) area++;
+            foreach (NavMeshArea box in Object.FindObjectsOfType<NavMeshArea>())
+            {
+                Bounds b = Bounds.Around(box.transform, Vector3.zero, Vector3.one);
+                int index = GetAreaFromName(box.areaName);
+                if ((areaMask & (1 << index)) == 0 || sourcePosition.x < b.min.x || sourcePosition.x > b.max.x || sourcePosition.z < b.min.z || sourcePosition.z > b.max.z) continue;
+                area = index;
+                break;
+            }
             hit = new NavMeshHit { position = sourcePosition, mask = 1 << area, hit = areaMask != 0 };
             return hit.hit;
         }
