@@ -16,7 +16,10 @@ public static partial class Scenes
         lbl.AddComponent<MeshRenderer>();
         Build.Obj("globo", sign).AddComponent<SpriteRenderer>();
         Build.Obj("cola", sign).AddComponent<SpriteRenderer>();
-        Build.Obj("logo_container", sign).AddComponent<MeshRenderer>();
+        GameObject logo = Build.Obj("logo_container", sign);
+        logo.AddComponent<MeshRenderer>();
+        Build.Obj("logo_container_id", logo);
+        sign.AddComponent<TooltipData>();
         EngineHost.RegisterResource("prefabs/letreros", sign);
     }
 
@@ -88,10 +91,16 @@ public static partial class Scenes
         sc.AddComponent<Ubicar_Dalveza>();
         sc.AddComponent<ObtenerCoordenadasDalveza>();
         sc.AddComponent<cysaVelManager>();
-        sc.AddComponent<RoleScene>().enabled = false;
+        RoleScene role = sc.AddComponent<RoleScene>();
+        role.enabled = false;
+        role.bigSurface = 300;
         GameObject places = Build.Obj("locales");
-        foreach (var (id, x, z) in new[] { ("3001", -10f, 10f), ("3002", 20f, 30f), ("3003", -20f, -30f), ("3004", 25f, -20f) })
-            At(id, new Vector3(x, 0, z), places).tag = "objetivo";
+        foreach (var (id, x, z) in new[] { ("3001", -10f, 10f), ("3002", 20f, 30f), ("3003", -20f, -30f), ("3004", 25f, 10f) })
+        {
+            GameObject place = At(id, new Vector3(x, 0, z), places);
+            place.tag = "objetivo";
+            Box(place, new Vector3(4, 4, 4), false);
+        }
         At("ubicacion_default", Vector3.zero);
         Box(At("detectoutuser", Vector3.zero), new Vector3(100, 20, 100), true).gameObject.AddComponent<DetectOutUser>();
         GameObject gps = At("t_gps_loc", Vector3.zero);
@@ -103,6 +112,9 @@ public static partial class Scenes
         GameObject nav = At("nav_navegante", Vector3.zero);
         nav.AddComponent<UnityEngine.AI.NavMeshAgent>();
         nav.AddComponent<radioDetectDalveza>();
+        SphereCollider radius = nav.AddComponent<SphereCollider>();
+        radius.radius = 12;
+        radius.isTrigger = true;
         GameObject detect = Build.Obj("nav_detect_level", nav);
         Box(detect, Vector3.one, false);
         detect.AddComponent<Rigidbody>();

@@ -657,6 +657,9 @@ public class cysaVelManager : MonoBehaviour {
                 // tag "letreros" is what LookToCamTurn, rotarLetreros and OcultarLetreroFP search
                 // for.
                 letrero.name = (locales_incializacion_[z].datos_lugar.place_id + "_letrero");
+                // radioDetectDalveza fetches the logo from the sign's TooltipData into "<place_id>logo".
+                letrero.GetComponent<TooltipData>().url_logo = locales_incializacion_[z].datos_sucursal.companysubsidiary_image_url;
+                letrero.transform.Find("logo_container/logo_container_id").name = locales_incializacion_[z].datos_lugar.place_id + "logo";
             }
 
             if (objetivo2 != null)
@@ -676,6 +679,8 @@ public class cysaVelManager : MonoBehaviour {
 
                 letrero.tag = "letreros";
                 letrero.name = (locales_incializacion_[z].datos_lugar.place_id + "_2_letrero");
+                letrero.GetComponent<TooltipData>().url_logo = locales_incializacion_[z].datos_sucursal.companysubsidiary_image_url;
+                letrero.transform.Find("logo_container/logo_container_id").name = locales_incializacion_[z].datos_lugar.place_id + "_2logo";
             }
         }
     }

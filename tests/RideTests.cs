@@ -103,9 +103,15 @@ public class RideTests
         EngineHost.RunFrames(2);
         Assert.Equal(3, GameObject.Find("linerender").GetComponent<LineRenderer>().positionCount);
         Assert.NotNull(GameObject.Find("chp_2"));
+        // The host turns the signs on: a place's sign shows, with its logo, while the walker passes it.
+        EngineHost.UnitySendMessage("SceneController", "enabledRadioDetectSingleLevel", "");
+        Transform sign = GameObject.Find("3004_letrero").transform;
+        Assert.True(Harness.RunUntil(() => sign.Find("globo").GetComponent<SpriteRenderer>().enabled, 30));
+        Assert.True(Harness.RunUntil(() => sign.Find("logo_container").GetComponent<Renderer>().material.mainTexture != null, 5));
         Assert.True(Harness.RunUntil(() => Tile("ColInt").b == 200, 40));
         Assert.Equal(new Color32(46, 112, 200, 255), Tile("ColInt"));
         Assert.True(Harness.RunUntil(() => Tile("ColInt").r == 190, 20));
+        Assert.True(Harness.RunUntil(() => !sign.Find("globo").GetComponent<SpriteRenderer>().enabled, 20));
         Click("btn_play_pause");
         Vector3 paused = Nav.position;
         EngineHost.RunSeconds(2);
