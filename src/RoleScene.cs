@@ -249,6 +249,8 @@ public class RoleScene : MonoBehaviour
         
         //Solicitamos los datos de la empresa la cual es escojida
         this.nextBigSurfaceId = idCompany;
+        // The AR service from here on: awards are asked and the AR scene plays the camera.
+        dataFromMainScene.sesionServType = "2";
 
         DelegateManager.onDataAwards += onGetPrices;
 
@@ -454,14 +456,14 @@ public class RoleScene : MonoBehaviour
         threads.Add(services.getPlaces(token, userId, bigSUrfaceId, "0", "0"));
         StartCoroutine(threads[threads.Count-1]);
 
-        // Award requests are made only for service type "2". They index dataBigSurface by this id,
-        // so the entry must already exist.
+        // Award requests are made only for service type "2" (set by waitForDataAr). The venue is not
+        // in dataBigSurface yet and is stored without a company id, so the venue's awards are asked.
         if (dataFromMainScene.sesionServType == "2") ///Si es AR, Obtenemos los premios de la gran superficie 
         {
-            services.getAwards(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, bigSUrfaceId, dataFromMainScene.dataBigSurface[bigSUrfaceId].sesion_company_id, "0", "1");
-            services.getAwards(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, bigSUrfaceId, dataFromMainScene.dataBigSurface[bigSUrfaceId].sesion_company_id, "0", "2");
+            StartCoroutine(services.getAwards(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, bigSUrfaceId, string.Empty, "0", "1"));
+            StartCoroutine(services.getAwards(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, bigSUrfaceId, string.Empty, "0", "2"));
         }
-        services.getAreasBigSurface(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, this.nextBigSurfaceId);
+        StartCoroutine(services.getAreasBigSurface(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, this.nextBigSurfaceId));
         // The areas handler subscribes after the request starts, and it is never unsubscribed, so
         // every later areas event also reaches this instance.
         DelegateManager.onAreasBigSurface += onGetAreas;

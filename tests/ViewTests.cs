@@ -144,16 +144,21 @@ public class ViewTests
     }
 
     [Fact]
-    public void ArFromTheExplorerFetchesAwardsAndAreasFirst()
+    public void ArFromTheExplorerFetchesAnotherVenueItsAwardsAndAreasFirst()
     {
         Harness.Start("type_serv", "3", "big_surface_id", "100");
         Assert.True(Harness.RunUntil(() => Harness.Scene == "Venue100"));
         EngineHost.RunFrames(10);
-        EngineHost.UnitySendMessage("SceneController", "lauchArModule", "100");
+        EngineHost.UnitySendMessage("SceneController", "lauchArModule", "200");
         Assert.True(Harness.RunUntil(() => Harness.Scene == "ArScene"), string.Join("\n", EngineHost.Exceptions));
-        Assert.NotEmpty(Data.premios_de_gransuperficie_class_1);
-        Assert.NotEmpty(Data.premios_de_gransuperficie_class_2);
-        Assert.NotEmpty(Data.PisosGS);
+        Assert.Equal("200", Data.sesion_big_surface_id);
+        Assert.Equal(6, Data.dataBigSurface["200"].placesOfThisBigSurface.Count);
+        // Venue 200's awards of class 1 and 2 and its three floors.
+        Assert.Equal(2, Data.premios_de_gransuperficie_class_1.Count);
+        Assert.Single(Data.premios_de_gransuperficie_class_2);
+        Assert.Equal(3, Data.PisosGS.Count);
+        EngineHost.Step();
+        Assert.True(((WebCamTexture)GameObject.Find("bg_camara").GetComponent<Renderer>().material.mainTexture).isPlaying);
     }
 
     [Fact]
