@@ -43,6 +43,23 @@ public class RideTests
     }
 
     [Fact]
+    public void InACommaCultureBuildingsAreAskedForAndPlacedByTheirCoordinates()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-CO");
+        try
+        {
+            StartRide();
+            Assert.True(Harness.RunUntil(() => Object.FindObjectsOfType<BuildingData>().Length == 7, 5));
+            // Torre Calle 72 stands some 70 m (116 map units) from the Calle 72 station.
+            BuildingData tower = Object.FindObjectsOfType<BuildingData>().Single(b => b.self_id == "802");
+            Assert.Equal(new Vector3(33.83f, 13.57f, 22.8f), tower.self_scale);
+            Assert.True(Vector3.Distance(tower.transform.position, GameObject.Find("E1").transform.position) < 150, tower.transform.position.ToString());
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void RiderIsProjectedOntoTheNearestSegmentOfTheRoute()
     {
         TransmilenioController ride = StartRide();

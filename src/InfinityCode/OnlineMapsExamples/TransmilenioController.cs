@@ -327,7 +327,7 @@ namespace InfinityCode.OnlineMapsExamples
 
         private IEnumerator getBuildingsByCoord(float lon, float lat)
         {
-            WWW Datos_coo = new WWW(GenerarPath.buildings(sesion_uid, sesion_token, "1", lat.ToString(), lon.ToString()));
+            WWW Datos_coo = new WWW(GenerarPath.buildings(sesion_uid, sesion_token, "1", lat.ToString(System.Globalization.CultureInfo.InvariantCulture), lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             Debug.LogError("url consultado edificios lat " + lat + " lon " + lon);
             // With no connection, a new request is started after 2 s. This coroutine still goes on
             // to wait for its own request.
@@ -875,12 +875,13 @@ namespace InfinityCode.OnlineMapsExamples
             Debug.Log("count de la lista " + oactual);
             
             om_buildings.Add(api.AddMarker3D(Vector2.zero, prefab_building));
-            // These parse with the current culture, so the response's number format must match it.
+            // These parse the response's '.' decimals whatever the device's culture.
             // A malformed value throws and stops the calling coroutine.
-            om_buildings[oactual].SetPosition(System.Double.Parse(build_data.building_longitude), System.Double.Parse(build_data.building_latitude));
-            Vector3 buildScale = new Vector3(System.Single.Parse(build_data.building_scalex), System.Single.Parse(build_data.building_scaley), System.Single.Parse(build_data.building_scalez));
+            System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+            om_buildings[oactual].SetPosition(System.Double.Parse(build_data.building_longitude, inv), System.Double.Parse(build_data.building_latitude, inv));
+            Vector3 buildScale = new Vector3(System.Single.Parse(build_data.building_scalex, inv), System.Single.Parse(build_data.building_scaley, inv), System.Single.Parse(build_data.building_scalez, inv));
             om_buildings[oactual].instance.transform.localScale = buildScale;
-            Vector3 buildRot = new Vector3(System.Single.Parse(build_data.building_rotx), System.Single.Parse(build_data.building_roty), System.Single.Parse(build_data.building_rotz));
+            Vector3 buildRot = new Vector3(System.Single.Parse(build_data.building_rotx, inv), System.Single.Parse(build_data.building_roty, inv), System.Single.Parse(build_data.building_rotz, inv));
 
             om_buildings[oactual].instance.transform.localRotation = Quaternion.Euler(buildRot);
             // BuildingData carries the loaded scale for zoom rescaling and the id for duplicate
