@@ -115,7 +115,7 @@ namespace CaldaRen
 					nav.GetComponent<NavMeshAgent>().enabled = true;
 					Debug.Log("end nav_navegante is over navmesh");
 				}
-				else
+				else if (!nav.isOnNavMesh)
 				{
 					Debug.Log("Nav no moved, tray move nav to default");
 					if (NavMesh.FindClosestEdge(nav.transform.position,out hit, NavMesh.AllAreas))
