@@ -61,7 +61,7 @@ namespace CaldaRen
 				{
 					msj = msj.Remove(index, 1).Insert(index, value[valuesNum - 1]);
 					valuesNum--;
-					index = word.LastIndexOf('@', index - 1);
+					index = index > 0 ? word.LastIndexOf('@', index - 1) : -1;
 				}
 
 				sceneController.GetComponent<SceneController>().textToSpeech(msj);
