@@ -191,7 +191,7 @@ namespace CaldaRen
             return result_message;
         }
 
-        public static string DataCurrentCompany(string json_completo, string company_name_)
+        public static string DataCurrentCompany(string json_completo, out string company_name_)
         {
             JSONNode parsedJson = JSON.Parse(json_completo);
             company_current_company cp = new company_current_company();
