@@ -292,7 +292,7 @@ namespace InfinityCode.OnlineMapsExamples
                     }
                     else
                     {
-                        if (tramoActual[1] == Estaciones_List.Count)
+                        if (tramoActual[1] == Estaciones_List.Count - 1)
                         {
                             Debug.Log("Fin de la ruta ");
                             desplazamientoHabilitado = false;
@@ -463,7 +463,7 @@ namespace InfinityCode.OnlineMapsExamples
                         // The GPS fix is ahead on the same segment, so the rider chases it
                         // directly at 20× speed.
                         igualarPosicion = true;
-                        velocidad = velocidad * 20;
+                        velocidad = zoomVelocidad.Evaluate(OnlineMaps.instance.zoom) * 20;
                         igualandoGPSUser = true;
                     }
                 }
@@ -488,7 +488,7 @@ namespace InfinityCode.OnlineMapsExamples
                         // igualandoGPSUser is set later by Update, once the rider enters that
                         // segment.
                         igualarPosicion = true;
-                        velocidad = velocidad * 20;
+                        velocidad = zoomVelocidad.Evaluate(OnlineMaps.instance.zoom) * 20;
                     }
                 }
             }
