@@ -37,8 +37,8 @@ public class RideTests
         Assert.Equal(7, ride.tramoActual[0]);
         Assert.Equal(0, Time.timeScale);
         Assert.Contains("[host] ReturnToMainActivity", Harness.Printed(() => ride.btn_abordar.onClick.Invoke()));
-        // The stations leave no empty objects behind: only the hidden GPS target and the rider marker's spare.
-        Assert.Equal(2, Object.FindObjectsOfType<Transform>().Count(t => t.name == "New Game Object"));
+        // The stations and the rider marker leave no empty objects behind: only the hidden GPS target.
+        Assert.Equal(1, Object.FindObjectsOfType<Transform>().Count(t => t.name == "New Game Object"));
         Assert.Empty(EngineHost.Exceptions);
     }
 

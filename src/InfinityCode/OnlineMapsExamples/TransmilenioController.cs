@@ -327,7 +327,7 @@ namespace InfinityCode.OnlineMapsExamples
 
         private IEnumerator getBuildingsByCoord(float lon, float lat)
         {
-            WWW Datos_coo = new WWW(GenerarPath.buildings(sesion_uid, sesion_token, "1", lat.ToString(System.Globalization.CultureInfo.InvariantCulture), lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+            using WWW Datos_coo = new WWW(GenerarPath.buildings(sesion_uid, sesion_token, "1", lat.ToString(System.Globalization.CultureInfo.InvariantCulture), lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             Debug.LogError("url consultado edificios lat " + lat + " lon " + lon);
             // With no connection, a new request is started after 2 s. This coroutine still goes on
             // to wait for its own request.
@@ -801,6 +801,7 @@ namespace InfinityCode.OnlineMapsExamples
 
             MarkerUser.SetPosition(points.x, points.y);
             MarkerUser_gps.SetPosition(points.x, points.y);
+            Destroy(inst_gps);
             inst_gps = MarkerUser_gps.instance;
             inst = MarkerUser.instance;
             MarkerUser.checkMapBoundaries = false; // <-- important!
