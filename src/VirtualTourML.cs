@@ -400,8 +400,10 @@ public class VirtualTourML : MonoBehaviour
 	}
 
 	private void closeMenuSerchPlace(){
-		modeSelection = 1;
+		// The emptied text runs onUSerInputSerch, which sets modeSelection to 2, so mode 1 is set
+		// after it.
 		inputUserSerchPlace.text = string.Empty;
+		modeSelection = 1;
 		viewSerchPlace.SetActive(false);
         setParenToAllItemsSelection(1);
 		serchPanelIsOpen = false;

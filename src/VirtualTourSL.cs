@@ -190,11 +190,17 @@ public class VirtualTourSL : MonoBehaviour
             if (Mathf.Abs(dinamicPanelSelectionPlace.GetComponent<RectTransform>().sizeDelta.x) >= Mathf.Abs(dinamicPanelSelectionPlace.transform.parent.GetComponent<RectTransform>().sizeDelta.x))
             {
                 // refreshListSide blocks repeated page loads while the finger is still pulled past
-                // the threshold.
+                // the threshold. restartRefreshSide clears it one second later.
                 refreshListSide = true;
                 fillListSelection();
+                Invoke("restartRefreshSide", 1);
             }
         }
+    }
+
+    private void restartRefreshSide()
+    {
+        refreshListSide = false;
     }
 
     private void pullToRefreshSerchPanel()
@@ -214,6 +220,7 @@ public class VirtualTourSL : MonoBehaviour
             {
                 refreshListSide = true;
                 fillListSelection();
+                Invoke("restartRefreshSide", 1);
             }
         }
         else
@@ -226,6 +233,7 @@ public class VirtualTourSL : MonoBehaviour
             {
                 refreshListSide = true;
                 fillListSelection();
+                Invoke("restartRefreshSide", 1);
             }
         }
     }
@@ -1480,8 +1488,10 @@ public class VirtualTourSL : MonoBehaviour
     }
 
     private void closeMenuSerchPlace(){
-        modeSelection=1;
+        // The emptied text runs onUSerInputSerch, which sets modeSelection to 2, so mode 1 is set
+        // after it.
         inputUserSerchPlace.text=string.Empty;
+        modeSelection=1;
         viewSerchPlace.SetActive(false);
         setParenToAllItemsSelection(1);
         serchPanelIsOpen = false;

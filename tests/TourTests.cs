@@ -48,14 +48,25 @@ public class TourTests
     public void SideListPagesByPullAndItsSecondPageMovesTheStart()
     {
         StartTour("100", "1003", 4.6668, -74.0527);
+        // A venue of 13 places: pages of 6, 6 and 1.
+        var places = Find("sceneDataComunication").GetComponent<SceneDataContainer>().dataBigSurface["100"].placesOfThisBigSurface;
+        for (int i = 0; i < 4; i++)
+            places.Add(new Locales { datos_lugar = new data_place { place_id = "111" + i, place_name_id = "Local 11" + i }, datos_sucursal = new companysubsidiary { companysubsidiary_name = "Kiosco " + i } });
         Transform list = Find("dinamicPanelSelectionPlace").transform;
         Assert.Equal(6, list.childCount);
+        // A search typed and closed leaves the next pages to the side list.
+        Click("btnSerchPlace");
+        Find("inputUserSerchPlace").GetComponent<InputField>().text = "tecno";
+        Click("btnCloseVIewSerchPlace");
         Scenes.UiDrag(Find("sideList"), new Vector2(-300, 0));
         EngineHost.RunSeconds(1);
         Assert.Equal(6, list.childCount);
-        string toast = Harness.Printed(() => { Scenes.UiDrag(Find("sideList"), new Vector2(-600, 0)); EngineHost.RunSeconds(1); });
+        Scenes.UiDrag(Find("sideList"), new Vector2(-600, 0));
+        EngineHost.RunSeconds(2);
+        Assert.Equal(12, list.childCount);
+        string toast = Harness.Printed(() => { Scenes.UiDrag(Find("sideList"), new Vector2(-1700, 0)); EngineHost.RunSeconds(1); });
         Assert.Contains("[toast] No hay mas lugares", toast);
-        Assert.Equal(9, list.childCount);
+        Assert.Equal(13, list.childCount);
         list.GetChild(7).GetComponent<Button>().onClick.Invoke();
         EngineHost.Step();
         Assert.True(Dist("flecha", "1008") < 0.1f);
