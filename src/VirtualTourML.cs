@@ -1286,9 +1286,8 @@ public class VirtualTourML : MonoBehaviour
 			// the view with compass_reference.
 			cameraPrincipal.transform.rotation = Input.gyro.attitude;
 			cameraPrincipal.transform.Rotate(0f, 0f, 180f, Space.Self);
-			// This uses the quaternion's raw y component, not an angle in degrees, so it only
-			// nudges the yaw. Anyone who wants the real heading would need eulerAngles.y.
-			cameraPrincipal.transform.Rotate(90f, compass_reference.transform.rotation.y - 90, 0f, Space.World);
+			// The yaw is the compass reference's heading in degrees, less the 90 the compass adds.
+			cameraPrincipal.transform.Rotate(90f, compass_reference.transform.rotation.eulerAngles.y - 90, 0f, Space.World);
 		}
         else
         {

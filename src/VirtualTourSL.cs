@@ -1351,7 +1351,7 @@ public class VirtualTourSL : MonoBehaviour
             cameraPrincipal.transform.Rotate(0, 0, 180, Space.Self);
             // With both sensors, the gyro attitude is turned from the device frame into the scene
             // frame, then rotated by the compass reference's yaw.
-            cameraPrincipal.transform.Rotate(90, compass_reference.transform.rotation.y - 90, 0, Space.World);
+            cameraPrincipal.transform.Rotate(90, compass_reference.transform.rotation.eulerAngles.y - 90, 0, Space.World);
         }
         else
         {

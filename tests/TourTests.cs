@@ -9,6 +9,19 @@ public class TourTests
     static void Click(string name) { Find(name).GetComponent<Button>().onClick.Invoke(); EngineHost.Step(); }
     static float Dist(string a, string b) => Vector3.Distance(Find(a).transform.position, Find(b).transform.position);
 
+    /// <summary>Degrees the camera turns about the vertical while the compass heading goes from 0 to 90 (gyro at rest);
+    /// the walker that holds the camera may turn a few degrees toward its path in the same frame.</summary>
+    static float CameraTurnByCompass()
+    {
+        Transform cam = Find("cm_camara_principal").transform;
+        Input.compass.magneticHeading = 0;
+        EngineHost.RunSeconds(3);
+        Vector3 before = cam.rotation * Vector3.up;
+        Input.compass.magneticHeading = 90;
+        EngineHost.RunSeconds(3);
+        return Vector3.Angle(before, cam.rotation * Vector3.up);
+    }
+
     static void StartTour(string venue, string place, double lat, double lon, System.Action before = null)
     {
         Harness.Start("type_serv", "1", "big_surface_id", venue, "place_id", place, "lat", lat.ToString(System.Globalization.CultureInfo.InvariantCulture), "lon", lon.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -122,6 +135,7 @@ public class TourTests
         Click("btn_run_xr");
         Assert.True(Find("PlanoVisual").GetComponent<MeshRenderer>().enabled);
         Assert.False(Find("paredes"));
+        Assert.InRange(CameraTurnByCompass(), 80, 100);
         Click("btn_run_xr");
         Assert.NotNull(Find("paredes"));
 
@@ -160,6 +174,10 @@ public class TourTests
         string said = Harness.Printed(() =>
         {
             Click("acceptPosition");
+            Assert.True(Harness.RunUntil(() => Find("btn_run_xr")));
+            Click("btn_run_xr");
+            Assert.InRange(CameraTurnByCompass(), 80, 100);
+            Click("btn_run_xr");
             Assert.True(Harness.RunUntil(() => Dist("nav_navegante", "StairUp_1") < 0.6f, 60));
             Assert.True(Harness.RunUntil(() => Dist("nav_navegante", "2003") < 0.6f, 60));
             EngineHost.RunSeconds(1);
