@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.AI;
 using System;
+using System.Globalization;
 using CaldaRen;
 using System.IO;
 using UnityEngine.Events;
@@ -2692,7 +2693,7 @@ public class VirtualTourML : MonoBehaviour
 
                         }
 
-						Sprite spriteIcoStable = group_items_icons.Find(iconIdLogo => iconIdLogo.id_icon == idLogoCurrenCategory).img_conteiner;
+						Sprite spriteIcoStable = group_items_icons.Find(iconIdLogo => iconIdLogo.id_icon == idLogoCurrenCategory)?.img_conteiner;
                         Utilities.makeToast("Error de conexion. " + "" + errorTypes.getError(errorCode), sceneController);
 						if (spriteIcoStable != null)
 						{							
@@ -2797,7 +2798,7 @@ public class VirtualTourML : MonoBehaviour
         ico_estable_list.GetComponent<Image>().sprite = null;
 
         //---> Getting List <--//
-        StartCoroutine (obtenerLugaresEspecialesPorCategoria (GenerarPath.pathToEspecialPlacesByCategory (sceneDataContainer.sesion_token, sceneDataContainer.sesion_uid, sceneDataContainer.sesion_big_surface_id, sceneDataContainer.coordenadasOriginales.longitude.ToString (), sceneDataContainer.coordenadasOriginales.latitude.ToString (), translateCategory), id_category, ico_cat_imagen));
+        StartCoroutine (obtenerLugaresEspecialesPorCategoria (GenerarPath.pathToEspecialPlacesByCategory (sceneDataContainer.sesion_token, sceneDataContainer.sesion_uid, sceneDataContainer.sesion_big_surface_id, sceneDataContainer.coordenadasOriginales.longitude.ToString(CultureInfo.InvariantCulture), sceneDataContainer.coordenadasOriginales.latitude.ToString(CultureInfo.InvariantCulture), translateCategory), id_category, ico_cat_imagen));
 
 		ui_menu_list.SetActive(true);
 		ui_menu.SetActive(false);
@@ -2826,7 +2827,7 @@ public class VirtualTourML : MonoBehaviour
             yield return new WaitForSeconds(1);
             tiempoMaximoDeEspera--;
         }
-        if (tiempoMaximoDeEspera < 1) {
+        if (!Datos_coo.isDone) {
 			errorManager(3, path, current_category, ico_cat_id);
 			yield break;
 		}
@@ -3035,7 +3036,7 @@ public class VirtualTourML : MonoBehaviour
 			tiempoMaximoDeEspera--;
 		}
 
-		if (tiempoMaximoDeEspera < 1)
+		if (!Datos_coo.isDone)
 		{
 			yield break;
 		}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -325,9 +326,9 @@ public class VirtualTourMiverioSample : MonoBehaviour
                         {
                             items_.transform.SetParent(list_place_category.transform);
                         }
-                        // Find returns null when no icon id matches, and reading img_conteiner
-                        // then throws before the toast.
-                        Sprite ico_categoty_current = group_items_icons.Find(iconIdLogo => iconIdLogo.id_icon == idLogoCurrenCategory).img_conteiner;
+                        // Find returns null when the icon was never downloaded; the icon then
+                        // is not restored.
+                        Sprite ico_categoty_current = group_items_icons.Find(iconIdLogo => iconIdLogo.id_icon == idLogoCurrenCategory)?.img_conteiner;
 
                         Utilities.makeToast("Error de conexion. " + errorTypes.getError(errorCode), Utilities.findOnScene("SceneController"));
                         // overwrite image category file error
@@ -1170,7 +1171,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
             yield return new WaitForSeconds(1f);
             tiempoMaximoDeEspera--;
         }
-        if (tiempoMaximoDeEspera < 1)
+        if (!Datos_coo.isDone)
         {
             errorManager(3, path, current_category, ico_cat_id);
             yield break;
@@ -1401,7 +1402,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
             yield return new WaitForSeconds(1f);
             tiempoMaximoDeEspera--;
         }
-        if (tiempoMaximoDeEspera < 1)
+        if (!Datos_coo.isDone)
         {
             yield break;
         }
@@ -1504,7 +1505,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         //clean ico current
         ico_estable_list.GetComponent<Image>().color = ManejoDeDatos.setColorTransparency(0, ico_estable_list);
         ico_estable_list.GetComponent<Image>().sprite = null;
-        StartCoroutine(obtenerLugaresEspecialesPorCategoria(GenerarPath.pathToEspecialPlacesByCategory(sesion_token, sesion_uid, sesion_big_surface_id, coordenadasOriginales.longitude.ToString(), coordenadasOriginales.latitude.ToString(), img_category_imagen_id), id_category, ico_cat_imagen));
+        StartCoroutine(obtenerLugaresEspecialesPorCategoria(GenerarPath.pathToEspecialPlacesByCategory(sesion_token, sesion_uid, sesion_big_surface_id, coordenadasOriginales.longitude.ToString(CultureInfo.InvariantCulture), coordenadasOriginales.latitude.ToString(CultureInfo.InvariantCulture), img_category_imagen_id), id_category, ico_cat_imagen));
 
 
         ui_menu_list.SetActive(true);

@@ -9,6 +9,7 @@ using System.IO;
 using UnityEngine.EventSystems;
 using CaldaRen;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Clase principal del navegador.
@@ -312,7 +313,7 @@ public class VirtualTourSL : MonoBehaviour
                         {
                             lastCategoryItems.prf_item[i].transform.SetParent(list_place_category.transform);
                         }
-                        lastCategoryIcon = group_items_icons.Find(iconIdLogo => iconIdLogo.id_icon == idLogoCurrenCategory).img_conteiner;
+                        lastCategoryIcon = group_items_icons.Find(iconIdLogo => iconIdLogo.id_icon == idLogoCurrenCategory)?.img_conteiner;
                         Utilities.makeToast("Error de conexion. " + errorTypes.getError(errorCode), Utilities.findOnScene("SceneController"));
                         if (lastCategoryIcon != null)
                         {
@@ -1211,7 +1212,7 @@ public class VirtualTourSL : MonoBehaviour
 			yield return new WaitForSeconds(1.0f);
 			tiempoMaximoDeEspera--;
 		}
-		if (tiempoMaximoDeEspera < 1)
+		if (!Datos_coo.isDone)
 		{
             errorManager(3,path,current_category,ico_cat_id);
 			yield break;
@@ -1418,7 +1419,7 @@ public class VirtualTourSL : MonoBehaviour
 			yield return new WaitForSeconds(1.0f);
 			tiempoMaximoDeEspera--;
 		}
-		if (tiempoMaximoDeEspera < 1)
+		if (!Datos_coo.isDone)
 		{
 			yield break;
 		}
@@ -1521,7 +1522,7 @@ public class VirtualTourSL : MonoBehaviour
         // The list icon is hidden until the category icon download fills it.
         ico_estable_list.GetComponent<Image>().color = ManejoDeDatos.setColorTransparency(0f, ico_estable_list);
         ico_estable_list.GetComponent<Image>().sprite = null;
-        StartCoroutine(obtenerLugaresEspecialesPorCategoria(GenerarPath.pathToEspecialPlacesByCategory(sesion_token, sesion_uid, sesion_big_surface_id, coordenadasOriginales.longitude.ToString(), coordenadasOriginales.latitude.ToString(), id_cat),id_category,ico_cat_imagen));
+        StartCoroutine(obtenerLugaresEspecialesPorCategoria(GenerarPath.pathToEspecialPlacesByCategory(sesion_token, sesion_uid, sesion_big_surface_id, coordenadasOriginales.longitude.ToString(CultureInfo.InvariantCulture), coordenadasOriginales.latitude.ToString(CultureInfo.InvariantCulture), id_cat),id_category,ico_cat_imagen));
         ui_menu_list.SetActive(true);
         ui_menu.SetActive(false);
         menuListIsOpen=true;
