@@ -1159,6 +1159,10 @@ public class VirtualTourSL : MonoBehaviour
         PausePlay();
         cameraFinish = false;
         initRun = true;
+        // The GPS updates end here, also when the destination stopped them, so the next run starts
+        // them again.
+        StopCoroutine("updateLocation");
+        CR_location = false;
 
         if (!ajusteManualUsuario)
         {
@@ -1654,7 +1658,7 @@ public class VirtualTourSL : MonoBehaviour
                      }
                     if (!CR_location && GetComponent<RoleScene>().outdoor)
                     {
-                        StartCoroutine(updateLocation());
+                        StartCoroutine("updateLocation");
                     }
                     if (drawLine)
                     {
@@ -1947,6 +1951,9 @@ public class VirtualTourSL : MonoBehaviour
     {
         // Restores normal time in case a previous state changed timeScale.
         Time.timeScale = 1;
+        // The GPS updates start again for the new route, also when the destination stopped them.
+        StopCoroutine("updateLocation");
+        CR_location = false;
         estado_principal_recorrido = false;
         // The agent is disabled while it is moved, because an enabled NavMeshAgent would snap the
         // transform back. It is then re-enabled and put onto the NavMesh.
@@ -2632,6 +2639,11 @@ public class VirtualTourSL : MonoBehaviour
                 //calculate mid point between last gps position and current gps position
                 midPositionGPS = (t_gps_loc.position + lastGPSPosition) / 2f;
             }
+            else
+            {
+                // The first fix has no last one, so the glide goes to the fix itself.
+                midPositionGPS = t_gps_loc.position;
+            }
             v3_posicion_inicial = nav_navegante.transform.position;
             // Glides the agent over updatePositionTime seconds. With 1 s at 60 fps that is about
             // 60 steps of 1/60 each.
@@ -2643,7 +2655,7 @@ public class VirtualTourSL : MonoBehaviour
             }
             // Keeps the overshoot past 1, so the next glide starts slightly ahead and does not
             // accumulate lag.
-            positionTimer = positionTimer - updatePositionTime;
+            positionTimer = positionTimer - 1;
             // Warp re-syncs the NavMeshAgent with the new position. Setting the transform alone
             // would be overridden by the agent.
             nav_navegante.Warp(new Vector3(midPositionGPS.x,nav_navegante.transform.position.y,midPositionGPS.z));
