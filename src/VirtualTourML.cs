@@ -972,6 +972,8 @@ public class VirtualTourML : MonoBehaviour
     {
 		if (currentLevel == targetLevel)
 		{
+			// A target on this floor needs no stairs, so a target pending from an earlier route is dropped.
+			estDirecionPendiente.estado = false;
 			return currentTarget;
 		}
         else
@@ -1166,11 +1168,10 @@ public class VirtualTourML : MonoBehaviour
 			chk1.transform.localScale = new Vector3(0.02f, 0.02f, 0.02f);
 			chk2.transform.localScale = new Vector3(0.02f, 0.02f, 0.02f);
 
-			// The checkpoint markers are read from the tag search, not from puntosL. This relies
-			// on FindGameObjectsWithTag returning them in creation order, which Unity does not
-			// guarantee.
-			chk1.transform.localPosition = puntosLineas[puntosNav[0]].transform.localPosition;
-			chk2.transform.localPosition = puntosLineas[puntosNav[puntosNav.Count - 1]].transform.localPosition;
+			// The checkpoint markers are read from puntosL, in path order. The tag search may hold
+			// other markers still pending destruction, in any order.
+			chk1.transform.localPosition = puntosL[puntosNav[0]].transform.localPosition;
+			chk2.transform.localPosition = puntosL[puntosNav[puntosNav.Count - 1]].transform.localPosition;
 		}
 
 		/** Here we can identify if the next around of the last point is the indicator to know if have to speak stairs or lift  **/
@@ -1179,7 +1180,7 @@ public class VirtualTourML : MonoBehaviour
 			// This reads the corner after the last one on this floor, which assumes that corner
 			// exists in puntosL.
 			sigCornerDraw = puntosL[puntosNav[puntosNav.Count - 1] + 1].transform.localPosition;
-			if (sigCornerDraw.y > puntosLineas[puntosNav[puntosNav.Count - 1]].transform.localPosition.y)
+			if (sigCornerDraw.y > puntosL[puntosNav[puntosNav.Count - 1]].transform.localPosition.y)
 			{
 				roleScene.talk("STAIRS_UP");
 				Debug.LogError("stairs up");
@@ -3005,6 +3006,9 @@ public class VirtualTourML : MonoBehaviour
 			// Rerouting reuses the navigator's current position as the start, then restarts the
 			// route to the new place id.
 			local = id_especial_place; // aqui viene el id especial
+			// As in primeraCorrida, the stairs prompt is re-armed against the new place's floor.
+			sayStairs = false;
+			pisoLocal = Utilities.findOnScene(local).GetComponent<places_info>().level;
 			//Mover el destino a la ubicación del usuario
 			t_gps_loc.transform.position = nav_navegante.transform.position;
 			reiniciarRecorrido();

@@ -1973,9 +1973,9 @@ public class VirtualTourMiverioSample : MonoBehaviour
         chp_2_.transform.SetParent(linerender.transform, false);
         chp_1_.transform.localScale = new Vector3(.02f, .02f, .02f);
         chp_2_.transform.localScale = new Vector3(.02f, .02f, .02f);
-        // The checkpoints are placed from index 0 and Length - 1 before the later length check.
-        chp_1_.transform.localPosition = puntosl__[0].transform.localPosition;
-        chp_2_.transform.localPosition = puntosl__[puntosl__.Length - 1].transform.localPosition;
+        // The checkpoints are placed at the first and last points of the path.
+        chp_1_.transform.localPosition = puntosL[0].transform.localPosition;
+        chp_2_.transform.localPosition = puntosL[puntosL.Length - 1].transform.localPosition;
 
         if (puntosl__.Length > 0)
         {

@@ -1880,8 +1880,8 @@ public class VirtualTourSL : MonoBehaviour
             chp_1Go.transform.localScale = new Vector3(0.02f, 0.02f, 0.02f);
             chp_2Go.transform.localScale = new Vector3(0.02f, 0.02f, 0.02f);
 
-            chp_1Go.transform.localPosition = puntos_del_camino[0].transform.localPosition;
-            chp_2Go.transform.localPosition = puntos_del_camino[puntos_del_camino.Length - 1].transform.localPosition;
+            chp_1Go.transform.localPosition = puntosL[0].transform.localPosition;
+            chp_2Go.transform.localPosition = puntosL[puntosL.Length - 1].transform.localPosition;
 
             if (puntos_del_camino.Length > 0)
             {

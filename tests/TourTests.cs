@@ -199,6 +199,25 @@ public class TourTests
     }
 
     [Fact]
+    public void MultiLevelRouteChangedFromTheMenuToAPlaceOnThisFloorEndsThere()
+    {
+        StartTour("200", "2003", 4.6950, -74.0860);
+        Click("btnSelectLevel");
+        Click("acceptPosition");
+        EngineHost.RunSeconds(3);
+        Click("btn_menu");
+        Click("grid_option_category/item_category_menu");
+        EngineHost.RunSeconds(2);
+        string said = Harness.Printed(() =>
+        {
+            Click("list_place_category/item_place_menu");
+            EngineHost.RunSeconds(60);
+        });
+        Assert.Contains("[speech] Has llegado a tu destino", said);
+        Assert.Equal("Piso 1", Find("lbl_piso_actual_run").GetComponent<Text>().text);
+    }
+
+    [Fact]
     public void Venue685ReachesThePlaceOnFootByCarAndByShuttle()
     {
         StartTour("685", "6856", 4.6760, -74.0480);
