@@ -133,7 +133,7 @@ public class Inicializador : MonoBehaviour
 
         lugares = null;
         versionAssetBundle = null;
-        StartCoroutine(services.getPlaces(fa_token, fa_u_id, id, coordenadasOriginales.longitude.ToString(), coordenadasOriginales.latitude.ToString()));
+        StartCoroutine(services.getPlaces(fa_token, fa_u_id, id, coordenadasOriginales.longitude.ToString(System.Globalization.CultureInfo.InvariantCulture), coordenadasOriginales.latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)));
         StartCoroutine(services.getVersionAssetBundle(URL_ESTRUCTURA + id));
 
         WWW info = new WWW(GenerarPath.pathBigSurfaceInfo(fa_u_id, fa_token, id));
@@ -151,7 +151,7 @@ public class Inicializador : MonoBehaviour
             yield return new WaitForSeconds(1);
             tiempoMaximoDeEspera--;
         }
-        if (tiempoMaximoDeEspera < 1)
+        if (lugares == null || versionAssetBundle == null)
         {
             errorManager(7);
             yield break;

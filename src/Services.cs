@@ -76,7 +76,7 @@ public class Services {
 			yield return new WaitForSeconds(1);
 			tiempoMaximoDeEspera--;
 		}
-		if (tiempoMaximoDeEspera < 1) {
+		if (!www.isDone) {
 			ErrorManager.errorManager(3);
 			yield break;
 		}
