@@ -50,6 +50,7 @@ public class ObtenerCoordenadasDalveza : MonoBehaviour
         habilitarSecuencia = false;
         if (!Input.location.isEnabledByUser)
         {
+            habilitarSecuencia = true;
             yield break;
         }
 
@@ -68,12 +69,16 @@ public class ObtenerCoordenadasDalveza : MonoBehaviour
         // Service didn't initialize in 20 seconds
         if (tiempoMaximoDeEspera < 1)
         {
+            habilitarSecuencia = true;
+            Input.location.Stop();
             yield break;
         }
 
         // Connection has failed
         if (Input.location.status == LocationServiceStatus.Failed)
         {
+            habilitarSecuencia = true;
+            Input.location.Stop();
             yield break;
         }
         else

@@ -166,6 +166,19 @@ public class RideTests
     }
 
     [Fact]
+    public void GpsRefreshGoesOnAfterTheLocationWasOff()
+    {
+        StartRoute();
+        Click("btn_cancelar_ajuste");
+        Input.location.isEnabledByUser = false;
+        EngineHost.RunSeconds(4);
+        Input.location.isEnabledByUser = true;
+        Input.location.SetFix(4.65f, -74.05f);
+        Transform gps = GameObject.Find("t_gps_loc").transform;
+        Assert.True(Harness.RunUntil(() => Vector3.Distance(gps.position, GameObject.Find("ubicacion_default").transform.position) > 100, 10));
+    }
+
+    [Fact]
     public void ZoneTintsOnlyItsOwnTileAndNeutralZonesNone()
     {
         StartRoute();
