@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class Ubicar_Dalveza : MonoBehaviour
@@ -80,8 +81,8 @@ public class Ubicar_Dalveza : MonoBehaviour
         x = (E * V * (1 + (C / 3))) + 500000;
         y = (N * V * (1 + C)) + Ba;
 
-        xString = string.Empty + x;
-        yString = string.Empty + y;
+        xString = x.ToString(CultureInfo.InvariantCulture);
+        yString = y.ToString(CultureInfo.InvariantCulture);
 
         xFinal = reducirCoord(xString);
         yFinal = reducirCoord(yString);
@@ -94,7 +95,7 @@ public class Ubicar_Dalveza : MonoBehaviour
         xStringResult = coord.Substring(2, 7);
         uacx = xStringResult.Replace(".", string.Empty);
         aucx2 = uacx.Insert(4, ".");
-        return double.Parse(aucx2);
+        return double.Parse(aucx2, CultureInfo.InvariantCulture);
     }
 
     private double aRadianes(double grado)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class ubicar : MonoBehaviour {
@@ -56,8 +57,8 @@ public class ubicar : MonoBehaviour {
         x = E * V * (1 + C / 3) + 500000;
         y = N * V * (1 + C) + Ba ;
         
-        string x1 = "" + x;
-        string y1 = "" + y;
+        string x1 = x.ToString(CultureInfo.InvariantCulture);
+        string y1 = y.ToString(CultureInfo.InvariantCulture);
         double coordX = reducirCoord(x1);
         double coordY = reducirCoord(y1);
 
@@ -71,7 +72,7 @@ public class ubicar : MonoBehaviour {
         string _coord = coord.Substring(3,8);
         string _coord2 = _coord.Replace(".", string.Empty);
         string _coord3 = _coord2.Insert(2,".");
-        return  double.Parse(_coord3);
+        return  double.Parse(_coord3, CultureInfo.InvariantCulture);
     }
 
     private double aRadianes(double grado)

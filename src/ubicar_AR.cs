@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class ubicar_AR : MonoBehaviour
@@ -72,8 +73,8 @@ public class ubicar_AR : MonoBehaviour
         x = (E * V * (1 + (C / 3))) + 500000;
         y = (N * V * (1 + C)) + Ba;
 
-        string xString = string.Empty + x;
-        string yString = string.Empty + y;
+        string xString = x.ToString(CultureInfo.InvariantCulture);
+        string yString = y.ToString(CultureInfo.InvariantCulture);
 
         double xFinal = reducirCoord(xString);
         double yFinal = reducirCoord(yString);
@@ -87,7 +88,7 @@ public class ubicar_AR : MonoBehaviour
         string xStringResult = coord.Substring(2, 7);
         string uacx = xStringResult.Replace(".", string.Empty);
         string aucx2 = uacx.Insert(5, ".");
-        return double.Parse(aucx2);
+        return double.Parse(aucx2, CultureInfo.InvariantCulture);
     }
 
     private double aRadianes(double grado)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 public class RulesTests
@@ -10,6 +11,20 @@ public class RulesTests
         double[] xy = new Ubicar_Dalveza().getXY(-74.05, 4.65);
         Assert.Equal(5374.54, xy[0], 0.5);
         Assert.Equal(4052.49, xy[1], 0.5);
+    }
+
+    [Fact]
+    public void UtmIsReducedAlikeOnADeviceWithADecimalComma()
+    {
+        // Barranquilla, lon -74.8 lat 10.96: a northing of seven digits (1211577.67 m).
+        double[] dot = new Ubicar_Dalveza().getXY(-74.8, 10.96);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("es-CO");
+            Assert.Equal(dot, new Ubicar_Dalveza().getXY(-74.8, 10.96));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
