@@ -168,8 +168,8 @@ public class cysaVelManager : MonoBehaviour {
         buscarObjetosEnLaEscena("bar_controles").GetComponent<Image>().sprite = icono_barra_indicador_usuario;
         buscarObjetosEnLaEscena("btn_cancel_ajuste").GetComponent<Image>().sprite = icono_panel_ajuste;
         buscarObjetosEnLaEscena("btn_acepta_ajuste").GetComponent<Image>().sprite = icono_panel_ajuste;
-        buscarObjetosEnLaEscena("btn_cancelar_ajuste_img").GetComponent<Image>().sprite = icono_aceptar;
-        buscarObjetosEnLaEscena("btn_aceptar_ajuste_img").GetComponent<Image>().sprite = icono_cancelar;
+        buscarObjetosEnLaEscena("btn_cancelar_ajuste_img").GetComponent<Image>().sprite = icono_cancelar;
+        buscarObjetosEnLaEscena("btn_aceptar_ajuste_img").GetComponent<Image>().sprite = icono_aceptar;
         buscarObjetosEnLaEscena("contenedor_img").GetComponent<Image>().sprite = icono_bar_contenedor;
         buscarObjetosEnLaEscena("ico_mover").GetComponent<Image>().sprite = icono_mover;
         buscarObjetosEnLaEscena("btn_ajuste_img_cancelar").GetComponent<Image>().sprite = icono_cancelar_b;
@@ -190,12 +190,13 @@ public class cysaVelManager : MonoBehaviour {
 
         Debug.Log("Estoy buscando " + local);
         // The target store must exist in the scene under its place id. If it does not, the app
-        // returns to the host activity, but execution still goes on into Start_Construct.
+        // returns to the host activity without going on into Start_Construct.
         GameObject open = GameObject.Find(string.Empty + local);
         if (open == null)
         {
             Debug.LogError("Deberia salirme");
             Exit();
+            return;
         }
         else
         {
@@ -386,12 +387,11 @@ public class cysaVelManager : MonoBehaviour {
                 Debug.Log("Este metodo adentra a el navegante");
                 NavMeshHit hit;
                 bool encontradoPuntoValido = false;
-                // Blocks until NavMesh.SamplePosition finds a NavMesh point within 100 units of
-                // the navigator; the retry uses the same position and radius each time, so it
-                // returns on the first pass or never does.
-                do { encontradoPuntoValido = NavMesh.SamplePosition(nav_navegante.transform.position, out hit, 100, NavMesh.AllAreas);
-                } while (!encontradoPuntoValido);
-                nav_navegante.transform.position = hit.position;
+                // Looks for a NavMesh point within 100 units of the navigator; when there is none,
+                // the navigator stays where it is and the next frame looks again.
+                encontradoPuntoValido = NavMesh.SamplePosition(nav_navegante.transform.position, out hit, 100, NavMesh.AllAreas);
+                if (encontradoPuntoValido)
+                    nav_navegante.transform.position = hit.position;
 
                 // Turning the agent off and on again after moving its transform makes it bind to
                 // the NavMesh at the new position.
@@ -605,6 +605,7 @@ public class cysaVelManager : MonoBehaviour {
         // Restores normal time first, so that a restart made while paused also resumes play. The
         // pause icon is reset below to match.
         Time.timeScale = 1;
+        pause = false;
         estado_principal_recorrido = false;
 
         // The agent is disabled while its transform is moved onto the GPS marker; otherwise the
@@ -646,8 +647,7 @@ public class cysaVelManager : MonoBehaviour {
 
                 // The bubble's width grows with the text length at 0.043 per character, counting 5
                 // extra. A name of 10 characters plus an id of 3 gives (10+3+5)*0.043 = 0.774. The
-                // "_2" sign below leaves the id out of this sum, although its label still shows
-                // the id.
+                // "_2" sign below shows the same label and takes the same width.
                 float size_transform_y = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + locales_incializacion_[z].datos_lugar.place_name_id.Length + 5) * 0.043f;
 
                 Transform glob_cmsf = letrero.transform.Find("globo");
@@ -672,7 +672,7 @@ public class cysaVelManager : MonoBehaviour {
                 Transform lbl = letrero.transform.Find("lbl");
                 lbl.GetComponent<TextMesh>().text = locales_incializacion_[z].datos_lugar.place_name_id + " " + locales_incializacion_[z].datos_sucursal.companysubsidiary_name;
 
-                float size_transform_y = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + 5) * 0.043f;
+                float size_transform_y = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + locales_incializacion_[z].datos_lugar.place_name_id.Length + 5) * 0.043f;
 
                 Transform glob_cmsf = letrero.transform.Find("globo");
                 glob_cmsf.localScale = new Vector2(size_transform_y, glob_cmsf.localScale.y);

@@ -146,6 +146,8 @@ public class RideTests
     public void AdjustMovesTheStartWithTheArrowsAndKeepInsidePullsTheUserBack()
     {
         StartRoute();
+        Assert.Equal("ico_aceptar", GameObject.Find("btn_aceptar_ajuste_img").GetComponent<Image>().sprite.name);
+        Assert.Equal("ico_cancelar", GameObject.Find("btn_cancelar_ajuste_img").GetComponent<Image>().sprite.name);
         Click("btn_aceptar_ajuste");
         Assert.NotNull(GameObject.Find("ajusteUsuario"));
         Touches.Drag(new Vector2(500, 500), new Vector2(500, 700), 10);
