@@ -99,6 +99,7 @@ public class VrManager : MonoBehaviour {
 
         // INICIAMOS LOS SENSORES
         Input.location.Start();
+        Input.compass.enabled = true;
         Input.gyro.enabled = true;
     }
 
@@ -120,7 +121,7 @@ public class VrManager : MonoBehaviour {
                     referenciaInicial = false;
                 }
 
-                angle = t_us.eulerAngles.y - referencia;
+                angle = Mathf.DeltaAngle(referencia, t_us.eulerAngles.y);
                 Debug.Log("angulos de diferencia: " + angle);
 
             } else {
@@ -131,9 +132,8 @@ public class VrManager : MonoBehaviour {
                     var currentTouch = Input.GetTouch(0).deltaPosition; // Dirección del último movimiento
                     if (referenciaInicial)
                     {
-                        // In touch mode the reference is taken from the first swipe delta, not
-                        // from the yaw.
-                        referencia = currentTouch.y; //Referencia para tomar los ejes y aumentar o disiminuir la imagen
+                        // As with the gyro, the reference is the yaw before the first swipe.
+                        referencia = t_us.eulerAngles.y; //Referencia para tomar los ejes y aumentar o disiminuir la imagen
                         referenciaInicial = false;
                     }
 
@@ -143,7 +143,7 @@ public class VrManager : MonoBehaviour {
                     t_us.transform.Rotate(-currentTouch.y * (acuracy_transf_h * 20), 0f, 0f, Space.Self); // X - Eje x +-
 
                     //Detect angle
-                    angle = t_us.eulerAngles.y - referencia;
+                    angle = Mathf.DeltaAngle(referencia, t_us.eulerAngles.y);
                     Debug.Log("angulos de diferencia: " + angle);
                 }
 
@@ -184,6 +184,7 @@ public class VrManager : MonoBehaviour {
         // Waits until the download finishes; errors are not checked before loading.
         yield return www;
         www.LoadImageIntoTexture(texture);
+        www.Dispose();
         // Change texture
         domo_view.GetComponent<Renderer>().material.mainTexture = texture;
         img_360_done();

@@ -100,14 +100,16 @@ public class ViewTests
     }
 
     [Fact]
-    public void View360WithoutAnUrlUsesTheFallbackAndFollowsTheGyro()
+    public void View360WithoutAnUrlUsesTheFallbackAndFollowsTheGyroAndCompass()
     {
         Harness.Start("type_serv", "4", "url_360", "");
         Assert.True(Harness.RunUntil(() => GameObject.Find("ui_vr_explorer") != null));
         Input.gyro.attitude = Quaternion.Euler(10, 20, 30);
+        Input.compass.trueHeading = 90;
         EngineHost.Step();
         Quaternion expected = Quaternion.Euler(90, 180, 0) * Input.gyro.attitude * Quaternion.Euler(0, 0, 180);
         Assert.True(Quaternion.Angle(expected, GameObject.Find("t_us").transform.rotation) < 0.1f);
+        Assert.Equal(90, GameObject.Find("compassIcon").transform.eulerAngles.z, 1);
     }
 
     [Fact]

@@ -52,11 +52,13 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The headings the host feeds read zero until the code enables the compass, as on a device.</summary>
     public class Compass
     {
+        float magnetic, heading;
         public bool enabled;
-        public float magneticHeading;
-        public float trueHeading;
+        public float magneticHeading { get => enabled ? magnetic : 0; set => magnetic = value; }
+        public float trueHeading { get => enabled ? heading : 0; set => heading = value; }
     }
 
     public class Gyroscope
