@@ -104,8 +104,7 @@ public static partial class Scenes
         (mp.t_IzSup, mp.t_IzInf, mp.t_DerSup, mp.t_DerInf, mp.t_Us) = (Build.Obj("t_IzSup"), Build.Obj("t_IzInf"), Build.Obj("t_DerSup"), Build.Obj("t_DerInf"), Build.Obj("t_Us"));
 
         GameObject data = Build.Obj("navmesh_data");
-        data.AddComponent<NavMeshData>();
-        data.AddComponent<NavMeshDataArea>();
+        data.AddComponent<NavMeshDataArea>().navMeshData = new NavMeshData { name = "Scripts" };
 
         Build.Obj("camara_fondo").AddComponent<CamaraDeFOndo>().img_text = Build.Ui("img_fondo", canvas).AddComponent<RawImage>();
     }

@@ -2,14 +2,16 @@ using UnityEngine;
 using UnityEngine.AI;
 
 /// <summary>
-/// Logs the name of the NavMeshData component on this object at startup; Start throws if the object
-/// has no such component.
+/// Logs the name of the NavMeshData asset given in the inspector at startup; Start throws if none
+/// is given.
 /// </summary>
 public class NavMeshDataArea : MonoBehaviour {
 
+	public NavMeshData navMeshData;
+
 	// Use this for initialization
 	void Start () {
-		Debug.LogError("NavmeshData"+GetComponent<NavMeshData>().name);
+		Debug.LogError("NavmeshData"+navMeshData.name);
 	}
 	
 	// Update is called once per frame

@@ -23,7 +23,7 @@ namespace UnityEngine.AI
         public Vector3[] corners { get; internal set; } = new Vector3[0];
     }
 
-    public class NavMeshData : Component { }
+    public class NavMeshData : Object { }
 
     /// <summary>A box of the scene's mesh in a named area: the object's position and scale (host side, not part of the engine's API).</summary>
     public class NavMeshArea : Component
