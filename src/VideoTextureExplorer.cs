@@ -24,9 +24,10 @@ public class VideoTextureExplorer : MonoBehaviour
         float percentPixelNeeded=totalPixelScreen*2560/100;
         width = 1325;
         height =(int)percentPixelNeeded/2;
-        // Always uses the first camera device, whatever shouldUseFrontFacing says; this throws
-        // when the device list is empty.
+        // Uses the first camera device facing the way shouldUseFrontFacing asks, else the first
+        // one; this throws when the device list is empty.
         webCamDevice = WebCamTexture.devices[0];
+        foreach (WebCamDevice device in WebCamTexture.devices) if (device.isFrontFacing == shouldUseFrontFacing) { webCamDevice = device; break; }
         // The requested size is only a hint; width and height reflect the real size only after
         // playback starts, so this log can show other values.
         webCamTexture = new WebCamTexture(webCamDevice.name, width, height);
@@ -39,7 +40,7 @@ public class VideoTextureExplorer : MonoBehaviour
     private void updateLayout()
     {
         
-        gameObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        gameObject.transform.localRotation = Quaternion.identity;
         float totalPixelScreen = Screen.width * 100 / Screen.height;
         float percentPixelNeeded = totalPixelScreen * 2560 / 100;
 
@@ -98,6 +99,7 @@ public class VideoTextureExplorer : MonoBehaviour
         width = 1325;
         height = (int)percentPixelNeeded / 2;
         webCamDevice = WebCamTexture.devices[0];
+        foreach (WebCamDevice device in WebCamTexture.devices) if (device.isFrontFacing == shouldUseFrontFacing) { webCamDevice = device; break; }
         webCamTexture = new WebCamTexture(webCamDevice.name, width, height);
         Debug.Log("width " + webCamTexture.width + " height " + webCamTexture.height + " fps " + webCamTexture.requestedFPS);
 

@@ -19,6 +19,7 @@ public class texturaParaAr : MonoBehaviour {
         width = 1325;
         height = (int)calculateSize / 2;
         webCamDevice = WebCamTexture.devices[0];
+        foreach (WebCamDevice device in WebCamTexture.devices) if (device.isFrontFacing == shouldUseFrontFacing) { webCamDevice = device; break; }
         webCamTexture = new WebCamTexture(webCamDevice.name, width, height);
         Debug.Log("width " + webCamTexture.width + " height " + webCamTexture.height + " fps " + webCamTexture.requestedFPS);
         if (SceneDataComunication.sesionServType.Equals("2"))
@@ -30,7 +31,7 @@ public class texturaParaAr : MonoBehaviour {
 
     void updateLayout()
     {
-        gameObject.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        gameObject.transform.localRotation = Quaternion.identity;
 
         float screenAspectRatio = (Screen.width * 100) / Screen.height;
         float calculateSize = ((screenAspectRatio * 2560f) / 100f);
