@@ -114,11 +114,14 @@ public class ObtenerCoordenadaAr : MonoBehaviour
             btn_reintentar_ser.gameObject.SetActive(true);
             btn_cancelar_ser.gameObject.SetActive(true);
             lbl_mensage.text = "Ha ocurrido un problema intentando obtener tu ubicación, asegúrate de tener activado el servicio de ubicación GPS.";
+            Input.location.Stop();
             yield break;
         }
 
         if (Input.location.status == LocationServiceStatus.Failed)
         {
+            habilitarSecuencia = true;
+            Input.location.Stop();
             yield break;
         }
         else

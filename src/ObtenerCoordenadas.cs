@@ -127,6 +127,7 @@ public class ObtenerCoordenadas : MonoBehaviour {
 
         if (tiempoMaximoDeEspera < 1)
         {
+            Input.location.Stop();
             this.GetComponent<Inicializador>().errorManager(2);
 
             yield break;
@@ -134,6 +135,7 @@ public class ObtenerCoordenadas : MonoBehaviour {
 
         if (Input.location.status == LocationServiceStatus.Failed)
         {
+            Input.location.Stop();
            this.GetComponent<Inicializador>().errorManager(2);
 
             yield break;
