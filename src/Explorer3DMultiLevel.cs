@@ -287,7 +287,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
 
         //Guarda la escena actual (al hacer foco en un lugar despues en el general en la mismo Gran superficie) 
 
-        bool search = SceneDataContainer.sesionDataPreferences.ContainsKey(idCompany);
+        bool search = SceneDataContainer.sesionDataPreferences.ContainsKey(sesionBigSurfaceId);
 
         if (!search)
         {
@@ -295,8 +295,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
         }
         else
         {
-            // The lookup uses the site id, although the key that was checked is idCompany. If the
-            // site id was never stored, this throws.
+            // The venue the current one was entered from: going there, or back, clears the entry.
             string sceneRegisterd = SceneDataContainer.sesionDataPreferences[sesionBigSurfaceId];
             if (sceneRegisterd != idCompany && !isBack)
             {

@@ -356,15 +356,14 @@ public class Explorer3DSingleLevel : MonoBehaviour
 
         SceneDataContainer sDContainer_ = GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>();
 
-        if (!SceneDataContainer.sesionDataPreferences.ContainsKey(idCompany))
+        if (!SceneDataContainer.sesionDataPreferences.ContainsKey(sesionBigSurfaceId))
         {
             roleScene.registerLastScene(idCompany, sesionBigSurfaceId);
         }
         else
         {
 
-            // This indexes by sesionBigSurfaceId but the check above tested idCompany, so it
-            // throws when only idCompany is a key.
+            // The entry of the current venue names the venue it was entered from.
             if (SceneDataContainer.sesionDataPreferences[sesionBigSurfaceId] != idCompany && !isBack)
             {
                 roleScene.registerLastScene(idCompany, sesionBigSurfaceId);
