@@ -237,9 +237,9 @@ public class Explorer3DSingleLevel : MonoBehaviour
                             }
 
                             persistent.GetComponent<SceneDataContainer>().coordenadasOriginales = firstCoordinates;
-                            // Dictionary.Add throws if the key is already there, so a second tap
-                            // that reaches this point in the same session fails.
-                            persistent.GetComponent<SceneDataContainer>().dataBigSurface.Add("352", new DataBigSurface(null, "Tienda Ejemplo", string.Empty, string.Empty, string.Empty, string.Empty));
+                            // The entry is set, not added, so a second link on the same ray (or a
+                            // later tap) replaces it.
+                            persistent.GetComponent<SceneDataContainer>().dataBigSurface["352"] = new DataBigSurface(null, "Tienda Ejemplo", string.Empty, string.Empty, string.Empty, string.Empty);
                             SceneManager.LoadScene("ArScene");
 
                         }
@@ -252,7 +252,7 @@ public class Explorer3DSingleLevel : MonoBehaviour
                             persistent.GetComponent<SceneDataContainer>().sesion_token = sesionToken;
                             persistent.GetComponent<SceneDataContainer>().sesion_big_surface_id = "352";
                             persistent.GetComponent<SceneDataContainer>().sesion_uid = sesionUid;
-                            persistent.GetComponent<SceneDataContainer>().dataBigSurface.Add("352", new DataBigSurface(null, "Tienda Ejemplo", string.Empty, string.Empty, string.Empty, hits[i].collider.gameObject.GetComponent<dataLinkexplorar>().url_360));
+                            persistent.GetComponent<SceneDataContainer>().dataBigSurface["352"] = new DataBigSurface(null, "Tienda Ejemplo", string.Empty, string.Empty, string.Empty, hits[i].collider.gameObject.GetComponent<dataLinkexplorar>().url_360);
                             if (sensorGyro)
                             {
                                 persistent.GetComponent<SceneDataContainer>().sensorGyro = "1";

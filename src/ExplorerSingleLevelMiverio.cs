@@ -346,14 +346,14 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                             // the session from it.
                             DontDestroyOnLoad(holder);
                             // A new SceneDataContainer is added, yet GetComponent still returns
-                            // the first one on the object. If a component with key "352" already
-                            // exists, dataBigSurface.Add throws on the duplicate key.
+                            // the first one on the object. The "352" entry is set, not added, so an
+                            // earlier one is replaced.
                             holder.AddComponent<SceneDataContainer>();
                             holder.GetComponent<SceneDataContainer>().premios_de_gransuperficie_class_1 = null;
                             holder.GetComponent<SceneDataContainer>().sesion_token = sesionToken;
                             holder.GetComponent<SceneDataContainer>().sesion_big_surface_id = "352";
                             holder.GetComponent<SceneDataContainer>().sesion_uid = sesionUid;
-                            holder.GetComponent<SceneDataContainer>().dataBigSurface.Add("352", new DataBigSurface(null, "Tienda Demo Norte", "352", "352", string.Empty, string.Empty));
+                            holder.GetComponent<SceneDataContainer>().dataBigSurface["352"] = new DataBigSurface(null, "Tienda Demo Norte", "352", "352", string.Empty, string.Empty);
 
                             // Sensor choices travel as the strings "1" and "0", the same format
                             // initDataSesion reads back.
@@ -389,7 +389,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                             holder.GetComponent<SceneDataContainer>().sesion_token = sesionToken;
                             holder.GetComponent<SceneDataContainer>().sesion_big_surface_id = "352";
                             holder.GetComponent<SceneDataContainer>().sesion_uid = sesionUid;
-                            holder.GetComponent<SceneDataContainer>().dataBigSurface.Add("352", new DataBigSurface(null, "Tienda Demo Norte", "352", "352", string.Empty, hit[index].collider.gameObject.GetComponent<dataLinkexplorar>().url_360));
+                            holder.GetComponent<SceneDataContainer>().dataBigSurface["352"] = new DataBigSurface(null, "Tienda Demo Norte", "352", "352", string.Empty, hit[index].collider.gameObject.GetComponent<dataLinkexplorar>().url_360);
 
                             if (sensorGyro)
                             {

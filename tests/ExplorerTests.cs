@@ -62,6 +62,14 @@ public class ExplorerTests
         Start("685");
         Tap("link_ar");
         Assert.True(Harness.RunUntil(() => Harness.Scene == "ArScene", 1));
+
+        // A link behind another on the same ray acts too: the venue entry the first one set is no obstacle.
+        Start("100");
+        Vector3 eye = Camera.main.transform.position, ar = GameObject.Find("link_ar").transform.position;
+        GameObject.Find("link_360").transform.position = ar + (ar - eye).normalized * 10;
+        Tap("link_ar");
+        Assert.True(Harness.RunUntil(() => Harness.Scene == "VrScene", 1));
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
