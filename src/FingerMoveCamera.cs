@@ -69,9 +69,9 @@ public class FingerMoveCamera : MonoBehaviour
         }
 
 
-        // The stand check runs before the movement code in the same frame; a hit clears
-        // explorar_habilitado, so that touch does not also move the visitor.
-        if (explorar_habilitado && Input.touchCount >= 1) // movimiento del modelo para evitar problemas de seleccion
+        // The stand check runs on a new touch only, before the movement code in the same frame;
+        // a hit clears explorar_habilitado, so that touch does not also move the visitor.
+        if (explorar_habilitado && Input.touchCount >= 1 && Input.GetTouch(0).phase == TouchPhase.Began) // movimiento del modelo para evitar problemas de seleccion
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
             RaycastHit hit;
@@ -83,7 +83,7 @@ public class FingerMoveCamera : MonoBehaviour
         }
         // Because cambiarVistaDescripcion sets descripcion_habilitado, this check can run in the
         // same frame that the stand was tapped, if the ray hits zapato_con_ar.
-        if (descripcion_habilitado && Input.touchCount >= 1) // movimiento del modelo, con descripcion
+        if (descripcion_habilitado && Input.touchCount >= 1 && Input.GetTouch(0).phase == TouchPhase.Began) // movimiento del modelo, con descripcion
         {
             Debug.Log("descripcion_habilitado ");
             Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);

@@ -27,6 +27,10 @@ public class DemoTests
         {
             Harness.StartScene("ShoeDemo");
             Program.Run("frames 1");
+            // A finger put down on the stand and kept down onto the shoe opens the description only.
+            Program.Run("drag 540 960 540 406 1");
+            Assert.True(Active("camara_descripcion") && !Active("camara_ar"));
+            Program.Run("back");
             Program.Run("touch 540 960");
             Assert.True(Active("camara_descripcion") && !Active("camara_explorar") && !Active("camara_ar"));
             Program.Run("touch 540 406");
@@ -39,6 +43,9 @@ public class DemoTests
             Assert.True(Active("camara_descripcion") && Active("luz") && !feed.isPlaying);
             Program.Run("back");
             Assert.True(Active("camara_explorar") && !Active("camara_descripcion"));
+            // A drag that passes over the stand moves the visitor and stays in the explore view.
+            Program.Run("drag 100 960 900 960");
+            Assert.True(Active("camara_explorar") && GameObject.Find("User").transform.position.x > 10);
             Assert.Contains("[host] ReturnToMainActivity", Harness.Printed(() => Program.Run("back")));
             Assert.Empty(EngineHost.Exceptions);
         }
