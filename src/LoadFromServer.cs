@@ -52,6 +52,11 @@ public class LoadFromServer : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.LogError(www.error);
+            www.Dispose();
+            l1.enabled = true;
+            l2.enabled = true;
+            l3.enabled = true;
+            l4.enabled = true;
             yield break;
         }
 
@@ -66,7 +71,7 @@ public class LoadFromServer : MonoBehaviour
             mySceneName = mySceneName.Substring(mySceneName.LastIndexOf("/") + 1);
 
 
-            StartCoroutine(LoadMyLevel(mySceneName));
+            yield return StartCoroutine(LoadMyLevel(mySceneName));
   
 
             bundle.Unload(false);
@@ -105,6 +110,7 @@ public class LoadFromServer : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.LogError(www.error);
+            www.Dispose();
             yield break;
         }
 
