@@ -143,6 +143,18 @@ public class RoleScene : MonoBehaviour
         Debug.Log("Role scene start end");
     }
 
+    /// <summary>
+    /// The static events outlive this scene, so its handlers are removed with it.
+    /// </summary>
+    private void OnDestroy()
+    {
+        DelegateManager.onGetBigSurfacePlaces -= onGetBigSurfacePlaces;
+        ErrorManager.OnErrorConection -= errorManager;
+        DelegateManager.onDataAwards -= onGetPrices;
+        DelegateManager.onAreasBigSurface -= onGetAreas;
+        DelegateManager.onDataAssetBundle -= setDataAssetBundleScene;
+    }
+
     public void talk(string identifier, string value)
     {
         Utilities.textToSpeech(identifier, this.sceneController, value);
@@ -464,8 +476,8 @@ public class RoleScene : MonoBehaviour
             StartCoroutine(services.getAwards(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, bigSUrfaceId, string.Empty, "0", "2"));
         }
         StartCoroutine(services.getAreasBigSurface(dataFromMainScene.sesion_token, dataFromMainScene.sesion_uid, this.nextBigSurfaceId));
-        // The areas handler subscribes after the request starts, and it is never unsubscribed, so
-        // every later areas event also reaches this instance.
+        // The areas handler subscribes after the request starts; it is removed when this object is
+        // destroyed.
         DelegateManager.onAreasBigSurface += onGetAreas;
     }
 
