@@ -310,7 +310,8 @@ public class Explorer3DMultiLevel : MonoBehaviour
         // The session's site id is switched to the target before its data is downloaded.
         persistent.sesion_big_surface_id = idCompany;
         //Descargar estructura primero              
-        StartCoroutine(roleScene.waitForData(idCompany));
+        roleScene.threads.Add(roleScene.waitForData(idCompany));
+        roleScene.StartCoroutine(roleScene.threads[roleScene.threads.Count - 1]);
         Debug.Log("Descargar nueva scene estructura  " + GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>().urlEstructure);
 
     }

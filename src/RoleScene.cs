@@ -1154,9 +1154,9 @@ public class RoleScene : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the retry UI and restarts work according to the mode. In mode 1 the new coroutine is
-    /// tracked in threads, so a later cancel or error can stop it. In the other modes it is started
-    /// without tracking. Mode 4 only handles code 2.
+    /// Hides the retry UI and restarts work according to the mode. In modes 1 and 3 the new
+    /// coroutine is tracked in threads, so a later cancel or error can stop it. In mode 2 it is
+    /// started without tracking. Mode 4 only handles code 2.
     /// </summary>
     void Reintentar(int errorCode)
     {
@@ -1252,7 +1252,8 @@ public class RoleScene : MonoBehaviour
                 switch (errorCode)
                 {
                     case 1:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
 
                     case 2:
@@ -1260,27 +1261,33 @@ public class RoleScene : MonoBehaviour
                         break;
 
                     case 3:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
 
                     case 4:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
 
                     case 5:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
 
                     case 6:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
 
                     case 7:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
 
                     case 8:
-                        StartCoroutine(waitForData(nextBigSurfaceId));
+                        threads.Add(waitForData(nextBigSurfaceId));
+                        StartCoroutine(threads[threads.Count - 1]);
                         break;
                 }
                 break;            
