@@ -323,9 +323,9 @@ public class RoleScene : MonoBehaviour
             Debug.Log("waiting for bigSurfaceInfo " + bigSurfaceInfo);
         }
 
-        // The remaining-time counter decides the outcome, not dataForServ. Error 7 leaves through
-        // errorManager, which offers a retry.
-        if (tiempoMaximoDeEspera < 1)
+        // Without the data when the wait ends, error 7 leaves through errorManager, which offers a
+        // retry.
+        if (dataForServ == false)
         {
             Debug.Log("Tiempo de espera agotado");
             ErrorManager.errorManager(7);
@@ -408,7 +408,7 @@ public class RoleScene : MonoBehaviour
             Debug.Log("waiting for bigSurfaceInfo " + bigSurfaceInfo);
         }
 
-        if (tiempoMaximoDeEspera < 1)
+        if (dataForServ == false)
         {
             Debug.Log("Tiempo de espera agotado");
             ErrorManager.errorManager(7);
