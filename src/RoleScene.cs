@@ -867,9 +867,9 @@ public class RoleScene : MonoBehaviour
         // A 1x1 placeholder; LoadImage replaces its size and format with those of the file.
         Texture2D texture = new Texture2D(1, 1, TextureFormat.DXT1, false);
 
-        // The logo renderer is the parent of the object named container plus extension. A missing
-        // object throws here, before the null check below.
-        Transform logoContainer = GameObject.Find(tempData.nameObjectContainer + _extention).transform.parent;
+        // The logo renderer is the parent of the object named container plus extension; a missing
+        // object leaves it null for the check below.
+        Transform logoContainer = GameObject.Find(tempData.nameObjectContainer + _extention)?.transform.parent;
 
         filePath = Application.persistentDataPath;
 
@@ -969,7 +969,16 @@ public class RoleScene : MonoBehaviour
         else
         {
             Debug.Log("No ejecuto nada, el contenedor " + tempData.nameObjectContainer + " no existe");
-            imageLoaderRuning = false;
+            // Skipped like a failed load, so the rest of the queue still loads.
+            this.actionIndex++;
+            if (this.actionIndex < this.executionList.Count)
+            {
+                StartCoroutine(loadImagePlaces(_extention));
+            }
+            else
+            {
+                imageLoaderRuning = false;
+            }
             yield return null;
         }
     }
