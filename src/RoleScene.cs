@@ -944,6 +944,7 @@ public class RoleScene : MonoBehaviour
                                 Debug.LogError("Error al cargar la imagen del WWW");
                             }
                         }
+                        wRequest.Dispose();
                     }
                 }
 
@@ -1040,6 +1041,7 @@ public class RoleScene : MonoBehaviour
                 texture = ((DownloadHandlerTexture)wRequest.downloadHandler).texture;
                 byte[] textureToExport = texture.EncodeToPNG();
             }
+            wRequest.Dispose();
 
             Transform current_logo_conteiner;
             try
