@@ -87,6 +87,9 @@ public class SceneController : MonoBehaviour
     public void verifyMicrophoneAuthorizationSpeech()
     {
         Debug.LogError("verificar autorizacion");
+        // Each round starts without the permissions of the last one.
+        authSpeech = false;
+        authMic = false;
         verifyMicrophoneAuthorization();
     }
     public void u_get_error_speech(string _authSpeech)
@@ -104,9 +107,8 @@ public class SceneController : MonoBehaviour
         Debug.LogError("estado de los flags speech y mic: " + authSpeech + " " + authMic);
         
         // Two permission replies are expected, one for speech and one for the microphone. The
-        // first reply only lowers the count from 2 to 1; the second finds it at 1 and decides. If
-        // the count were not reset after success, a later check would start at 1 and act on the
-        // first reply alone.
+        // first reply only lowers the count from 2 to 1; the second finds it at 1 and decides. The
+        // count is reset after either outcome, so a later check waits for both replies again.
         if (permissionCount == 1)
         {
             //ya salieron las dos respuestas
@@ -119,8 +121,8 @@ public class SceneController : MonoBehaviour
             {
                 Debug.LogError("ocurrio un error con verificacion de permisos");
                 // On a denied permission the literal "ERROR" is sent through the speech-result
-                // path, so the tour's place search receives it as the recognised text. On this
-                // branch the count stays at 1, so the next reply decides at once.
+                // path, so the tour's place search receives it as the recognised text.
+                permissionCount = 2;
                 u_get_speech_text("ERROR");
             }
         }
