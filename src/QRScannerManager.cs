@@ -238,6 +238,7 @@ public class QRScannerManager : MonoBehaviour
             {
 
                 Debug.Log("Zip file error!");
+                fsInput.Close();
             }
         }
     }
