@@ -8,11 +8,12 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    /// <summary>One GET started at once; the player loop waits for it (EngineHost.Track).</summary>
+    /// <summary>One GET started at once; the player loop waits for it (EngineHost.Track) and shows it done from the next frame on, whenever the reply came.</summary>
     internal sealed class HttpFetch
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task task;
+        readonly int frame = Time.frameCount;
         internal byte[] bytes = new byte[0];
         internal string error;
         internal long code;
@@ -40,7 +41,7 @@ namespace UnityEngine
             catch (Exception e) { error = e.InnerException?.Message ?? e.Message; }
         }
 
-        internal bool done => task.IsCompleted;
+        internal bool done => task.IsCompleted && Time.frameCount > frame;
 
         internal static string Text(byte[] data)
         {
