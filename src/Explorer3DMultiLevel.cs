@@ -310,8 +310,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
         // The session's site id is switched to the target before its data is downloaded.
         persistent.sesion_big_surface_id = idCompany;
         //Descargar estructura primero              
-        roleScene.threads.Add(roleScene.waitForData(idCompany));
-        roleScene.StartCoroutine(roleScene.threads[roleScene.threads.Count - 1]);
+        StartCoroutine(roleScene.waitForData(idCompany));
         Debug.Log("Descargar nueva scene estructura  " + GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>().urlEstructure);
 
     }

@@ -297,8 +297,7 @@ public class Explorer3DSingleLevel : MonoBehaviour
         sDContainer_.sesion_big_surface_id = idCompany;
         // The id is stored before the load starts so the loaded scene reads the new venue. The
         // venue's data and bundle version are fetched first; waitForData then loads its scene.
-        roleScene.threads.Add(roleScene.waitForData(idCompany));
-        roleScene.StartCoroutine(roleScene.threads[roleScene.threads.Count - 1]);
+        StartCoroutine(roleScene.waitForData(idCompany));
     }
 
     /// <summary>
@@ -375,8 +374,7 @@ public class Explorer3DSingleLevel : MonoBehaviour
             }
         }
         sDContainer_.sesion_big_surface_id = idCompany;
-        roleScene.threads.Add(roleScene.waitForData(idCompany));
-        roleScene.StartCoroutine(roleScene.threads[roleScene.threads.Count - 1]);
+        StartCoroutine(roleScene.waitForData(idCompany));
         Debug.Log("Descargar nueva scene estructura  " + GameObject.Find("sceneDataComunication").GetComponent<SceneDataContainer>().urlEstructure);
     }
 
