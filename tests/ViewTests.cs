@@ -164,24 +164,13 @@ public class ViewTests
     }
 
     [Fact]
-    public void GpsFixIsReducedToSceneCoordinates()
-    {
-        // lon -74.05 lat 4.65: UTM zone 18, easting 605374.54 m, northing 514052.49 m.
-        double[] ar = new ubicar_AR().getXY(-74.05, 4.65);
-        Assert.Equal(53745.4, ar[0], 3.0);
-        Assert.Equal(40524.9, ar[1], 3.0);
-        double[] tour = new ubicar().getXY(-74.05, 4.65);
-        Assert.Equal(37.45, tour[0], 0.05);
-        Assert.Equal(5.25, tour[1], 0.05);
-    }
-
-    [Fact]
-    public void GpsFixIsReducedAlikeOnADeviceWithADecimalComma()
+    public void GpsFixIsReducedToSceneCoordinatesAlsoOnADeviceWithADecimalComma()
     {
         System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
         try
         {
             System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-CO");
+            // lon -74.05 lat 4.65: UTM zone 18, easting 605374.54 m, northing 514052.49 m.
             double[] ar = new ubicar_AR().getXY(-74.05, 4.65);
             Assert.Equal(53745.4, ar[0], 3.0);
             Assert.Equal(40524.9, ar[1], 3.0);
