@@ -440,8 +440,8 @@ namespace InfinityCode.OnlineMapsExamples
                 if (tramoActual[0] == tramoUsuarioGPS[0] && tramoActual[1] == tramoUsuarioGPS[1])
                 {
                     Debug.Log("La nueva posicion si esta en el mismo tramo.");
-                    float hd_act = Vector3.Distance(estacionObj.transform.position, usuario_dinamico.transform.position);
-                    float hdgps = Vector3.Distance(estacionObj.transform.position, usuario_dinamico_gps.transform.position);
+                    float hd_act = Vector3.Distance(estacionObj.position, usuario_dinamico.transform.position);
+                    float hdgps = Vector3.Distance(estacionObj.position, usuario_dinamico_gps.transform.position);
                     Debug.Log("HUsPar " + hd_act + " HGPSPar " + hdgps);
                     //Calcular si esta antes o despues, si esta fuera.
                     if (hd_act > hdgps)
@@ -622,21 +622,21 @@ namespace InfinityCode.OnlineMapsExamples
                     partT = Estaciones_List[tramoActual[0]].obj_estacion.transform;
                 }
 
-                float distTotales = Vector3.Distance(desT.transform.position,partT.transform.position);//van de x a y retorna un float valor
+                float distTotales = Vector3.Distance(desT.position,partT.position);//van de x a y retorna un float valor
                 // The same share of the new segment length. Example: 40 % of a segment that grew
                 // from 50 to 100 units puts the rider 40 units from the start.
                 float distParcial = distTotales / 100 * porcentajeRecorrido;
                 //Calc. Ec.
                 //m en la ecuacion de la recta da la pendiente de la recta
 
-                float m = (partT.transform.position.z - desT.transform.position.z) / (partT.transform.position.x - desT.transform.position.x);
+                float m = (partT.position.z - desT.position.z) / (partT.position.x - desT.position.x);
 
                 //ecuacion de la recta y = m*x + b, b es el corte con el eje
                 // x es incognita si se despeja x nos queda (y - b) / m
 
-                float y = partT.transform.position.z + distParcial;//ypuntos + distncia ordenada
+                float y = partT.position.z + distParcial;//ypuntos + distncia ordenada
 
-                float b = desT.transform.position.z - m * desT.transform.position.x;
+                float b = desT.position.z - m * desT.position.x;
 
                 float x = (y - b) / m;
 
@@ -649,12 +649,12 @@ namespace InfinityCode.OnlineMapsExamples
 
                 postZoom = new Vector3(x, 0, y);
                 //La esfera arranca en partT, la ubico ahi. 
-                usuario_dinamico.transform.position = partT.transform.position;
+                usuario_dinamico.transform.position = partT.position;
                 //Direccionar 
-                  Quaternion rotation = Quaternion.LookRotation(desT.transform.forward);
+                  Quaternion rotation = Quaternion.LookRotation(desT.forward);
                 // This places the rider: it starts at the start station and moves distParcial
                 // toward the end, then movement resumes.
-                usuario_dinamico.transform.position = Vector3.MoveTowards(usuario_dinamico.transform.position, desT.transform.position, distParcial);
+                usuario_dinamico.transform.position = Vector3.MoveTowards(usuario_dinamico.transform.position, desT.position, distParcial);
                 
                 desplazamientoHabilitado = true;
 
@@ -718,9 +718,9 @@ namespace InfinityCode.OnlineMapsExamples
                     partidaPreZoom = partT.position; //Guardo los valores de posicion antes del zoom
                     DestinoPreZoom = desT.position;
                     PartidaPreZoom = partT.position;
-                    Debug.Log("Posicion destino antes " + desT.transform.position + " Posicion partida antes " + partT.transform.position);
-                    float distTotales = Vector3.Distance(desT.transform.position, partT.transform.position);
-                    float distParcial = Vector3.Distance(usuario_dinamico.transform.position, partT.transform.position);//se utilza position por que es relativo a la pantalla, si se utiliza localposition es absoluto
+                    Debug.Log("Posicion destino antes " + desT.position + " Posicion partida antes " + partT.position);
+                    float distTotales = Vector3.Distance(desT.position, partT.position);
+                    float distParcial = Vector3.Distance(usuario_dinamico.transform.position, partT.position);//se utilza position por que es relativo a la pantalla, si se utiliza localposition es absoluto
                     // Example: a segment 50 units long with the rider 20 from its start gives 40.
                     porcentajeRecorrido = (distParcial / distTotales) * 100;
                     Debug.Log("EL porcentaje de la distancia parcial es " + porcentajeRecorrido);
@@ -1150,8 +1150,8 @@ namespace InfinityCode.OnlineMapsExamples
             // estacion1/estacion2 are still in nearness order here; only the indices were
             // reordered by sentido.
             distanciaPuntoReta(estacion1.transform.position, estacion2.transform.position, primerRecorrido);
-            Destroy(outOrganize1.gameObject);
-            Destroy(outOrganize2.gameObject);
+            Destroy(outOrganize1);
+            Destroy(outOrganize2);
 
         }
 /// <summary>
