@@ -191,13 +191,13 @@ namespace InfinityCode.OnlineMapsExamples
             // Markers are added at Vector2.zero and get a world position only once the map places
             // them. This waits a frame at a time until the first station has left the origin
             // before projecting the rider onto the route.
-            Vector3 val_ref = Estaciones_List[0].obj_estacion.transform.position;
+            Vector3 posPrimeraEstacion = Estaciones_List[0].obj_estacion.transform.position;
 
-            while (val_ref == new Vector3(0, 0, 0))
+            while (posPrimeraEstacion == new Vector3(0, 0, 0))
             {
                 yield return null;
-                val_ref = Estaciones_List[0].obj_estacion.transform.position;
-                Debug.Log("In the loop"+val_ref);
+                posPrimeraEstacion = Estaciones_List[0].obj_estacion.transform.position;
+                Debug.Log("In the loop"+posPrimeraEstacion);
             }
             Debug.Log("Sali");
             ajustarTransmi(v2_usuario, true, 1);
@@ -212,19 +212,19 @@ namespace InfinityCode.OnlineMapsExamples
             }
             for (int i = 0; i < on_estaciones.Count; i++)
             {
-                Transform t = on_estaciones[i].transform;
-                if (t != null)
+                Transform estacion = on_estaciones[i].transform;
+                if (estacion != null)
                 {
-                    t.localScale = new Vector3(multipicaro_de_scala_custom, multipicaro_de_scala_custom, multipicaro_de_scala_custom);
+                    estacion.localScale = new Vector3(multipicaro_de_scala_custom, multipicaro_de_scala_custom, multipicaro_de_scala_custom);
                 }
             }
             Debug.Log("cantidad build om"+om_buildings.Count);
             for (int i = 0; i < om_buildings.Count && i < buildings_data.Length; i++)
             {
-                Transform t = om_buildings[i].transform;               
-                if (t != null)
+                Transform edificio = om_buildings[i].transform;               
+                if (edificio != null)
                 {
-                    t.localScale = buildings_data[i].scale;
+                    edificio.localScale = buildings_data[i].scale;
                 }
             }
             // World distance between the two scale-control markers at the starting zoom, kept as
@@ -241,8 +241,8 @@ namespace InfinityCode.OnlineMapsExamples
         {
             for (int i = 0; i < on_estaciones.Count; i++)
             {
-                Transform t = on_estaciones[i].transform;
-                t.localScale = new Vector3(20, 20, 20);
+                Transform estacion = on_estaciones[i].transform;
+                estacion.localScale = new Vector3(20, 20, 20);
             }
             Debug.Log("Desplazamiento habilitado");
             desplazamientoHabilitado = true;           
@@ -349,10 +349,10 @@ namespace InfinityCode.OnlineMapsExamples
                 yield break;
             }
 
-            List<building> _building = JsonConsultas.obtenerEdificios(Datos_coo.text);
-            if (_building != null && _building.Count != 0)
+            List<building> edificios = JsonConsultas.obtenerEdificios(Datos_coo.text);
+            if (edificios != null && edificios.Count != 0)
             {
-                for (int j = 0; j < _building.Count; j++)
+                for (int j = 0; j < edificios.Count; j++)
                 {
                     Debug.LogError("Creando ");
                     bool available = false;
@@ -360,14 +360,14 @@ namespace InfinityCode.OnlineMapsExamples
                     // around neighbouring points can return the same building.
                     for (int i = 0; i < om_buildings.Count; i++)
                     {
-                        if (om_buildings[i].instance.GetComponent<BuildingData>().self_id == _building[j].building_id)
+                        if (om_buildings[i].instance.GetComponent<BuildingData>().self_id == edificios[j].building_id)
                         {
                             available = true;
                         }
                     }
                     if (!available)
                     {
-                        CrearUn3d(_building[j]);
+                        CrearUn3d(edificios[j]);
                     }
 
                 }
@@ -582,10 +582,10 @@ namespace InfinityCode.OnlineMapsExamples
             {
                 GameObject actual = GameObject.Find("E" + tramoActual[1]);
                 float d_full_actual = Vector3.Distance(usuario_dinamico.transform.position, actual.transform.position);
-                float m_ = d_full_actual * 0.594f;
-                Debug.LogError("mts faltantes  " + m_);
+                float metrosFaltantes = d_full_actual * 0.594f;
+                Debug.LogError("mts faltantes  " + metrosFaltantes);
                 float evalCurveValue = calculoDeTiempoDistancia.Evaluate(OnlineMaps.instance.zoom);
-                float tiempoEs = m_ / evalCurveValue;
+                float tiempoEs = metrosFaltantes / evalCurveValue;
                 Debug.LogError("Valor de calculo " + evalCurveValue);
                 Debug.LogError("tiempo de esperar " + tiempoEs /60 + " min");
                 lbl_tiempo.GetComponent<TextMesh>().text = "Tiempo estimado \n" + System.Math.Round(tiempoEs / 60, 2) + " min";
@@ -680,10 +680,10 @@ namespace InfinityCode.OnlineMapsExamples
                 }
                 for (int i = 0; i < on_estaciones.Count; i++)
                 {
-                    Transform t = on_estaciones[i].transform;
-                    if (t != null)
+                    Transform estacion = on_estaciones[i].transform;
+                    if (estacion != null)
                     {
-                        t.localScale = new Vector3(multipicaro_de_scala_custom, multipicaro_de_scala_custom, multipicaro_de_scala_custom);
+                        estacion.localScale = new Vector3(multipicaro_de_scala_custom, multipicaro_de_scala_custom, multipicaro_de_scala_custom);
                     }
                 }
 
@@ -743,10 +743,10 @@ namespace InfinityCode.OnlineMapsExamples
             {
                 for (int i = 0; i < om_buildings.Count; i++)
                 {
-                    Transform t = om_buildings[i].transform;
-                    if (t != null)
+                    Transform edificio = om_buildings[i].transform;
+                    if (edificio != null)
                     {
-                        t.gameObject.SetActive(true);
+                        edificio.gameObject.SetActive(true);
                         // curve_distance_for_scale doubles per level, and 1562.585 is its value at
                         // 18. Buildings keep their loaded scale at 18, half of it at 17 and a
                         // quarter at 16; outside 16 to 18 they are hidden.
@@ -761,7 +761,7 @@ namespace InfinityCode.OnlineMapsExamples
                             * om_buildings[i].instance.GetComponent<BuildingData>().self_scale.z
                              / 1562.585f;
                         Vector3 val = new Vector3(sclx, scly, sclz);
-                        t.localScale = val;
+                        edificio.localScale = val;
                     }
 
                 }
@@ -770,8 +770,8 @@ namespace InfinityCode.OnlineMapsExamples
             {
                 for (int i = 0; i < om_buildings.Count; i++)
                 {
-                    Transform t = om_buildings[i].transform;
-                    t.gameObject.SetActive(false);
+                    Transform edificio = om_buildings[i].transform;
+                    edificio.gameObject.SetActive(false);
                 }
             }
         }
@@ -1084,15 +1084,15 @@ namespace InfinityCode.OnlineMapsExamples
                     pos2est = i + 1;
                     if (dist1 > dist2)
                     {
-                        float north = dist1;
-                        GameObject eing = estacion1;
+                        float distTemp = dist1;
+                        GameObject estacionTemp = estacion1;
                         dist1 = dist2;
-                        dist2 = north;
+                        dist2 = distTemp;
                         estacion1 = estacion2;
-                        estacion2 = eing;
-                        int prs = posEst;
+                        estacion2 = estacionTemp;
+                        int posTemp = posEst;
                         posEst = pos2est;
-                        pos2est = prs;
+                        pos2est = posTemp;
                     }
                 }
                 else
@@ -1100,23 +1100,23 @@ namespace InfinityCode.OnlineMapsExamples
                     // Index 1 was already compared when i was 0, so the scan resumes at 2.
                     if (i > 1)
                     {
-                        float var = distanciaDosPuntosGeograficos(Estaciones_List[i].coordenadas, posUs);
-                        if (var < dist2)
+                        float dist = distanciaDosPuntosGeograficos(Estaciones_List[i].coordenadas, posUs);
+                        if (dist < dist2)
                         {
-                            dist2 = var;
+                            dist2 = dist;
                             estacion2 = Estaciones_List[i].obj_estacion;
                             pos2est = i;                            
                             if (dist2 < dist1)
                             {
-                                float sud = dist1;
-                                GameObject weev = estacion1;
+                                float distTemp = dist1;
+                                GameObject estacionTemp = estacion1;
                                 dist1 = dist2;
-                                dist2 = sud;
+                                dist2 = distTemp;
                                 estacion1 = estacion2;
-                                estacion2 = weev;
-                                int prs = posEst;
+                                estacion2 = estacionTemp;
+                                int posTemp = posEst;
                                 posEst = pos2est;
-                                pos2est = prs;
+                                pos2est = posTemp;
                             }
                         }
                     }
@@ -1130,9 +1130,9 @@ namespace InfinityCode.OnlineMapsExamples
             // further along the list and the rider heads toward it.
             if (sentido == 1 && posEst > pos2est)
             {
-                int p = posEst;
+                int posTemp = posEst;
                 posEst = pos2est;
-                pos2est = p;
+                pos2est = posTemp;
             }
             // The first projection sets both the animated segment and the GPS segment. Later calls
             // move only the GPS segment, so the two can differ, and actualizarPosicion compares
