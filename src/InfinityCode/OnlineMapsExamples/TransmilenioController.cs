@@ -355,17 +355,17 @@ namespace InfinityCode.OnlineMapsExamples
                 for (int j = 0; j < edificios.Count; j++)
                 {
                     Debug.LogError("Creando ");
-                    bool available = false;
+                    bool yaCreado = false;
                     // Skips buildings already created, matched by building_id, since queries
                     // around neighbouring points can return the same building.
                     for (int i = 0; i < om_buildings.Count; i++)
                     {
                         if (om_buildings[i].instance.GetComponent<BuildingData>().self_id == edificios[j].building_id)
                         {
-                            available = true;
+                            yaCreado = true;
                         }
                     }
-                    if (!available)
+                    if (!yaCreado)
                     {
                         CrearUn3d(edificios[j]);
                     }
@@ -789,13 +789,13 @@ namespace InfinityCode.OnlineMapsExamples
 
         public void CrearUn3d(Vector2 points, string id,bool isList)
         {        
-            OnlineMapsControlBase3D api = OnlineMapsControlBase3D.instance;
+            OnlineMapsControlBase3D control = OnlineMapsControlBase3D.instance;
             int oactual = on_estaciones.Count;
 
             // Each call creates a new pair of rider and GPS markers at the same point and
             // overwrites MarkerUser and MarkerUser_gps.
-            MarkerUser = api.AddMarker3D(Vector2.zero, prefab_us);
-            MarkerUser_gps = api.AddMarker3D(Vector2.zero, prefab_us);
+            MarkerUser = control.AddMarker3D(Vector2.zero, prefab_us);
+            MarkerUser_gps = control.AddMarker3D(Vector2.zero, prefab_us);
             GameObject inst;
             GameObject inst_gps = new GameObject();
 
@@ -815,7 +815,7 @@ namespace InfinityCode.OnlineMapsExamples
 
         public void CrearUn3d(positionsAndConditions points_data, string id)
         {
-            OnlineMapsControlBase3D api = OnlineMapsControlBase3D.instance;
+            OnlineMapsControlBase3D control = OnlineMapsControlBase3D.instance;
             int oactual = on_estaciones.Count;
 
             if (points_data.isEstation)
@@ -823,11 +823,11 @@ namespace InfinityCode.OnlineMapsExamples
                 // Non-station route points use the user prefab but go into the same lists. Indices
                 // in on_estaciones and Estaciones_List, and the "E" + index names, all match
                 // estaciones_data.
-                on_estaciones.Add(api.AddMarker3D(Vector2.zero, prefab_est));
+                on_estaciones.Add(control.AddMarker3D(Vector2.zero, prefab_est));
             }
             else
             {
-                on_estaciones.Add(api.AddMarker3D(Vector2.zero, prefab_us));
+                on_estaciones.Add(control.AddMarker3D(Vector2.zero, prefab_us));
             }           
             
             GameObject inst;
@@ -871,11 +871,11 @@ namespace InfinityCode.OnlineMapsExamples
 
         public void CrearUn3d(building build_data)
         {
-            OnlineMapsControlBase3D api = OnlineMapsControlBase3D.instance;
+            OnlineMapsControlBase3D control = OnlineMapsControlBase3D.instance;
             int oactual = om_buildings.Count;
             Debug.Log("count de la lista " + oactual);
             
-            om_buildings.Add(api.AddMarker3D(Vector2.zero, prefab_building));
+            om_buildings.Add(control.AddMarker3D(Vector2.zero, prefab_building));
             // These parse the response's '.' decimals whatever the device's culture.
             // A malformed value throws and stops the calling coroutine.
             System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
@@ -898,10 +898,10 @@ namespace InfinityCode.OnlineMapsExamples
 
         public void CrearUn3d(Vector2 a_point, Vector2 b_point)
         {
-            OnlineMapsControlBase3D api_a = OnlineMapsControlBase3D.instance;
-            OnlineMapsControlBase3D api_b = OnlineMapsControlBase3D.instance;
-            marker_global_scale.Add(api_a.AddMarker3D(Vector2.zero, prefab_us));
-            marker_global_scale.Add(api_b.AddMarker3D(Vector2.zero, prefab_us));
+            OnlineMapsControlBase3D control_a = OnlineMapsControlBase3D.instance;
+            OnlineMapsControlBase3D control_b = OnlineMapsControlBase3D.instance;
+            marker_global_scale.Add(control_a.AddMarker3D(Vector2.zero, prefab_us));
+            marker_global_scale.Add(control_b.AddMarker3D(Vector2.zero, prefab_us));
             // The scale-control markers sit at the first station and at Flores. Indices 0 and 1
             // assume this runs once, on an empty list.
             marker_global_scale[0].SetPosition(a_point.x , a_point.y );
