@@ -760,8 +760,7 @@ namespace InfinityCode.OnlineMapsExamples
                         float sclz = custom_value_for_zm
                             * om_buildings[i].instance.GetComponent<BuildingData>().self_scale.z
                              / 1562.585f;
-                        Vector3 val = new Vector3(sclx, scly, sclz);
-                        edificio.localScale = val;
+                        edificio.localScale = new Vector3(sclx, scly, sclz);
                     }
 
                 }
@@ -1176,8 +1175,7 @@ namespace InfinityCode.OnlineMapsExamples
             //Lat
             metrosE.y = coordE.y * 111.111f;
             metrosU.y = coordUs.y * 111.111f;
-            float distance = Mathf.Sqrt(Mathf.Pow(metrosU.x - metrosE.x, 2) + Mathf.Pow(metrosU.y - metrosE.y, 2));
-            return distance;
+            return Mathf.Sqrt(Mathf.Pow(metrosU.x - metrosE.x, 2) + Mathf.Pow(metrosU.y - metrosE.y, 2));
         }
     }
 }
