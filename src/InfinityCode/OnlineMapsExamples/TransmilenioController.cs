@@ -376,7 +376,7 @@ namespace InfinityCode.OnlineMapsExamples
 
         public bool pathComplete(Transform us)
         {
-            float dist = new float();
+            float dist = 0;
             // The distance is measured to the hidden GPS object only while chasing it inside its
             // own segment; otherwise it goes to the segment's end station.
             if (igualarPosicion && igualandoGPSUser)
