@@ -91,7 +91,7 @@ namespace CaldaRen
 
 		public static string getLevelName(int level, List<Transform> listOfLevels)
 		{
-			return listOfLevels[level - 1].transform.GetChild(0).gameObject.name;
+			return listOfLevels[level - 1].GetChild(0).gameObject.name;
 		}
 
 		// ------------------- NAVEGANTE -------------------
@@ -104,15 +104,15 @@ namespace CaldaRen
 				filter.areaMask = 1 << NavMesh.GetAreaFromName(tagFind);
 				filter.agentTypeID = -1;
 
-				nav.GetComponent<NavMeshAgent>().enabled = true;
+				nav.enabled = true;
 
 				NavMeshHit  hit;
 				if (!nav.isOnNavMesh && NavMesh.SamplePosition(nav.transform.position,out hit,10000f,filter))
 				{
 					Debug.Log("Nav moved");
-					nav.GetComponent<NavMeshAgent>().enabled = false;
+					nav.enabled = false;
 					nav.transform.position = hit.position;
-					nav.GetComponent<NavMeshAgent>().enabled = true;
+					nav.enabled = true;
 					Debug.Log("end nav_navegante is over navmesh");
 				}
 				else if (!nav.isOnNavMesh)
@@ -120,9 +120,9 @@ namespace CaldaRen
 					Debug.Log("Nav no moved, tray move nav to default");
 					if (NavMesh.FindClosestEdge(nav.transform.position,out hit, NavMesh.AllAreas))
 					{
-						nav.GetComponent<NavMeshAgent>().enabled = false;
+						nav.enabled = false;
 						nav.transform.position = hit.position;
-						nav.GetComponent<NavMeshAgent>().enabled = true;
+						nav.enabled = true;
 					}
 					else
 					{
@@ -142,7 +142,7 @@ namespace CaldaRen
 				return distance_x.CompareTo(distance_y);
 			});
 
-			return items[0].transform;
+			return items[0];
 
 		}
 
