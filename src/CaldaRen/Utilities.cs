@@ -149,9 +149,7 @@ namespace CaldaRen
 		public static GameObject findOnScene(string nombre)
 		{
 
-			GameObject result = GameObject.Find(nombre);
-
-			return result;
+			return GameObject.Find(nombre);
 		}
 
 		public static Color setColorByBackGround(Color backGround, TextMesh text)
