@@ -11,32 +11,32 @@ namespace CaldaRen
 
 
 
-        public static void Exit(GameObject _evs)
+        public static void Exit(GameObject sceneController)
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaClass jc1 = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-            jc1.CallStatic("ReturnToMainActivity", androidActivity);
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject androidActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaClass playerActivity = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
+            playerActivity.CallStatic("ReturnToMainActivity", androidActivity);
         }
 
-        public static void Exit(GameObject _evs, bool saveDataInCache)
+        public static void Exit(GameObject sceneController, bool saveDataInCache)
         {
             if(saveDataInCache)
             {
-                _evs.GetComponent<RoleScene>().saveDataInCache();
+                sceneController.GetComponent<RoleScene>().saveDataInCache();
             }
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaClass jc1 = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-            jc1.CallStatic("ReturnToMainActivity", androidActivity);
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject androidActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaClass playerActivity = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
+            playerActivity.CallStatic("ReturnToMainActivity", androidActivity);
         }
 
         public static void getMyPrizes()
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaClass jc1 = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-            jc1.CallStatic("getMyPrizes", androidActivity);
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject androidActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaClass playerActivity = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
+            playerActivity.CallStatic("getMyPrizes", androidActivity);
         }
     }
 }

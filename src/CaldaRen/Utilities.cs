@@ -17,8 +17,8 @@ namespace CaldaRen
 
 		public static void makeToast(string msj, GameObject sceneController)
 		{
-			AndroidJavaClass jc = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-			jc.CallStatic("make_toast", msj);
+			AndroidJavaClass playerActivity = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
+			playerActivity.CallStatic("make_toast", msj);
 		}
 
 		public static void textToSpeech(string msj_indentifier, GameObject sceneController, string value)
