@@ -185,10 +185,10 @@ namespace CaldaRen
         /// <param name="company_id"></param>
         /// <param name="lon"></param>
         /// <param name="lat"></param>
-        /// <param name="place_id_64"></param>
+        /// <param name="category_id_64"></param>
         /// <returns></returns>
         public static string pathToEspecialPlacesByCategory(string token, string u_id, string company_id
-            , string lon, string lat, string place_id_64)
+            , string lon, string lat, string category_id_64)
         {
             string url = "http://service.example" + "/ws/index.php/service/ws/ws_id/10"
 					   + "/uid/" + u_id
@@ -199,7 +199,7 @@ namespace CaldaRen
 				 + "/data_place_basic/1"
 				 + "/data_request_type/1"
 				 + "/company_id/" + company_id
-                 + "/place_category_id/" + place_id_64;
+                 + "/place_category_id/" + category_id_64;
             return url;
         }
 
