@@ -132,14 +132,14 @@ namespace CaldaRen
 
         public static PlaceFromBigCompany placeBigCompany(string json)
         {
-            var obj = JSON.Parse(json);
+            var parsedJson = JSON.Parse(json);
             PlaceFromBigCompany place;
             place = new PlaceFromBigCompany();
 
-            string place_id = obj["ws_response"]["data"]["data_find_places"]["place_id"].Value;
+            string place_id = parsedJson["ws_response"]["data"]["data_find_places"]["place_id"].Value;
             place.place_id = place_id;
 
-            string bigCompany_id = obj["ws_response"]["data"]["data_find_places"]["bigcompany_id"].Value;
+            string bigCompany_id = parsedJson["ws_response"]["data"]["data_find_places"]["bigcompany_id"].Value;
             place.bigcompany_id = bigCompany_id;
 
             return place;
@@ -147,16 +147,16 @@ namespace CaldaRen
 
         public static PlaceFromCompanySub placeComSub(string json)
         {
-            var obj = JSON.Parse(json);
+            var parsedJson = JSON.Parse(json);
             PlaceFromCompanySub place;
             place = new PlaceFromCompanySub();
-			string place_id = obj["ws_response"]["data"]["data_find_companysubsidiary"]["place_id"].Value;
+			string place_id = parsedJson["ws_response"]["data"]["data_find_companysubsidiary"]["place_id"].Value;
             place.place_id = place_id;
 
-            string bigCompany_id = obj["ws_response"]["data"]["data_find_companysubsidiary"]["bigcompany_id"].Value;
+            string bigCompany_id = parsedJson["ws_response"]["data"]["data_find_companysubsidiary"]["bigcompany_id"].Value;
             place.bigCompany_id = bigCompany_id;
 
-            string company_id = obj["ws_response"]["data"]["data_find_companysubsidiary"]["company_id"].Value;
+            string company_id = parsedJson["ws_response"]["data"]["data_find_companysubsidiary"]["company_id"].Value;
             place.company_id = company_id;
 
             return place;
@@ -194,11 +194,11 @@ namespace CaldaRen
         public static string DataCurrentCompany(string json_completo, out string company_name_)
         {
             JSONNode parsedJson = JSON.Parse(json_completo);
-            company_current_company cp = new company_current_company();
+            company_current_company currentCompany = new company_current_company();
             string json = parsedJson["ws_response"]["whisperlist"]["company"].ToString();
-            cp = JsonUtility.FromJson<company_current_company>(json);
-            company_name_ = cp.company_name;
-            return cp.company_logo_url;
+            currentCompany = JsonUtility.FromJson<company_current_company>(json);
+            company_name_ = currentCompany.company_name;
+            return currentCompany.company_logo_url;
         }
 
 
