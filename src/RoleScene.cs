@@ -175,7 +175,7 @@ public class RoleScene : MonoBehaviour
     /// </summary>
     private void cancelLoadNewScene()
     {
-        if (this.type == 0)
+        if (this.type == SCENE_SINGLE_LEVEL)
         {
             this.sceneController.GetComponent<Explorer3DSingleLevel>().viewLoader.SetActive(false);
         }
