@@ -598,9 +598,9 @@ public class RoleScene : MonoBehaviour
 
         AssetBundle bundle = www.assetBundle;
         // Only the first scene in the bundle is loaded.
-        string[] ptsh = bundle.GetAllScenePaths();
+        string[] scenePaths = bundle.GetAllScenePaths();
 
-        string mySceneName = ptsh[0];
+        string mySceneName = scenePaths[0];
         // Removes the 6-character ".unity" extension and then the folder part. Example:
         // "Assets/Scenes/Mall.unity" becomes "Mall".
         mySceneName = mySceneName.Substring(0, mySceneName.Length - 6);
@@ -786,23 +786,23 @@ public class RoleScene : MonoBehaviour
     /// <returns></returns>
     public int getCurrentLevel()
     {
-        int num = 0;
+        int level = 0;
         switch (this.modeScene)
         {
             case 1:
                 VirtualTourML vtScript = Utilities.findOnScene("SceneController").GetComponent<VirtualTourML>();
-                num = vtScript.pisoActual;
+                level = vtScript.pisoActual;
                 break;
             case 3:
                 Explorer3DMultiLevel exploratiomMLScript = Utilities.findOnScene("SceneController").GetComponent<Explorer3DMultiLevel>();
-                num = exploratiomMLScript.pisoActual;
+                level = exploratiomMLScript.pisoActual;
                 break;
             default:
-                num = 1;
+                level = 1;
                 break;
         }
 
-        return num;
+        return level;
     }
 
     /// <summary>
