@@ -64,8 +64,8 @@ public class LoadFromServer : MonoBehaviour
         Debug.Log("Se descargo");
 
                 AssetBundle bundle = www.assetBundle;
-            string[] ptsh = bundle.GetAllScenePaths();
-            string mySceneName = ptsh[0];
+            string[] scenePaths = bundle.GetAllScenePaths();
+            string mySceneName = scenePaths[0];
 
             mySceneName = mySceneName.Substring(0, mySceneName.Length - 6);
             mySceneName = mySceneName.Substring(mySceneName.LastIndexOf("/") + 1);
