@@ -173,8 +173,8 @@ public class Inicializador : MonoBehaviour
             yield return siguiente;
             if (string.IsNullOrEmpty(siguiente.error) && !string.IsNullOrEmpty(siguiente.text))
             {
-                PlaceFromBigCompany lugar2 = JsonConsultas.placeBigCompany(siguiente.text);
-                datos.colaRecorridos = new Multivirtualtour { idPlace1 = datos.local_objetivo_dalveza, companyId1 = id, idPlace2 = lugar2.place_id, companyId2 = lugar2.bigcompany_id };
+                PlaceFromBigCompany lugarSiguiente = JsonConsultas.placeBigCompany(siguiente.text);
+                datos.colaRecorridos = new Multivirtualtour { idPlace1 = datos.local_objetivo_dalveza, companyId1 = id, idPlace2 = lugarSiguiente.place_id, companyId2 = lugarSiguiente.bigcompany_id };
                 datos.queue = true;
             }
         }
