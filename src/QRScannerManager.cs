@@ -156,14 +156,14 @@ public class QRScannerManager : MonoBehaviour
     {
         lbl_scann_qr.text = "Procesando";
         btn_scann_qr.interactable = false;
-        bool res = false;
+        bool isCaldarenCode = false;
 
 
         // Only codes containing both "QRCaldaren" and "_android" are sent to the server; any other
         // code re-enables the button.
-        res = _scannResult.Contains("QRCaldaren") && _scannResult.Contains("_android");
+        isCaldarenCode = _scannResult.Contains("QRCaldaren") && _scannResult.Contains("_android");
 
-        if (res == true)
+        if (isCaldarenCode == true)
         {
             StartCoroutine(services.getDataFromServer(_scannResult));//conexion con Api
         }
@@ -318,10 +318,10 @@ public class QRScannerManager : MonoBehaviour
 
         // Hands control back to the Android activity through the static ReturnToMainActivity Java
         // method, passing the current activity.
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject myJava = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass jclass_2 = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-        jclass_2.CallStatic("ReturnToMainActivity", myJava);
+        AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass playerActivityClass = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
+        playerActivityClass.CallStatic("ReturnToMainActivity", currentActivity);
 
     }
 }
