@@ -632,21 +632,21 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 // banner with only its 360 button; type 0 and type 1 select the scene in hunter.
                 if (placesBigSurface_[i].datos_lugar.place_id == "8202")
                 {
-                    banner = (GameObject)Instantiate(bannerArPrefab);
+                    banner = Instantiate(bannerArPrefab);
                     banner.transform.Find("logo_container/arPlaceBtn").gameObject.GetComponent<dataLinkexplorar>().type = 0;
                     banner.transform.Find("logo_container/arPlaceBtn").gameObject.GetComponent<dataLinkexplorar>().classObjectAr = 25;
                     banner.transform.Find("logo_container/360PlaceBtn").gameObject.SetActive(false);
                 }
                 else if (placesBigSurface_[i].datos_lugar.place_id == "8203")
                 {
-                    banner = (GameObject)Instantiate(bannerArPrefab);
+                    banner = Instantiate(bannerArPrefab);
                     banner.transform.Find("logo_container/360PlaceBtn").gameObject.GetComponent<dataLinkexplorar>().type = 1;
                     banner.transform.Find("logo_container/360PlaceBtn").gameObject.GetComponent<dataLinkexplorar>().url_360 = "http://media.example/ws/images/gs_flats/5673_1496259867.jpg";
                     banner.transform.Find("logo_container/arPlaceBtn").gameObject.SetActive(false);
                 }
                 else
                 {
-                    banner = (GameObject)Instantiate(bannerPrefab);
+                    banner = Instantiate(bannerPrefab);
                 }
 
 
@@ -680,7 +680,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
             if (target_2 != null)
             {
 
-                GameObject banner = (GameObject)Instantiate(bannerPrefab);
+                GameObject banner = Instantiate(bannerPrefab);
 
                 banner.transform.parent = target_2.transform.parent;
                 banner.transform.localScale = scale_for_cam_ini;

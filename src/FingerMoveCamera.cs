@@ -20,8 +20,8 @@ public class FingerMoveCamera : MonoBehaviour
         float screenHeight = 1440;
         float screenWidht = 2560;
 
-        acuracy_transf_w = (float)((screenHeight * 0.01f) / Screen.width);
-        acuracy_transf_h = (float)((screenWidht * 0.01f) / Screen.height);
+        acuracy_transf_w = (screenHeight * 0.01f) / Screen.width;
+        acuracy_transf_h = (screenWidht * 0.01f) / Screen.height;
 
 
         explorar_habilitado = true;
