@@ -332,7 +332,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
         // Floor selection starts before the rest of the UI references are set.
         GetComponent<ElegirPiso>().startLevelSelection();
       
-        lblCurrentBigSurfaceName = Utilities.findOnScene("lblBigSurfaceName").gameObject.GetComponent<Text>();                  
+        lblCurrentBigSurfaceName = Utilities.findOnScene("lblBigSurfaceName").GetComponent<Text>();                  
 
         btn_back_select_level = Utilities.findOnScene("btn_back_select_level").GetComponent<Button>();
 
@@ -390,7 +390,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
         levelsConteiner = Utilities.findOnScene("cnt_levels");
         // The floor count is the child count of cnt_levels, so every child there is treated as a
         // floor.
-        levelsCount = levelsConteiner.gameObject.transform.childCount;
+        levelsCount = levelsConteiner.transform.childCount;
         createListLevels(levelList, levelsCount);       
     }
 
@@ -538,11 +538,11 @@ public class Explorer3DMultiLevel : MonoBehaviour
             {
                 if ((level - 1) == value)
                 {
-                    levelList[value].gameObject.SetActive(true);
+                    levelList[value].SetActive(true);
 
                 }
                 else {
-                    levelList[value].gameObject.SetActive(false);
+                    levelList[value].SetActive(false);
                 }
                    
             }
@@ -574,7 +574,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
             for (int i = 0; i < letreros.Length; i++)
             {
                 // Only signs being rendered are turned to face the camera.
-                if (letreros[i].gameObject.GetComponentInChildren<MeshRenderer>().isVisible)
+                if (letreros[i].GetComponentInChildren<MeshRenderer>().isVisible)
                 {
                     letreros[i].transform.LookAt(cameraPrincipal.transform.position);
                 }
@@ -591,12 +591,12 @@ public class Explorer3DMultiLevel : MonoBehaviour
             item.SetActive(true);
         }
 
-        ui_explorer.gameObject.SetActive(false);
-        ui_select_piso.gameObject.SetActive(true);
+        ui_explorer.SetActive(false);
+        ui_select_piso.SetActive(true);
 
         // Bringing the preview camera back to depth 0 puts it over the main camera while the floor
         // is picked. Leaving selection drops it to -2.
-        cameraPreView.GetComponent<Camera>().depth = 0;
+        cameraPreView.depth = 0;
 
         GetComponent<ElegirPiso>().toCorrectLevel();
         GetComponent<ElegirPiso>().estado_selector_de_pisos = true;
@@ -964,14 +964,14 @@ public class Explorer3DMultiLevel : MonoBehaviour
 
 
                 Transform placeLogoParent = letreroInstance.transform.Find("logo_container");
-                Transform placeLogo = placeLogoParent.transform.Find("logo_container_id");
+                Transform placeLogo = placeLogoParent.Find("logo_container_id");
 
                 texto.transform.localPosition = Vector3.zero;
                 placeLogoParent.localPosition = Vector3.zero;
 
                 // The balloon is centred on the text before scaling, so its width ratio is
                 // measured against the text.
-                bocina.transform.position = texto.GetComponent<Renderer>().bounds.center;
+                bocina.position = texto.GetComponent<Renderer>().bounds.center;
 
 
                 //Ajustando escala de bocina
@@ -995,17 +995,17 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 totalEscalaSizeY = totalEscalaSizeY + newYOfLogoContainer;
 
                 bocina.localScale = new Vector3(
-                    (bocina.transform.localScale.x * totalEscalaSizeX),
-                    (bocina.transform.localScale.y * totalEscalaSizeY),
+                    (bocina.localScale.x * totalEscalaSizeX),
+                    (bocina.localScale.y * totalEscalaSizeY),
                     1);
-                bocina.transform.localPosition = Vector3.zero;
+                bocina.localPosition = Vector3.zero;
 
 
                 // The logo moves to the balloon's right edge, slightly forward in world Z, and the
                 // text is placed just left of it. The logo object is renamed place_id+"logo" so
                 // the download can find it.
-                placeLogoParent.transform.Translate(new Vector3((bocina.GetComponent<Renderer>().bounds.size.x / 2) - (placeLogoParent.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
-                texto.transform.localPosition = placeLogoParent.transform.localPosition;
+                placeLogoParent.Translate(new Vector3((bocina.GetComponent<Renderer>().bounds.size.x / 2) - (placeLogoParent.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
+                texto.transform.localPosition = placeLogoParent.localPosition;
               
                 texto.transform.Translate(new Vector3(-(placeLogoParent.GetComponent<Renderer>().bounds.size.x) * 0.7f, 0, 0), Space.World);
      
@@ -1040,12 +1040,12 @@ public class Explorer3DMultiLevel : MonoBehaviour
 
 
                 Transform placeLogoParent = letreroInstance.transform.Find("logo_container");
-                Transform placeLogo = placeLogoParent.transform.Find("logo_container_id");
+                Transform placeLogo = placeLogoParent.Find("logo_container_id");
 
                 texto.transform.localPosition = Vector3.zero;
                 placeLogoParent.localPosition = Vector3.zero;
 
-                bocina.transform.position = texto.GetComponent<Renderer>().bounds.center;
+                bocina.position = texto.GetComponent<Renderer>().bounds.center;
 
 
                 //Ajustando escala de bocina
@@ -1068,14 +1068,14 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 totalEscalaSizeY = totalEscalaSizeY + newYOfLogoContainer;
 
                 bocina.localScale = new Vector3(
-                    (bocina.transform.localScale.x * totalEscalaSizeX),
-                    (bocina.transform.localScale.y * totalEscalaSizeY),
+                    (bocina.localScale.x * totalEscalaSizeX),
+                    (bocina.localScale.y * totalEscalaSizeY),
                     1);
-                bocina.transform.localPosition = Vector3.zero;
+                bocina.localPosition = Vector3.zero;
 
 
-                placeLogoParent.transform.Translate(new Vector3((bocina.GetComponent<Renderer>().bounds.size.x / 2) - (placeLogoParent.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
-                texto.transform.localPosition = placeLogoParent.transform.localPosition;
+                placeLogoParent.Translate(new Vector3((bocina.GetComponent<Renderer>().bounds.size.x / 2) - (placeLogoParent.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
+                texto.transform.localPosition = placeLogoParent.localPosition;
 
                 texto.transform.Translate(new Vector3(-(placeLogoParent.GetComponent<Renderer>().bounds.size.x) * 0.7f, 0, 0), Space.World);
 

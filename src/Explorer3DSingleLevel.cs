@@ -384,7 +384,7 @@ public class Explorer3DSingleLevel : MonoBehaviour
         panel_emergente_devolver = Utilities.findOnScene("view_error");
         ui_explorer = Utilities.findOnScene("view_explorer_single_level");
         viewLoader = Utilities.findOnScene("viewLoadScene");
-        lblCurrentBigSurfaceName = Utilities.findOnScene("lblBigSurfaceName").gameObject.GetComponent<Text>();
+        lblCurrentBigSurfaceName = Utilities.findOnScene("lblBigSurfaceName").GetComponent<Text>();
 
         cm_objet_transform = Utilities.findOnScene("cm_objet_transform");
         cm_objet_transform_2 = Utilities.findOnScene("cm_objet_transform_2");
@@ -456,27 +456,27 @@ public class Explorer3DSingleLevel : MonoBehaviour
                 TM_lbl_.color = Utilities.setColorByBackGround(roleScene.bannerColor, TM_lbl_);
 
                 Transform logo_container_ = (sendedPrefab.transform.Find("logo_container"));
-                Transform logo_container_2_ = (logo_container_.transform.Find("logo_container_id"));
+                Transform logo_container_2_ = (logo_container_.Find("logo_container_id"));
 
                 // Label and logo are reset to the origin so the renderer bounds used below measure
                 // from the same point.
                 TM_lbl_.transform.localPosition = Vector3.zero;
                 logo_container_.localPosition = Vector3.zero;
 
-                globo_.transform.position = TM_lbl_.GetComponent<Renderer>().bounds.center;
+                globo_.position = TM_lbl_.GetComponent<Renderer>().bounds.center;
                 // The background is widened to fit half the label width plus twice the logo width,
                 // measured in background half-widths.
                 float new_x = (TM_lbl_.GetComponent<Renderer>().bounds.extents.x / globo_.GetComponent<SpriteRenderer>().bounds.extents.x) + ((logo_container_.GetComponent<Renderer>().bounds.extents.x * 4) / (globo_.GetComponent<SpriteRenderer>().bounds.extents.x * 2));
                 float new_y = logo_container_.GetComponent<Renderer>().bounds.extents.y / globo_.GetComponent<SpriteRenderer>().bounds.extents.y;
                 // The height gets 25% padding over the logo's height. For example, a ratio of 2
                 // gives 2.5.
-                globo_.localScale = new Vector3(globo_.transform.localScale.x * new_x, globo_.transform.localScale.y * (new_y + (new_y / 4)), 1);
-                globo_.transform.localPosition = Vector3.zero;
+                globo_.localScale = new Vector3(globo_.localScale.x * new_x, globo_.localScale.y * (new_y + (new_y / 4)), 1);
+                globo_.localPosition = Vector3.zero;
 
                 // The logo sits near the right edge and 0.2 units forward in z, so it draws in
                 // front of the background.
-                logo_container_.transform.Translate(new Vector3((((globo_.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container_.GetComponent<Renderer>().bounds.size.x / 1.5f))), 0, 0.2f), Space.World);
-                TM_lbl_.transform.localPosition = logo_container_.transform.localPosition;
+                logo_container_.Translate(new Vector3((((globo_.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container_.GetComponent<Renderer>().bounds.size.x / 1.5f))), 0, 0.2f), Space.World);
+                TM_lbl_.transform.localPosition = logo_container_.localPosition;
                 TM_lbl_.transform.Translate(new Vector3((-logo_container_.GetComponent<Renderer>().bounds.size.x * 0.7f), 0, 0), Space.World);
                 sendedPrefab.tag = "letreros";
                 // These names are the lookup keys used by showNearTooltip and the logo download.
@@ -504,20 +504,20 @@ public class Explorer3DSingleLevel : MonoBehaviour
                 TM_lbl_.color = Utilities.setColorByBackGround(roleScene.bannerColor, TM_lbl_);
 
                 Transform logo_container_ = (sendedPrefab.transform.Find("logo_container"));
-                Transform logo_container_2_ = (logo_container_.transform.Find("logo_container_id"));
+                Transform logo_container_2_ = (logo_container_.Find("logo_container_id"));
 
                 TM_lbl_.transform.localPosition = Vector3.zero;
            
                 logo_container_.localPosition = Vector3.zero;
 
-                globo_.transform.position = TM_lbl_.GetComponent<Renderer>().bounds.center;
+                globo_.position = TM_lbl_.GetComponent<Renderer>().bounds.center;
                 float new_x = (TM_lbl_.GetComponent<Renderer>().bounds.extents.x / globo_.GetComponent<SpriteRenderer>().bounds.extents.x) + ((logo_container_.GetComponent<Renderer>().bounds.extents.x * 4) / (globo_.GetComponent<SpriteRenderer>().bounds.extents.x * 2));
                 float new_y = logo_container_.GetComponent<Renderer>().bounds.extents.y / globo_.GetComponent<SpriteRenderer>().bounds.extents.y;
-                globo_.localScale = new Vector3(globo_.transform.localScale.x * new_x, globo_.transform.localScale.y * (new_y + (new_y / 4)), 1);
-                globo_.transform.localPosition = Vector3.zero;
+                globo_.localScale = new Vector3(globo_.localScale.x * new_x, globo_.localScale.y * (new_y + (new_y / 4)), 1);
+                globo_.localPosition = Vector3.zero;
 
-                logo_container_.transform.Translate(new Vector3((((globo_.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container_.GetComponent<Renderer>().bounds.size.x / 1.5f))), 0, 0.2f), Space.World);
-                TM_lbl_.transform.localPosition = logo_container_.transform.localPosition;
+                logo_container_.Translate(new Vector3((((globo_.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container_.GetComponent<Renderer>().bounds.size.x / 1.5f))), 0, 0.2f), Space.World);
+                TM_lbl_.transform.localPosition = logo_container_.localPosition;
                 
                 TM_lbl_.transform.Translate(new Vector3((-logo_container_.GetComponent<Renderer>().bounds.size.x * 0.7f), 0, 0), Space.World);
                 sendedPrefab.tag = "letreros";

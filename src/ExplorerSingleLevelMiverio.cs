@@ -120,7 +120,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
             _currentChiva.transform.Find("prefabBannerColor/myLastStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad + 1].target.GetComponent<places_info>().nameTarget;
             // Only the bus the user rides with is announced by voice; buses are matched by their
             // unique "ChivaN" names.
-            if (currentChiva != null && _currentChiva.gameObject.name == currentChiva.gameObject.name)
+            if (currentChiva != null && _currentChiva.name == currentChiva.name)
             {
                 sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget);
             }
@@ -139,7 +139,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 _currentChiva.GetComponent<NavMeshAgent>().SetDestination(station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.position);
                 _currentChiva.transform.Find("prefabBannerColor/myNextStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget;
                 _currentChiva.transform.Find("prefabBannerColor/myLastStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad - 1].target.GetComponent<places_info>().nameTarget;
-                if (currentChiva != null && _currentChiva.gameObject.name == currentChiva.gameObject.name)
+                if (currentChiva != null && _currentChiva.name == currentChiva.name)
                 {
                     sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget);
                 }
@@ -152,7 +152,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 _currentChiva.GetComponent<NavMeshAgent>().SetDestination(station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.position);
                 _currentChiva.transform.Find("prefabBannerColor/myNextStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget;
                 _currentChiva.transform.Find("prefabBannerColor/myLastStation").gameObject.GetComponent<TextMesh>().text = station[_currentChiva.GetComponent<ChivaController>().indexRoad + 1].target.GetComponent<places_info>().nameTarget;
-                if (currentChiva != null && _currentChiva.gameObject.name == currentChiva.gameObject.name)
+                if (currentChiva != null && _currentChiva.name == currentChiva.name)
                 {
                     sceneController.textToSpeech("Próxima estación " + station[_currentChiva.GetComponent<ChivaController>().indexRoad].target.GetComponent<places_info>().nameTarget);
                 }
@@ -255,8 +255,8 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
             // areas.
             user.areaMask = -1;
             user.transform.Find("user_nav").gameObject.SetActive(false);
-            GameObject.Find("userCar").gameObject.SetActive(false);
-            GameObject.Find("userChiva").gameObject.SetActive(false);
+            GameObject.Find("userCar").SetActive(false);
+            GameObject.Find("userChiva").SetActive(false);
             user.speed = 8;
 
             panel_emergente_devolver.SetActive(false);
@@ -478,7 +478,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
         ui_explorer = CaldaRen.Utilities.findOnScene("view_explorer_single_level");
         viewLoadScene = CaldaRen.Utilities.findOnScene("viewLoadScene");
 
-        lblCurrentBigSurfaceName = CaldaRen.Utilities.findOnScene("lblBigSurfaceName").gameObject.GetComponent<Text>();
+        lblCurrentBigSurfaceName = CaldaRen.Utilities.findOnScene("lblBigSurfaceName").GetComponent<Text>();
 
         cm_objet_transform = CaldaRen.Utilities.findOnScene("cm_objet_transform");
         cm_objet_transform_2 = CaldaRen.Utilities.findOnScene("cm_objet_transform_2");
@@ -606,7 +606,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
         int visibleAmount = 0;
         for (int i = 0; i < letrero_collection.Length; i++)
         {
-            if (letrero_collection[i].gameObject.GetComponentInChildren<MeshRenderer>().isVisible)
+            if (letrero_collection[i].GetComponentInChildren<MeshRenderer>().isVisible)
             {
                 visibleAmount += 1;
                 letrero_collection[i].transform.LookAt(cameraPrincipal.transform.position);
@@ -667,7 +667,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 float lbl_scaleX = (placesBigSurface_[i].datos_sucursal.companysubsidiary_name.Length + placesBigSurface_[i].datos_lugar.place_name_id.Length + 5) * 0.043f;
                 Transform globito = banner.transform.Find("globo");
                 Transform logo_container = banner.transform.Find("logo_container");
-                Transform logo_container_id = logo_container.transform.Find("logo_container_id");
+                Transform logo_container_id = logo_container.Find("logo_container_id");
                 globito.localScale = new Vector2(lbl_scaleX, globito.localScale.y);
                 banner.tag = "letreros";
                 // The name place_id + "_letrero" is what showNearTooltip looks up, and the renamed
@@ -697,7 +697,7 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 float lbl_scaleX = (placesBigSurface_[i].datos_sucursal.companysubsidiary_name.Length + 5) * 0.043f;
                 Transform globito = banner.transform.Find("globo");
                 Transform logo_container = banner.transform.Find("logo_container");
-                Transform logo_container_id = logo_container.transform.Find("logo_container_id");
+                Transform logo_container_id = logo_container.Find("logo_container_id");
                 globito.localScale = new Vector2(lbl_scaleX, globito.localScale.y);
                 banner.tag = "letreros";
                 banner.name = placesBigSurface_[i].datos_lugar.place_id + "_2_letrero";
