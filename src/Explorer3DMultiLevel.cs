@@ -144,10 +144,9 @@ public class Explorer3DMultiLevel : MonoBehaviour
 
         screenSize = Mathf.Max(Screen.width, Screen.height);
 
-        var __dpi = Screen.dpi;
         // The reference density is 240 dpi. Screen.dpi can report 0 on some devices, which would
         // make this infinite.
-        dpi_variant = 240 / __dpi;
+        dpi_variant = 240 / Screen.dpi;
 
         // Pan speed at full zoom-out grows with the site's area: 60% of bigSurfaceArea.
         factorIncreaseMoveByZoom = GetComponent<RoleScene>().bigSurfaceArea * 0.60f;

@@ -121,10 +121,9 @@ public class Explorer3DSingleLevel : MonoBehaviour
         // Pan speed scales with venue area, so larger venues pan faster at the same zoom.
         factorIncreaseMoveByZoom = GetComponent<RoleScene>().bigSurfaceArea * 0.6f;
         //calculo dpi necesario dia de transformacion logica
-        float dpi_ = Screen.dpi;
         // Ratio of a 240 dpi baseline to this device. Screen.dpi can return 0 when unknown, which
         // would make this infinite.
-        dpi_variant = 240 / dpi_;
+        dpi_variant = 240 / Screen.dpi;
         //End
         placesBigSurface = new List<Locales>();
         assignComponents();

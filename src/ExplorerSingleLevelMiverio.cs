@@ -232,11 +232,10 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
         // Pan speed grows with the area of the surface: 60% of bigSurfaceArea, scaled later by the
         // zoom percentage.
         factorIncreaseMoveByZoom = GetComponent<RoleScene>().bigSurfaceArea * 0.6f;
-        float currentDpi = Screen.dpi;
 
         // Ratio to a 240 dpi baseline; a screen at 480 dpi gives 0.5. Screen.dpi can report 0 on
         // some devices.
-        dpi_variant = 240 / currentDpi;
+        dpi_variant = 240 / Screen.dpi;
         placesBigSurface = new List<Locales>();
 
         assignComponents();
