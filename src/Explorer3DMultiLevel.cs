@@ -133,13 +133,13 @@ public class Explorer3DMultiLevel : MonoBehaviour
         dataStarted = false;
        
         
-        var __w = 1440f;
-        var __h = 2560f;
+        var referenceWidth = 1440f;
+        var referenceHeight = 2560f;
         
         // Scale factors relative to a 1440x2560 reference screen. For example, a 720-wide screen
         // gives 1440*0.01/720 = 0.02.
-        acuracy_transf_w = ((__w) * 0.01f) / Screen.width; //( old_w*0.01)/ new_size 
-        acuracy_transf_h = ((__h) * 0.01f) / Screen.height; //( old_h*0.01)/ new_size
+        acuracy_transf_w = ((referenceWidth) * 0.01f) / Screen.width; //( old_w*0.01)/ new_size 
+        acuracy_transf_h = ((referenceHeight) * 0.01f) / Screen.height; //( old_h*0.01)/ new_size
 
 
         screenSize = Mathf.Max(Screen.width, Screen.height);

@@ -110,12 +110,12 @@ public class Explorer3DSingleLevel : MonoBehaviour
             preload.SetActive(false);
         }
         //Pedido original 
-        float w = 1440;
-        float h = 2560;
+        float referenceWidth = 1440;
+        float referenceHeight = 2560;
         // Ratios of a 1440x2560 reference screen to the actual resolution, scaled by 0.01. For
         // example, a 720 px wide screen gives 1440*0.01/720 = 0.02.
-        acuracy_transf_w = w * 0.01f / Screen.width;
-        acuracy_transf_h = h * 0.01f / Screen.height;
+        acuracy_transf_w = referenceWidth * 0.01f / Screen.width;
+        acuracy_transf_h = referenceHeight * 0.01f / Screen.height;
         //End 
         screenSize = Mathf.Max(Screen.width, Screen.height);
         // Pan speed scales with venue area, so larger venues pan faster at the same zoom.

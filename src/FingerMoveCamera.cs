@@ -17,11 +17,11 @@ public class FingerMoveCamera : MonoBehaviour
 
         // Fixed 1440x2560 reference resolution. On a 1080-wide screen, acuracy_transf_w is 14.4 /
         // 1080, so one pixel of drag is about 0.0133 units.
-        float screenHeight = 1440;
-        float screenWidht = 2560;
+        float referenceWidth = 1440;
+        float referenceHeight = 2560;
 
-        acuracy_transf_w = (screenHeight * 0.01f) / Screen.width;
-        acuracy_transf_h = (screenWidht * 0.01f) / Screen.height;
+        acuracy_transf_w = (referenceWidth * 0.01f) / Screen.width;
+        acuracy_transf_h = (referenceHeight * 0.01f) / Screen.height;
 
 
         explorar_habilitado = true;
