@@ -125,10 +125,10 @@ public class Explorer3DMultiLevel : MonoBehaviour
         zoomDif = 50;
         rotatingGesture = false;
 
-        GameObject __preLoad = Utilities.findOnScene("Preload");
-        if (__preLoad)  
+        GameObject preload = Utilities.findOnScene("Preload");
+        if (preload)  
         {
-            __preLoad.SetActive(false);
+            preload.SetActive(false);
         }
         dataStarted = false;
        
@@ -234,13 +234,13 @@ public class Explorer3DMultiLevel : MonoBehaviour
         urlBigSurfaceLogo = persistent.GetComponent<SceneDataContainer>().dataBigSurface[sesionBigSurfaceId].company_logo_url;
         firstCoordinates = persistent.GetComponent<SceneDataContainer>().coordenadasOriginales;
 
-        string __sensorCompass = persistent.GetComponent<SceneDataContainer>().sensorCompass;
-        string __sensorGyro = persistent.GetComponent<SceneDataContainer>().sensorGyro;
+        string compass = persistent.GetComponent<SceneDataContainer>().sensorCompass;
+        string gyro = persistent.GetComponent<SceneDataContainer>().sensorGyro;
         lblCurrentBigSurfaceName.text = sesionNameBigSurface;
 
 
         // Sensor flags arrive as strings. Only "1" turns a sensor on.
-        if (__sensorCompass == "1")
+        if (compass == "1")
         {
             sensorCompass = true;
         }
@@ -249,7 +249,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
             sensorCompass = false;
         }
 
-        if (__sensorGyro == "1")
+        if (gyro == "1")
         {
             sensorGyro = true;
         }
@@ -625,11 +625,11 @@ public class Explorer3DMultiLevel : MonoBehaviour
                     // Pan speed is relative to screen size. A drag of 10% of the screen width in
                     // one frame counts as 1.0, so the same gesture feels alike on different
                     // resolutions.
-                    float __touchInflu = Screen.width * 0.1f;
-                    Debug.Log("Diagolan " + Screen.width + " TouchInflu " + __touchInflu);
+                    float touchInflu = Screen.width * 0.1f;
+                    Debug.Log("Diagolan " + Screen.width + " TouchInflu " + touchInflu);
 
-                    float percentTouchOfVerticalMove = -PosAnterior.y / __touchInflu;
-                    float percentTouchOfHorizontalMove = -PosAnterior.x / __touchInflu;
+                    float percentTouchOfVerticalMove = -PosAnterior.y / touchInflu;
+                    float percentTouchOfHorizontalMove = -PosAnterior.x / touchInflu;
                     Debug.Log("percentTouchOfVerticalMove " + percentTouchOfVerticalMove + " -PosAnterior.x " + -PosAnterior.x);
 
 
