@@ -422,56 +422,56 @@ public class Explorer3DMultiLevel : MonoBehaviour
 
     void showNearTooltip(bool hideOthersLevels)
     {
-        GameObject[] letreros = GameObject.FindGameObjectsWithTag("objetivo");
+        GameObject[] objetivos = GameObject.FindGameObjectsWithTag("objetivo");
         string LvlActual;
 
-        for (int i = 0; i < letreros.Length; i++)
+        for (int i = 0; i < objetivos.Length; i++)
         {
-            LvlActual = letreros[i].GetComponent<places_info>().level.ToString();
-            var idLetrero = letreros[i].name;
+            LvlActual = objetivos[i].GetComponent<places_info>().level.ToString();
+            var idLetrero = objetivos[i].name;
 
-            var sameLevel = letreros[i].GetComponent<places_info>().level == pisoActual;            
+            var sameLevel = objetivos[i].GetComponent<places_info>().level == pisoActual;            
          
             // A place marker and its sign are linked only by name: the sign is named marker name +
             // "_letrero" (see ubicarLetreros).
-            GameObject target = Utilities.findOnScene(letreros[i].name + "_letrero");
+            GameObject letrero = Utilities.findOnScene(objetivos[i].name + "_letrero");
             if (sameLevel)
             {
                 //Destructor comprobaciones
-                float distanceShowTooltip = Vector3.Distance(letreros[i].transform.position, user.transform.position);
+                float distanceShowTooltip = Vector3.Distance(objetivos[i].transform.position, user.transform.position);
 
                 // radioDetect is the distance, taken at startup, between DetectPlaceReference and
                 // the user, so moving that scene object sets the sign detection radius.
-                bool nearnArea = Vector3.Distance(letreros[i].transform.position, user.transform.position) < radioDetect;
+                bool nearnArea = Vector3.Distance(objetivos[i].transform.position, user.transform.position) < radioDetect;
 
                 if (nearnArea)
                 {                                      
-                    if (target != null)
+                    if (letrero != null)
                     {                     
                         
                         // The logo is requested at most once per sign. The flag is set even when
                         // SceneController is missing, so that request is not retried.
-                        if (!target.GetComponent<TooltipData>().solicitud_descarga)
+                        if (!letrero.GetComponent<TooltipData>().solicitud_descarga)
                         {
                             //Solicitando descarga Logo
                             GameObject instanceSceneControllerObject = Utilities.findOnScene("SceneController");
                             if (instanceSceneControllerObject)
                             {
-                                instanceSceneControllerObject.GetComponent<RoleScene>().dowloadImgPlaceLogoExterna(letreros[i].name, "logo",
-                                target.GetComponent<TooltipData>().url_logo);
+                                instanceSceneControllerObject.GetComponent<RoleScene>().dowloadImgPlaceLogoExterna(objetivos[i].name, "logo",
+                                letrero.GetComponent<TooltipData>().url_logo);
                             }
                             else {
                                 Debug.LogError("Objeto no encontrado");
                             }
                             
-                            target.GetComponent<TooltipData>().solicitud_descarga = true;
+                            letrero.GetComponent<TooltipData>().solicitud_descarga = true;
                         }
 
                         
 
-                        Transform ball = target.transform.Find("globo");
-                        Transform lbl = target.transform.Find("lbl");
-                        Transform container_logo = target.transform.Find("logo_container");
+                        Transform ball = letrero.transform.Find("globo");
+                        Transform lbl = letrero.transform.Find("lbl");
+                        Transform container_logo = letrero.transform.Find("logo_container");
 
 
 
@@ -483,12 +483,12 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 }
                 else
                 {
-                    if (target != null)
+                    if (letrero != null)
                     {                      
 
-                        Transform ball = target.transform.Find("globo");
-                        Transform lbl = target.transform.Find("lbl");
-                        Transform container_logo = target.transform.Find("logo_container");
+                        Transform ball = letrero.transform.Find("globo");
+                        Transform lbl = letrero.transform.Find("lbl");
+                        Transform container_logo = letrero.transform.Find("logo_container");
                         container_logo.GetComponent<MeshRenderer>().enabled = false;
                         ball.GetComponent<SpriteRenderer>().enabled = false;
                         lbl.GetComponent<MeshRenderer>().enabled = false;
@@ -502,12 +502,12 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 if (hideOthersLevels)
                 {
 
-                    if (target != null)
+                    if (letrero != null)
                     {
                       
-                        Transform ball = target.transform.Find("globo");
-                        Transform lbl = target.transform.Find("lbl");
-                        Transform container_logo = target.transform.Find("logo_container");
+                        Transform ball = letrero.transform.Find("globo");
+                        Transform lbl = letrero.transform.Find("lbl");
+                        Transform container_logo = letrero.transform.Find("logo_container");
                         container_logo.GetComponent<MeshRenderer>().enabled = false;
                         ball.GetComponent<SpriteRenderer>().enabled = false;
                         lbl.GetComponent<MeshRenderer>().enabled = false;
@@ -620,7 +620,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
                     initialRotationEuler = Vector3.zero;
                     rotatingGesture = false;
 
-                    Vector3 PosAnterior = Input.GetTouch(0).deltaPosition;
+                    Vector3 touchDeltaPosition = Input.GetTouch(0).deltaPosition;
 
                     // Pan speed is relative to screen size. A drag of 10% of the screen width in
                     // one frame counts as 1.0, so the same gesture feels alike on different
@@ -628,9 +628,9 @@ public class Explorer3DMultiLevel : MonoBehaviour
                     float touchInflu = Screen.width * 0.1f;
                     Debug.Log("Diagolan " + Screen.width + " TouchInflu " + touchInflu);
 
-                    float percentTouchOfVerticalMove = -PosAnterior.y / touchInflu;
-                    float percentTouchOfHorizontalMove = -PosAnterior.x / touchInflu;
-                    Debug.Log("percentTouchOfVerticalMove " + percentTouchOfVerticalMove + " -PosAnterior.x " + -PosAnterior.x);
+                    float percentTouchOfVerticalMove = -touchDeltaPosition.y / touchInflu;
+                    float percentTouchOfHorizontalMove = -touchDeltaPosition.x / touchInflu;
+                    Debug.Log("percentTouchOfVerticalMove " + percentTouchOfVerticalMove + " -PosAnterior.x " + -touchDeltaPosition.x);
 
 
                     float verticalMove60_ = 50 * percentTouchOfVerticalMove;
@@ -740,7 +740,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 // be laid out so that this distance grows along the route.
                 float distCamaraObj1_ = Vector3.Distance(posCamara, cm_objet_transform.transform.position);
                 float distObj1_Obj2_ = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position);
-                float distObj2_Obj3_ = distObj1_Obj2_ + Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position);
+                float distObj1_Obj2_Obj3_ = distObj1_Obj2_ + Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position);
                 float distFalsa = 0;
                 //Primera parte de la curva
                 if (distCamaraObj1_ <= distObj1_Obj2_)
@@ -843,7 +843,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 // cm_objet_transform, 100 at cm_objet_transform_3. Single-finger pan speed and
                 // sign scale both read it, so panning gets faster and signs get bigger the further
                 // the camera is along the route.
-                zoomDif = (distFalsa * 100 / distObj2_Obj3_);
+                zoomDif = (distFalsa * 100 / distObj1_Obj2_Obj3_);
 
                 Debug.Log("Por recorrido " + zoomDif);
 
@@ -883,9 +883,9 @@ public class Explorer3DMultiLevel : MonoBehaviour
 
     private void calculateLevelOfPlaces()
     {
-        GameObject[] letreros = GameObject.FindGameObjectsWithTag("objetivo");
+        GameObject[] objetivos = GameObject.FindGameObjectsWithTag("objetivo");
         int levelByPlace = 0;
-        for (int i = 0; i < letreros.Length; i++)
+        for (int i = 0; i < objetivos.Length; i++)
         {
             levelByPlace = 0;
             // A sign's floor is the first pair of pos_N / pos_N+1 markers whose heights bracket
@@ -901,9 +901,9 @@ public class Explorer3DMultiLevel : MonoBehaviour
                     GameObject posLevelReferenceFirstV = levelsConteiner.transform.Find("pos_" + infolevel).gameObject;
                     GameObject posLevelReferenceSecondV = levelsConteiner.transform.Find("pos_" + (infolevel + 1)).gameObject;
          
-                    var outlevelFirstV = letreros[i].transform.position.y > posLevelReferenceFirstV.transform.position.y;
+                    var outlevelFirstV = objetivos[i].transform.position.y > posLevelReferenceFirstV.transform.position.y;
                
-                    var outlevelSecondV = letreros[i].transform.position.y < posLevelReferenceSecondV.transform.position.y;
+                    var outlevelSecondV = objetivos[i].transform.position.y < posLevelReferenceSecondV.transform.position.y;
                    
                     bool outlevel = (outlevelFirstV && outlevelSecondV);
                 
@@ -919,7 +919,7 @@ public class Explorer3DMultiLevel : MonoBehaviour
                 }
 
             }
-            letreros[i].GetComponent<places_info>().level = levelByPlace;
+            objetivos[i].GetComponent<places_info>().level = levelByPlace;
 
         }
     }
