@@ -784,18 +784,18 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                                 // Vector2.Angle gives no sign; the sign comes from the z of the
                                 // cross product, and angles of 3 degrees or less are ignored to
                                 // filter jitter.
-                                float signedAngle = Vector2.Angle(startVector, currentVector);
+                                float angle = Vector2.Angle(startVector, currentVector);
                                 Vector3 crossProduct = Vector3.Cross(startVector, currentVector);
 
-                                if (signedAngle > rotAngleMinimum)
+                                if (angle > rotAngleMinimum)
                                 {
                                     if (crossProduct.z > 0)
                                     {
-                                        user.transform.rotation = Quaternion.Euler(new Vector3(initialRotationEuler.x, (initialRotationEuler.y + signedAngle), initialRotationEuler.z));
+                                        user.transform.rotation = Quaternion.Euler(new Vector3(initialRotationEuler.x, (initialRotationEuler.y + angle), initialRotationEuler.z));
                                     }
                                     else if (crossProduct.z < 0)
                                     {
-                                        user.transform.rotation = Quaternion.Euler(new Vector3(initialRotationEuler.x, (initialRotationEuler.y - signedAngle), initialRotationEuler.z));
+                                        user.transform.rotation = Quaternion.Euler(new Vector3(initialRotationEuler.x, (initialRotationEuler.y - angle), initialRotationEuler.z));
                                     }
                                 }
                             }
@@ -841,8 +841,8 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                             float percent = (i_to_f * 100f) / total;
                             float deltaValues = (cm_objet_transform_2.transform.localRotation.eulerAngles.x - cm_objet_transform.transform.localRotation.eulerAngles.x);
                             float exact = (deltaValues * percent) / 100f;
-                            float finalValue = cm_objet_transform.transform.localRotation.eulerAngles.x;
-                            float moveNoSmoth = exact + finalValue;
+                            float baseRotationX = cm_objet_transform.transform.localRotation.eulerAngles.x;
+                            float moveNoSmoth = exact + baseRotationX;
                             Vector3 TargetScreenRotation = new Vector3(moveNoSmoth, 0f, 0f);
                             cameraPrincipal.transform.localRotation = Quaternion.Euler(TargetScreenRotation);
 
@@ -871,8 +871,8 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
 
                             float deltaValues = (cm_objet_transform_3.transform.localRotation.eulerAngles.x - cm_objet_transform_2.transform.localRotation.eulerAngles.x);
                             float exact = (deltaValues * percent) / 100f;
-                            float finalValue = cm_objet_transform_2.transform.localRotation.eulerAngles.x;
-                            float moveNoSmoth = exact + finalValue;
+                            float baseRotationX = cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+                            float moveNoSmoth = exact + baseRotationX;
                             Vector3 TargetScreenRotation = new Vector3(moveNoSmoth, 0f, 0f);
                             cameraPrincipal.transform.localRotation = Quaternion.Euler(TargetScreenRotation);
 
@@ -941,10 +941,10 @@ public class ExplorerSingleLevelMiverio : MonoBehaviour
                 {
                     if (!letreroGeneral.GetComponent<TooltipData>().solicitud_descarga)
                     {
-                        GameObject roleScene = CaldaRen.Utilities.findOnScene("SceneController");
-                        if (roleScene)
+                        GameObject sceneControllerObject = CaldaRen.Utilities.findOnScene("SceneController");
+                        if (sceneControllerObject)
                         {
-                            roleScene.GetComponent<RoleScene>().dowloadImgPlaceLogoExterna(objetivos[index].name, "logo", letreroGeneral.GetComponent<TooltipData>().url_logo);
+                            sceneControllerObject.GetComponent<RoleScene>().dowloadImgPlaceLogoExterna(objetivos[index].name, "logo", letreroGeneral.GetComponent<TooltipData>().url_logo);
                         }
                         else
                         {
