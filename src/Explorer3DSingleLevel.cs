@@ -794,9 +794,9 @@ public class Explorer3DSingleLevel : MonoBehaviour
             GameObject obj_letrero = Utilities.findOnScene(puntoGeoreferenciado[i].name + "_letrero");
 
             float distancia = Vector3.Distance(puntoGeoreferenciado[i].transform.position, user.transform.position);
-            bool res = (Vector3.Distance(puntoGeoreferenciado[i].transform.position, user.transform.position) < radioDetect);
+            bool isNear = (Vector3.Distance(puntoGeoreferenciado[i].transform.position, user.transform.position) < radioDetect);
 
-            if (res)
+            if (isNear)
             {
                 if (obj_letrero != null)
                 {
