@@ -126,12 +126,12 @@ public class ObtenerCoordenadaAr : MonoBehaviour
         }
         else
         {
-            double lat_ = Input.location.lastData.longitude;
-            double lon_ = Input.location.lastData.latitude;
+            double lon_ = Input.location.lastData.longitude;
+            double lat_ = Input.location.lastData.latitude;
             ubicar_AR ubicar = new ubicar_AR();
-            double[] coordenadas = ubicar.getXY(lat_, lon_);
-            longitu_OC = lon_;
-            latitud_OC = lat_;
+            double[] coordenadas = ubicar.getXY(lon_, lat_);
+            longitu_OC = lat_;
+            latitud_OC = lon_;
             usuario.position = new Vector3((float)coordenadas[1], 0, (-(float)coordenadas[0]));
         }
         habilitarSecuencia = true;
