@@ -46,8 +46,7 @@ public class ObtenerCoordenadaAr : MonoBehaviour
 
     public GameObject buscarObjetosEnLaEscena(string nombre)
     {
-        GameObject escenaCargada = GameObject.Find(nombre);
-        return escenaCargada;
+        return GameObject.Find(nombre);
     }
 
     private void refrescar()

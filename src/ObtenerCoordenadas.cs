@@ -46,9 +46,7 @@ public class ObtenerCoordenadas : MonoBehaviour {
 
     public GameObject buscarObjetosEnLaEscena(string nombre)
     {
-        GameObject obj;
-        obj = GameObject.Find(nombre);
-        return obj;
+        return GameObject.Find(nombre);
     }
 
     void refrescar()

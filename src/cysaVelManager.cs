@@ -210,8 +210,7 @@ public class cysaVelManager : MonoBehaviour {
 
     public GameObject buscarObjetosEnLaEscena(string nombre)
     {
-        GameObject space = GameObject.Find(nombre);
-        return space;
+        return GameObject.Find(nombre);
     }
 
     void Start_Construct()
