@@ -143,9 +143,9 @@ public class ObtenerCoordenadas : MonoBehaviour {
             longitud = Input.location.lastData.longitude;
             latitud = Input.location.lastData.latitude;
 
-            ubicar u = new ubicar();
+            ubicar ubicar = new ubicar();
             // getXY returns scene X in index 0 and scene Z in index 1; the marker keeps Y at 0.
-            double[] codenadas = u.getXY(longitud, latitud);
+            double[] codenadas = ubicar.getXY(longitud, latitud);
 
             // These fields are filled crosswise: longitu_OC gets the latitude and latitud_OC gets
             // the longitude.
