@@ -100,8 +100,7 @@ public class Ubicar_Dalveza : MonoBehaviour
 
     private double aRadianes(double grado)
     {
-        double radian = Mathf.Deg2Rad * grado;
-        return radian;
+        return Mathf.Deg2Rad * grado;
     }
 
     private double Cos(double dato)

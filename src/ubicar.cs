@@ -62,9 +62,7 @@ public class ubicar : MonoBehaviour {
         double coordX = reducirCoord(x1);
         double coordY = reducirCoord(y1);
 
-       double[] xy1 = {coordX , coordY};
-        
-        return xy1;
+        return new double[] {coordX , coordY};
     }
 
     public double reducirCoord(string coord)

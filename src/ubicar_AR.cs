@@ -93,8 +93,7 @@ public class ubicar_AR : MonoBehaviour
 
     private double aRadianes(double grado)
     {
-        double radian = Mathf.Deg2Rad * grado;
-        return radian;
+        return Mathf.Deg2Rad * grado;
     }
 
     private double Cos(double dato)
