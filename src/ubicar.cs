@@ -57,20 +57,20 @@ public class ubicar : MonoBehaviour {
         x = E * V * (1 + C / 3) + 500000;
         y = N * V * (1 + C) + Ba ;
         
-        string x1 = x.ToString(CultureInfo.InvariantCulture);
-        string y1 = y.ToString(CultureInfo.InvariantCulture);
-        double coordX = reducirCoord(x1);
-        double coordY = reducirCoord(y1);
+        string xString = x.ToString(CultureInfo.InvariantCulture);
+        string yString = y.ToString(CultureInfo.InvariantCulture);
+        double coordX = reducirCoord(xString);
+        double coordY = reducirCoord(yString);
 
         return new double[] {coordX , coordY};
     }
 
     public double reducirCoord(string coord)
     {
-        string _coord = coord.Substring(3,8);
-        string _coord2 = _coord.Replace(".", string.Empty);
-        string _coord3 = _coord2.Insert(2,".");
-        return  double.Parse(_coord3, CultureInfo.InvariantCulture);
+        string recorte = coord.Substring(3,8);
+        string sinPunto = recorte.Replace(".", string.Empty);
+        string conPunto = sinPunto.Insert(2,".");
+        return  double.Parse(conPunto, CultureInfo.InvariantCulture);
     }
 
     private double aRadianes(double grado)

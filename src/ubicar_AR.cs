@@ -85,10 +85,10 @@ public class ubicar_AR : MonoBehaviour
 
     public double reducirCoord(string coord)
     {
-        string xStringResult = coord.Substring(2, 7);
-        string uacx = xStringResult.Replace(".", string.Empty);
-        string aucx2 = uacx.Insert(5, ".");
-        return double.Parse(aucx2, CultureInfo.InvariantCulture);
+        string recorte = coord.Substring(2, 7);
+        string sinPunto = recorte.Replace(".", string.Empty);
+        string conPunto = sinPunto.Insert(5, ".");
+        return double.Parse(conPunto, CultureInfo.InvariantCulture);
     }
 
     private double aRadianes(double grado)
