@@ -12,6 +12,6 @@ public class CompassTest : MonoBehaviour {
 	{
 		// Heading is negated so the arrow turns against the device rotation and keeps pointing the
 		// same world direction.
-		row.transform.rotation = Quaternion.Euler(0, -Input.compass.trueHeading, 0);
+		row.rotation = Quaternion.Euler(0, -Input.compass.trueHeading, 0);
 	}
 }

@@ -110,9 +110,9 @@ public class VrManager : MonoBehaviour {
         {
             if (gyro)
             {   // rotación de la imagengn
-                t_us.transform.rotation = Input.gyro.attitude;
-                t_us.transform.Rotate(0f, 0f, 180f, Space.Self);
-                t_us.transform.Rotate(90f, 180f, 0f, Space.World);
+                t_us.rotation = Input.gyro.attitude;
+                t_us.Rotate(0f, 0f, 180f, Space.Self);
+                t_us.Rotate(90f, 180f, 0f, Space.World);
                 // The first yaw becomes the reference, so angle is measured from where the user
                 // started looking.
                 if (referenciaInicial)
@@ -139,8 +139,8 @@ public class VrManager : MonoBehaviour {
 
                     // Yaw turns around world up and pitch around the local axis, so the horizon
                     // stays level.
-                    t_us.transform.Rotate(0f, currentTouch.x * (acuracy_transf_w * 20), 0f, Space.World); // Y - Eje y +-
-                    t_us.transform.Rotate(-currentTouch.y * (acuracy_transf_h * 20), 0f, 0f, Space.Self); // X - Eje x +-
+                    t_us.Rotate(0f, currentTouch.x * (acuracy_transf_w * 20), 0f, Space.World); // Y - Eje y +-
+                    t_us.Rotate(-currentTouch.y * (acuracy_transf_h * 20), 0f, 0f, Space.Self); // X - Eje x +-
 
                     //Detect angle
                     angle = Mathf.DeltaAngle(referencia, t_us.eulerAngles.y);
