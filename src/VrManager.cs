@@ -178,9 +178,7 @@ public class VrManager : MonoBehaviour {
         // Starts as a 1x1 texture that LoadImageIntoTexture resizes to the downloaded image.
         Texture2D texture = new Texture2D(1, 1);
         // Http request
-		string url = _url_image;
-
-        WWW www = new WWW(url);
+        WWW www = new WWW(_url_image);
         // Waits until the download finishes; errors are not checked before loading.
         yield return www;
         www.LoadImageIntoTexture(texture);
