@@ -55,32 +55,32 @@ public class VideoTextureExplorer : MonoBehaviour
             gameObject.transform.eulerAngles = new Vector3(0, 0, -90);
         }
 
-        float height = 0;
-        float width = 0;
+        float baseWidth = 0;
+        float baseHeight = 0;
 
         if (webCamTexture.videoRotationAngle == 90 || webCamTexture.videoRotationAngle == 270)
         {
-            height = gameObject.transform.localScale.y;
-            width = gameObject.transform.localScale.x;
+            baseWidth = gameObject.transform.localScale.y;
+            baseHeight = gameObject.transform.localScale.x;
         }
         else if (webCamTexture.videoRotationAngle == 0 || webCamTexture.videoRotationAngle == 180)
         {
-            height = gameObject.transform.localScale.x;
-            width = gameObject.transform.localScale.y;
+            baseWidth = gameObject.transform.localScale.x;
+            baseHeight = gameObject.transform.localScale.y;
         }
 
-        float widthRatio = Screen.width / height;
-        float heightRatio = Screen.height / width;
+        float widthRatio = Screen.width / baseWidth;
+        float heightRatio = Screen.height / baseHeight;
 
         // The orthographic size is set from whichever side limits the fit, so the quad fills the
         // screen on that axis.
         if (widthRatio < heightRatio)
         {
-            Camera.main.orthographicSize = height * Screen.height / Screen.width / 2;
+            Camera.main.orthographicSize = baseWidth * Screen.height / Screen.width / 2;
         }
         else
         {
-            Camera.main.orthographicSize = width / 2;
+            Camera.main.orthographicSize = baseHeight / 2;
         }
 
     }
