@@ -25,14 +25,14 @@ public class radioDetectDalveza : MonoBehaviour
                     SceneController.GetComponent<RoleScene>().dowloadImgPlaceLogoExterna(coll.name, "logo", globo_text.GetComponent<TooltipData>().url_logo);
                     globo_text.GetComponent<TooltipData>().solicitud_descarga = true;
                 }
-                Transform gobtx = globo_text.transform.Find("globo");
-                Transform lblgbt = globo_text.transform.Find("lbl");
-                Transform ws = globo_text.transform.Find("cola");
-                Transform logoGbt = globo_text.transform.Find("logo_container");
-                logoGbt.GetComponent<MeshRenderer>().enabled = true;
-                ws.GetComponent<SpriteRenderer>().enabled = true;
-                gobtx.GetComponent<SpriteRenderer>().enabled = true;
-                lblgbt.GetComponent<MeshRenderer>().enabled = true;
+                Transform globo = globo_text.transform.Find("globo");
+                Transform label3d = globo_text.transform.Find("lbl");
+                Transform cola = globo_text.transform.Find("cola");
+                Transform container_logo = globo_text.transform.Find("logo_container");
+                container_logo.GetComponent<MeshRenderer>().enabled = true;
+                cola.GetComponent<SpriteRenderer>().enabled = true;
+                globo.GetComponent<SpriteRenderer>().enabled = true;
+                label3d.GetComponent<MeshRenderer>().enabled = true;
             }
         }
     }
@@ -50,14 +50,14 @@ public class radioDetectDalveza : MonoBehaviour
             GameObject globo_text = GameObject.Find(coll.name + "_letrero");
             if (globo_text != null)
             {
-                Transform gobtx = globo_text.transform.Find("globo");
-                Transform lblgbt = globo_text.transform.Find("lbl");
-                Transform ws = globo_text.transform.Find("cola");
-                Transform logoGbt = globo_text.transform.Find("logo_container");
-                logoGbt.GetComponent<MeshRenderer>().enabled = false;
-                ws.GetComponent<SpriteRenderer>().enabled = false;
-                gobtx.GetComponent<SpriteRenderer>().enabled = false;
-                lblgbt.GetComponent<MeshRenderer>().enabled = false;
+                Transform globo = globo_text.transform.Find("globo");
+                Transform label3d = globo_text.transform.Find("lbl");
+                Transform cola = globo_text.transform.Find("cola");
+                Transform container_logo = globo_text.transform.Find("logo_container");
+                container_logo.GetComponent<MeshRenderer>().enabled = false;
+                cola.GetComponent<SpriteRenderer>().enabled = false;
+                globo.GetComponent<SpriteRenderer>().enabled = false;
+                label3d.GetComponent<MeshRenderer>().enabled = false;
             }
         }
     }
