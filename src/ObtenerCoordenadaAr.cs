@@ -31,7 +31,7 @@ public class ObtenerCoordenadaAr : MonoBehaviour
         btn_reintentar_ser.gameObject.SetActive(false);
         btn_cancelar_ser.gameObject.SetActive(false);
         coordenadas_deshabilitada = false;
-        msg_pop_up.gameObject.SetActive(false);
+        msg_pop_up.SetActive(false);
 
 
 
@@ -86,7 +86,7 @@ public class ObtenerCoordenadaAr : MonoBehaviour
         habilitarSecuencia = false;
         if (!Input.location.isEnabledByUser)
         {
-            msg_pop_up.gameObject.SetActive(true);
+            msg_pop_up.SetActive(true);
             btn_reintentar_ser.gameObject.SetActive(false);
             btn_cancelar_ser.gameObject.SetActive(false);
             btn_reintentar.gameObject.SetActive(true);
@@ -107,7 +107,7 @@ public class ObtenerCoordenadaAr : MonoBehaviour
 
         if (tiempoMaximoDeEspera < 1)
         {
-            msg_pop_up.gameObject.SetActive(true);
+            msg_pop_up.SetActive(true);
             btn_reintentar_ser.gameObject.SetActive(false);
             btn_cancelar_ser.gameObject.SetActive(false);
             btn_reintentar_ser.gameObject.SetActive(true);
@@ -140,7 +140,7 @@ public class ObtenerCoordenadaAr : MonoBehaviour
 
     public void Reintentar()
     {
-        msg_pop_up.gameObject.SetActive(false);
+        msg_pop_up.SetActive(false);
         StartCoroutine(Conectar());
     }
 }
