@@ -128,8 +128,8 @@ public class cysaVelManager : MonoBehaviour {
         ubicacion_default = buscarObjetosEnLaEscena("ubicacion_default").GetComponent<Transform>();
         // The GPS marker starts at the default location, keeping its own height, until
         // Start_Construct places it from the original coordinates.
-        t_gps_loc.transform.position = new Vector3(0,t_gps_loc.position.y,0);
-        t_gps_loc.transform.position = new Vector3(ubicacion_default.position.x, t_gps_loc.position.y, ubicacion_default.position.z);
+        t_gps_loc.position = new Vector3(0,t_gps_loc.position.y,0);
+        t_gps_loc.position = new Vector3(ubicacion_default.position.x, t_gps_loc.position.y, ubicacion_default.position.z);
 
         vistaresuelta = true;
 
@@ -221,9 +221,9 @@ public class cysaVelManager : MonoBehaviour {
         // element 0 becomes world Z. The same mapping is used for the navigator, the location
         // marker and the adjustment arrows, so all three start on the same point.
         nav_navegante.transform.position = new Vector3((float)cordenadas_Tranf[1], nav_navegante.transform.position.y, (float)-cordenadas_Tranf[0]);
-        t_gps_loc.transform.position = new Vector3((float)cordenadas_Tranf[1], t_gps_loc.transform.position.y, (float)-cordenadas_Tranf[0]);
+        t_gps_loc.position = new Vector3((float)cordenadas_Tranf[1], t_gps_loc.position.y, (float)-cordenadas_Tranf[0]);
         
-        obj_flechas_ajuste_usuario.transform.position = new Vector3((float)cordenadas_Tranf[1], t_gps_loc.transform.position.y, (float)-cordenadas_Tranf[0]);
+        obj_flechas_ajuste_usuario.transform.position = new Vector3((float)cordenadas_Tranf[1], t_gps_loc.position.y, (float)-cordenadas_Tranf[0]);
 
         Debug.Log("x " + (float)cordenadas_Tranf[1] + " y" + -(float)cordenadas_Tranf[0]);
         
@@ -254,9 +254,9 @@ public class cysaVelManager : MonoBehaviour {
         ajusteManualUsuario = false;
 
 
-        ui_bar_controller.gameObject.SetActive(false);
-        ui_panel_ajuste_usuario.gameObject.SetActive(true);
-        ui_ajuste_usuario.gameObject.SetActive(false);
+        ui_bar_controller.SetActive(false);
+        ui_panel_ajuste_usuario.SetActive(true);
+        ui_ajuste_usuario.SetActive(false);
 
         btn_back.onClick.AddListener(delegate () {
             Exit();
@@ -368,8 +368,8 @@ public class cysaVelManager : MonoBehaviour {
             nav_navegante.transform.localPosition = pos;
             nav_navegante.transform.localRotation = ro;
 
-            t_gps_loc.transform.localPosition = pos;
-            t_gps_loc.transform.localRotation = ro;
+            t_gps_loc.localPosition = pos;
+            t_gps_loc.localRotation = ro;
         }
 
             if (Input.GetKeyDown(KeyCode.Escape))
@@ -394,8 +394,8 @@ public class cysaVelManager : MonoBehaviour {
 
                 // Turning the agent off and on again after moving its transform makes it bind to
                 // the NavMesh at the new position.
-                nav_navegante.GetComponent<NavMeshAgent>().enabled = false;
-                nav_navegante.GetComponent<NavMeshAgent>().enabled = true;
+                nav_navegante.enabled = false;
+                nav_navegante.enabled = true;
             }
 
             if (estado_principal_recorrido && nav_navegante.isOnNavMesh)
@@ -512,7 +512,7 @@ public class cysaVelManager : MonoBehaviour {
         LineRenderer line_dibu = linerender.GetComponent<LineRenderer>();
         if (line_dibu == null)
         {
-            line_dibu = linerender.gameObject.AddComponent<LineRenderer>();
+            line_dibu = linerender.AddComponent<LineRenderer>();
             line_dibu.material = mat_linea;
             line_dibu.SetWidth(0.3f, 0.3f);
             // The points are given as local positions under the line object, so the line moves
@@ -746,8 +746,8 @@ public class cysaVelManager : MonoBehaviour {
             {
                 Transform text = letreros[i].transform.Find("lbl");
                 Transform back = letreros[i].transform.Find("globo");
-                text.transform.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
-                back.transform.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
+                text.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
+                back.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
             }
         }
 
@@ -802,35 +802,35 @@ public class cysaVelManager : MonoBehaviour {
 
     public void panelDesicionAjusteUsuario(bool aceptar)
     {
-        ui_panel_ajuste_usuario.gameObject.SetActive(false);
+        ui_panel_ajuste_usuario.SetActive(false);
         if (aceptar)
         {
             GetComponent<ObtenerCoordenadasDalveza>().deshabilitar_coordenadas = true;
             // Records where the GPS marker was when adjustment began. ajusteTerminadoFalse goes
             // back to this position if the user cancels.
-            v3_posicion_inicial = t_gps_loc.transform.localPosition;
+            v3_posicion_inicial = t_gps_loc.localPosition;
             Debug.Log("pos ini es 1" + v3_posicion_inicial);
             
             // Both agents are disabled while they are moved, so that the NavMeshAgent does not
             // pull them back to their old NavMesh position.
-            nav_navegante.GetComponent<NavMeshAgent>().enabled = false;
+            nav_navegante.enabled = false;
             obj_flechas_ajuste_usuario.GetComponent<NavMeshAgent>().enabled = false;
             Debug.Log("pos nav es 2" + nav_navegante.transform.localPosition);
             nav_navegante.transform.position = v3_posicion_inicial;
             obj_flechas_ajuste_usuario.transform.localPosition = v3_posicion_inicial;
             Debug.Log("pos nav es 3" + nav_navegante.transform.localPosition);
-            nav_navegante.GetComponent<NavMeshAgent>().enabled = true;
+            nav_navegante.enabled = true;
 
             obj_flechas_ajuste_usuario.GetComponent<NavMeshAgent>().enabled = true;
             Debug.Log("pos nav es 4" + nav_navegante.transform.localPosition);
-            ui_ajuste_usuario.gameObject.SetActive(true);
+            ui_ajuste_usuario.SetActive(true);
 
             situarFlechasAjuste();
             ajusteManualUsuario = true;
 
 
             Sprite icono_mueve = Resources.Load<Sprite>("UI/ui_ruta/ico_mover");
-            img_icon_alert.GetComponent<Image>().sprite = icono_mueve;
+            img_icon_alert.sprite = icono_mueve;
             lbl_direccion.text = "              Fija tu <color=#00B4BDFF><b>Ubicación</b></color>     ";
 
         }
@@ -866,14 +866,14 @@ public class cysaVelManager : MonoBehaviour {
         // On confirm, the stored start is overwritten with the marker's position, which now
         // matches the adjusted arrows. Automatic coordinate updates stay disabled, so the manual
         // position is not overwritten.
-        v3_posicion_inicial = t_gps_loc.transform.localPosition;
+        v3_posicion_inicial = t_gps_loc.localPosition;
         ui_bar_controller.SetActive(true);
         construido = true;
         vistaresuelta = false;
         GetComponent<ObtenerCoordenadasDalveza>().deshabilitar_coordenadas = true;
 
         Sprite icono_direccion = Resources.Load<Sprite>("UI/ui_ruta/ico_direccion");
-        img_icon_alert.GetComponent<Image>().sprite = icono_direccion;
+        img_icon_alert.sprite = icono_direccion;
         lbl_direccion.text = "              Ruta hacia: <color=#00B4BDFF><b>" + nombre_local + "</b></color>     ";
         
     }
@@ -889,14 +889,14 @@ public class cysaVelManager : MonoBehaviour {
         ui_bar_controller.SetActive(true);
         ui_ajuste_usuario.SetActive(false);
         Debug.Log("posicion inicial " + v3_posicion_inicial);
-        nav_navegante.GetComponent<NavMeshAgent>().enabled = false;
+        nav_navegante.enabled = false;
         nav_navegante.transform.localPosition = v3_posicion_inicial;
-        nav_navegante.GetComponent<NavMeshAgent>().enabled = true;
-        t_gps_loc.transform.localPosition = v3_posicion_inicial;
+        nav_navegante.enabled = true;
+        t_gps_loc.localPosition = v3_posicion_inicial;
         construido = true;
         vistaresuelta = false;
         Sprite icono_direccion = Resources.Load<Sprite>("UI/ui_ruta/ico_direccion");
-        img_icon_alert.GetComponent<Image>().sprite = icono_direccion;
+        img_icon_alert.sprite = icono_direccion;
         lbl_direccion.text = "              Ruta hacia: <color=#00B4BDFF><b>" + nombre_local + "</b></color>     ";
     }
 
