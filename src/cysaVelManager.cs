@@ -634,7 +634,7 @@ public class cysaVelManager : MonoBehaviour {
             GameObject objetivo2 = GameObject.Find(locales_incializacion_[z].datos_lugar.place_id + "_2");
             if (objetivo != null)
             {
-                GameObject letrero = Instantiate(prefab_letreros) as GameObject;
+                GameObject letrero = Instantiate(prefab_letreros);
                 letrero.transform.parent = objetivo.transform.parent;
                 letrero.transform.localScale = new Vector3(1.5F, 1.5F, 1.5F);
                 // The sign sits above the store object at a fixed local height of 12.84, under the
@@ -663,7 +663,7 @@ public class cysaVelManager : MonoBehaviour {
 
             if (objetivo2 != null)
             {
-                GameObject letrero = Instantiate(prefab_letreros) as GameObject;
+                GameObject letrero = Instantiate(prefab_letreros);
                 letrero.transform.parent = objetivo2.transform.parent;
                 letrero.transform.localScale = new Vector3(1.5F, 1.5F, 1.5F);
                 letrero.transform.localPosition = new Vector3(objetivo2.transform.localPosition.x, 12.84F, objetivo2.transform.localPosition.z);
