@@ -77,11 +77,11 @@ public class cysaVelManager : MonoBehaviour {
         locales_de_dalveza = dataTransfer.GetComponent<SceneDataContainer>().dataBigSurface[dataTransfer.GetComponent<SceneDataContainer>().sesion_big_surface_id].placesOfThisBigSurface;
         local = dataTransfer.GetComponent<SceneDataContainer>().local_objetivo_dalveza;
 
-        string compross = dataTransfer.GetComponent<SceneDataContainer>().sensorCompass;
+        string tmp_compass = dataTransfer.GetComponent<SceneDataContainer>().sensorCompass;
 
         // The compass flag is passed as the string "1"; any other value, null included, is read as
         // "no compass sensor".
-        if (compross == "1")
+        if (tmp_compass == "1")
         {
             sensorCompass = true;
         }
@@ -191,8 +191,8 @@ public class cysaVelManager : MonoBehaviour {
         Debug.Log("Estoy buscando " + local);
         // The target store must exist in the scene under its place id. If it does not, the app
         // returns to the host activity without going on into Start_Construct.
-        GameObject open = GameObject.Find(string.Empty + local);
-        if (open == null)
+        GameObject local_en_escena = GameObject.Find(string.Empty + local);
+        if (local_en_escena == null)
         {
             Debug.LogError("Deberia salirme");
             Exit();
@@ -339,24 +339,24 @@ public class cysaVelManager : MonoBehaviour {
         {
             if (Input.touchCount > 0)
             {
-                Vector3 touchPos = Input.GetTouch(0).deltaPosition;
+                Vector3 touchDelta = Input.GetTouch(0).deltaPosition;
                 if (sensorCompass)
                 {
                     // With a compass the arrows are dragged on both axes, in their own rotated
                     // frame. Without one, a single finger moves them forward and back, and two
                     // fingers turn them.
-                    obj_flechas_ajuste_usuario.transform.Translate(touchPos.x * (acuracy_transf_w * 10), 0, touchPos.y * (acuracy_transf_h * 10), Space.Self);
+                    obj_flechas_ajuste_usuario.transform.Translate(touchDelta.x * (acuracy_transf_w * 10), 0, touchDelta.y * (acuracy_transf_h * 10), Space.Self);
                 }
                 else
                 {
                     if (Input.touchCount == 1)
                     {
-                        obj_flechas_ajuste_usuario.transform.Translate(0, 0, touchPos.y * (acuracy_transf_w * 10), Space.Self);
+                        obj_flechas_ajuste_usuario.transform.Translate(0, 0, touchDelta.y * (acuracy_transf_w * 10), Space.Self);
                     }
                     
                     if (Input.touchCount == 2)
                     {
-                        obj_flechas_ajuste_usuario.transform.Rotate(0, touchPos.x * (acuracy_transf_w * 30), 0, Space.Self);
+                        obj_flechas_ajuste_usuario.transform.Rotate(0, touchDelta.x * (acuracy_transf_w * 30), 0, Space.Self);
                     }
                 }
             }
@@ -461,12 +461,12 @@ public class cysaVelManager : MonoBehaviour {
             Vector3 dis = objetivo_manejar.position - nav_navegante.transform.position;
             Vector3 dis_2 = objetivo_manejar_2.position - nav_navegante.transform.position;
 
-            float uno = dis.magnitude;
-            float dos = dis_2.magnitude;
+            float distancia_uno = dis.magnitude;
+            float distancia_dos = dis_2.magnitude;
 
             // Takes whichever entrance is closer in a straight line to the navigator. When the
             // distances are equal, the "_2" entrance wins.
-            if (uno < dos)
+            if (distancia_uno < distancia_dos)
             {
                 devolver_loc = objetivo_manejar;
                 Debug.Log("obj 1 elejido");
@@ -503,9 +503,9 @@ public class cysaVelManager : MonoBehaviour {
 
     }
 
-    private void AsignarObjetivo(Vector3 _obj)
+    private void AsignarObjetivo(Vector3 _destino)
     {
-        nav_navegante.SetDestination(_obj);
+        nav_navegante.SetDestination(_destino);
     }
 
     void DibujarCamino(GameObject[] puntosL) {
@@ -647,10 +647,10 @@ public class cysaVelManager : MonoBehaviour {
                 // The bubble's width grows with the text length at 0.043 per character, counting 5
                 // extra. A name of 10 characters plus an id of 3 gives (10+3+5)*0.043 = 0.774. The
                 // "_2" sign below shows the same label and takes the same width.
-                float size_transform_y = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + locales_incializacion_[z].datos_lugar.place_name_id.Length + 5) * 0.043f;
+                float size_transform_x = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + locales_incializacion_[z].datos_lugar.place_name_id.Length + 5) * 0.043f;
 
-                Transform glob_cmsf = letrero.transform.Find("globo");
-                glob_cmsf.localScale = new Vector2(size_transform_y, glob_cmsf.localScale.y);
+                Transform globo = letrero.transform.Find("globo");
+                globo.localScale = new Vector2(size_transform_x, globo.localScale.y);
                 letrero.tag = "letreros";
                 // The sign is named after the place id so that it can be found by name later. The
                 // tag "letreros" is what LookToCamTurn, rotarLetreros and OcultarLetreroFP search
@@ -671,10 +671,10 @@ public class cysaVelManager : MonoBehaviour {
                 Transform lbl = letrero.transform.Find("lbl");
                 lbl.GetComponent<TextMesh>().text = locales_incializacion_[z].datos_lugar.place_name_id + " " + locales_incializacion_[z].datos_sucursal.companysubsidiary_name;
 
-                float size_transform_y = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + locales_incializacion_[z].datos_lugar.place_name_id.Length + 5) * 0.043f;
+                float size_transform_x = (locales_incializacion_[z].datos_sucursal.companysubsidiary_name.Length + locales_incializacion_[z].datos_lugar.place_name_id.Length + 5) * 0.043f;
 
-                Transform glob_cmsf = letrero.transform.Find("globo");
-                glob_cmsf.localScale = new Vector2(size_transform_y, glob_cmsf.localScale.y);
+                Transform globo = letrero.transform.Find("globo");
+                globo.localScale = new Vector2(size_transform_x, globo.localScale.y);
 
                 letrero.tag = "letreros";
                 letrero.name = (locales_incializacion_[z].datos_lugar.place_id + "_2_letrero");
@@ -787,11 +787,11 @@ public class cysaVelManager : MonoBehaviour {
             }
             else if (Input.touchCount > 0)
             {
-                Vector3 touchPos = Input.GetTouch(0).deltaPosition;
+                Vector3 touchDelta = Input.GetTouch(0).deltaPosition;
                 // Without a compass sensor, a horizontal swipe turns the navigator by 30 times the
                 // scaled drag. With the factor of 0.02 on a 720-pixel-wide screen, that is 0.6
                 // degrees per pixel.
-                nav_navegante.transform.rotation = Quaternion.Euler(nav_navegante.transform.rotation.eulerAngles.x, nav_navegante.transform.rotation.eulerAngles.y + (touchPos.x * (acuracy_transf_w * 30)), nav_navegante.transform.rotation.eulerAngles.z);
+                nav_navegante.transform.rotation = Quaternion.Euler(nav_navegante.transform.rotation.eulerAngles.x, nav_navegante.transform.rotation.eulerAngles.y + (touchDelta.x * (acuracy_transf_w * 30)), nav_navegante.transform.rotation.eulerAngles.z);
             }
         }
    
