@@ -30,9 +30,9 @@ public class VrCameraController : MonoBehaviour {
         Debug.Log("Detener Unity desde android");
         // Needs the Android player at runtime; the Java classes do not exist in the editor.
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject aco = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-        unityPlayer.CallStatic("ReturnToMainActivity", aco);
+        unityPlayer.CallStatic("ReturnToMainActivity", currentActivity);
     }
 
 
