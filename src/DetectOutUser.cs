@@ -25,7 +25,7 @@ public class DetectOutUser : MonoBehaviour {
 		if (detectionIsEnabled && !usuario_dentro) 
 		{
 			// Only x and z are reset; y is kept so the marker stays on its current floor height.
-			t_gps_loc.transform.position =
+			t_gps_loc.position =
 				new Vector3 (ubicacion_default.position.x, 
 					t_gps_loc.position.y, ubicacion_default.position.z);
 

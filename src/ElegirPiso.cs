@@ -85,7 +85,7 @@ public class ElegirPiso : MonoBehaviour {
 				//Add item li to list level items list
 				levelsItems.Add (goItemSelectLevel.transform);
 				//Add to content view
-				goItemSelectLevel.transform.SetParent (scrollContent.transform);
+				goItemSelectLevel.transform.SetParent (scrollContent);
 				// SetParent keeps world scale by default, so the scale is reset to 1 under the
 				// canvas.
 				goItemSelectLevel.transform.localScale = new Vector3 (1,1, 1);
@@ -126,7 +126,7 @@ public class ElegirPiso : MonoBehaviour {
 		GetComponent<RoleScene> ().assingLevelDone (piso_actual);
 		// Hides the highlight of the chosen floor before the picker closes.
 		n_levels [piso_actual-1].GetComponent<MeshRenderer> ().enabled = false;
-		this_view.gameObject.SetActive (false);
+		this_view.SetActive (false);
 		estado_selector_de_pisos = false;
 	}
 
@@ -136,7 +136,7 @@ public class ElegirPiso : MonoBehaviour {
 	public void assingLevelDoneInRun(){
 		GetComponent<RoleScene> ().assingLevelDoneInRun (piso_actual);
 		n_levels [piso_actual-1].GetComponent<MeshRenderer> ().enabled = false;
-		this_view.gameObject.SetActive (false);
+		this_view.SetActive (false);
 		estado_selector_de_pisos = false;
 	}
 
@@ -147,10 +147,10 @@ public class ElegirPiso : MonoBehaviour {
 	public void toCorrectLevel(){
 
 		//Destroy all content
-		for (int x = 0; x < scrollContent.transform.childCount; x++) {
+		for (int x = 0; x < scrollContent.childCount; x++) {
 			// Destroy is deferred to end of frame, so old items still count as children during
 			// this rebuild.
-			Destroy (scrollContent.transform.GetChild (x).gameObject);
+			Destroy (scrollContent.GetChild (x).gameObject);
 		}
 		//Clear list
 		levelsItems.Clear();
@@ -190,7 +190,7 @@ public class ElegirPiso : MonoBehaviour {
 			//Add item li to list level items list
 			levelsItems.Add (goItemSelectLevel.transform);
 			//Add to content view
-			goItemSelectLevel.transform.SetParent (scrollContent.transform);
+			goItemSelectLevel.transform.SetParent (scrollContent);
 			goItemSelectLevel.transform.localScale = new Vector3 (1,1, 1);
 		}
 		btnSelectLevel.onClick.RemoveAllListeners ();
@@ -238,7 +238,7 @@ public class ElegirPiso : MonoBehaviour {
 		}
 		//Colocar nivel activo
 		n_levels [piso_actual-1].GetComponent<MeshRenderer> ().enabled = false;
-		shutter.sizeDelta = mostNearTransform.transform.GetComponent
+		shutter.sizeDelta = mostNearTransform.GetComponent
 			<RectTransform> ().sizeDelta;
 		piso_actual = mostNearTransform.GetComponent<DataItemSelectLevel> ().myLevel;
 		n_levels [piso_actual-1].GetComponent<MeshRenderer> ().enabled = true;
@@ -265,7 +265,7 @@ public class ElegirPiso : MonoBehaviour {
 
 		//Colocar nivel activo
 		n_levels[piso_actual-1].GetComponent<MeshRenderer>().enabled = false;
-		shutter.sizeDelta = objetive.transform.GetComponent<RectTransform> ().sizeDelta;
+		shutter.sizeDelta = objetive.GetComponent<RectTransform> ().sizeDelta;
 		piso_actual = objetive.GetComponent<DataItemSelectLevel> ().myLevel;
 		n_levels [piso_actual-1].GetComponent<MeshRenderer> ().enabled= true;
 	}

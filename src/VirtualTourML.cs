@@ -597,7 +597,7 @@ public class VirtualTourML : MonoBehaviour
 			{
 				headItemPlcaeCategory.SetActive(true);
 				errorListPanel.SetActive(false);
-				imgListCategoryErrorType.GetComponent<Image>().sprite = null;
+				imgListCategoryErrorType.sprite = null;
 				lblListCategoryErrorType.text = string.Empty;
 				refreshList = true;
 				loaderListMenuItem.SetActive(true);
@@ -793,9 +793,9 @@ public class VirtualTourML : MonoBehaviour
 
 			if(stateAR == true) // se activa la seccion para hacer realidad aumentada con el layer (ar_layer)
 			{
-				if (user_nav.gameObject.activeInHierarchy)
+				if (user_nav.activeInHierarchy)
 				{
-					user_nav.gameObject.SetActive(false);
+					user_nav.SetActive(false);
 					cameraPrincipal.transform.position = new Vector3(user_nav.transform.position.x, user_nav.transform.position.y, user_nav.transform.position.z);
 				}
 				camara360(); // Rendering del agugero donde se ve la cámara Background
@@ -805,9 +805,9 @@ public class VirtualTourML : MonoBehaviour
 			{
 				if (cameraFinish)
 				{
-					if (user_nav.gameObject.activeInHierarchy)
+					if (user_nav.activeInHierarchy)
 					{
-						user_nav.gameObject.SetActive(false);
+						user_nav.SetActive(false);
 						cameraPrincipal.transform.position = new Vector3(user_nav.transform.position.x, user_nav.transform.position.y, user_nav.transform.position.z);
 					}
 					if (!menuListIsOpen && !menuOpen)
@@ -816,14 +816,14 @@ public class VirtualTourML : MonoBehaviour
 					}
 				}
 			}
-			else if (!stateAR && !user_nav.gameObject.activeInHierarchy && !ajusteManualUsuario)
+			else if (!stateAR && !user_nav.activeInHierarchy && !ajusteManualUsuario)
 			{
 				pause = true;
 				PausePlay();
-				user_nav.gameObject.SetActive(true);
+				user_nav.SetActive(true);
 
-				cameraPrincipal.transform.localPosition = new Vector3(cm_objet_transform.transform.localPosition.x, cm_objet_transform.transform.localPosition.y, cm_objet_transform.transform.localPosition.z);
-				cameraPrincipal.transform.localRotation = Quaternion.Euler(cm_objet_transform.transform.localRotation.eulerAngles);
+				cameraPrincipal.transform.localPosition = new Vector3(cm_objet_transform.localPosition.x, cm_objet_transform.localPosition.y, cm_objet_transform.localPosition.z);
+				cameraPrincipal.transform.localRotation = Quaternion.Euler(cm_objet_transform.localRotation.eulerAngles);
 				init = true;
 			}
 
@@ -871,8 +871,8 @@ public class VirtualTourML : MonoBehaviour
 				coordLineasObj = new GameObject[2];
 				coordLineasObj[0] = new GameObject();
 				coordLineasObj[1] = new GameObject();
-				coordLineasObj[0].transform.position = new Vector3(nav_navegante.transform.position.x, objetivo_actual.transform.position.y, nav_navegante.transform.position.z); // recibe el pathnav out of navmesh, se deja asignado el mismo tanto para el x,y,z
-				coordLineasObj[1].transform.position = objetivo_actual.transform.position;
+				coordLineasObj[0].transform.position = new Vector3(nav_navegante.transform.position.x, objetivo_actual.position.y, nav_navegante.transform.position.z); // recibe el pathnav out of navmesh, se deja asignado el mismo tanto para el x,y,z
+				coordLineasObj[1].transform.position = objetivo_actual.position;
 
 				coordLineasObj[0].transform.SetParent(linerender.transform);
 				coordLineasObj[1].transform.SetParent(linerender.transform);
@@ -1151,7 +1151,7 @@ public class VirtualTourML : MonoBehaviour
 		{
 			if (myLine == null)
 			{
-				myLine = linerender.gameObject.AddComponent<LineRenderer>();
+				myLine = linerender.AddComponent<LineRenderer>();
 				myLine.material = mat_linea;
 				myLine.startWidth = 0.3f;
 				myLine.endWidth = 0.3f;
@@ -1339,10 +1339,10 @@ public class VirtualTourML : MonoBehaviour
 				tempGlobo.GetComponent<SpriteRenderer> ().material.color = roleScene.bannerColor; //Color del banner
 				tempTextMeshBanner.color = Utilities.setColorByBackGround(roleScene.bannerColor, tempTextMeshBanner);
 				Transform tempLogoContainer = banner.transform.Find ("logo_container");
-				Transform tempLogoContainerId = tempLogoContainer.transform.Find ("logo_container_id");
+				Transform tempLogoContainerId = tempLogoContainer.Find ("logo_container_id");
 
 				tempTextMeshBanner.transform.localPosition = Vector3.zero;
-				tempLogoContainer.transform.localPosition = Vector3.zero;
+				tempLogoContainer.localPosition = Vector3.zero;
 
 				tempGlobo.position = tempTextMeshBanner.GetComponent<Renderer> ().bounds.center;
 				// The balloon is stretched to fit the label's half-width plus room for the logo.
@@ -1350,13 +1350,13 @@ public class VirtualTourML : MonoBehaviour
 				// reserves twice the logo's width. The height gets 25% padding over the logo.
 				float tempStimeX = ((tempTextMeshBanner.GetComponent<Renderer> ().bounds.extents.x / tempGlobo.GetComponent<SpriteRenderer>().bounds.extents.x) + (((tempLogoContainer.GetComponent<Renderer> ().bounds.extents.x * 4) / (tempGlobo.GetComponent<SpriteRenderer>().bounds.extents.x * 2))));
 				float tempStimeY = tempLogoContainer.GetComponent<Renderer> ().bounds.extents.y / tempGlobo.GetComponent<SpriteRenderer>().bounds.extents.y;
-				tempGlobo.transform.localScale = new Vector3 (tempGlobo.transform.localScale.x * tempStimeX, tempGlobo.transform.localScale.y * (tempStimeY + (tempStimeY/4)), 1);
+				tempGlobo.localScale = new Vector3 (tempGlobo.localScale.x * tempStimeX, tempGlobo.localScale.y * (tempStimeY + (tempStimeY/4)), 1);
 
-				tempGlobo.transform.localPosition = Vector3.zero;
+				tempGlobo.localPosition = Vector3.zero;
 
-				tempLogoContainer.transform.Translate(new Vector3((tempGlobo.GetComponent<Renderer> ().bounds.size.x / 2) - (tempLogoContainer.GetComponent<Renderer> ().bounds.size.x / 1.5f), 0f, 0.2f), Space.Self);
+				tempLogoContainer.Translate(new Vector3((tempGlobo.GetComponent<Renderer> ().bounds.size.x / 2) - (tempLogoContainer.GetComponent<Renderer> ().bounds.size.x / 1.5f), 0f, 0.2f), Space.Self);
 
-				tempTextMeshBanner.transform.localPosition = tempLogoContainer.transform.localPosition;
+				tempTextMeshBanner.transform.localPosition = tempLogoContainer.localPosition;
 
 				tempTextMeshBanner.transform.Translate(new Vector3(-tempLogoContainer.GetComponent<Renderer>().bounds.size.x * 0.7f, 0f, 0), Space.Self);
 
@@ -1383,21 +1383,21 @@ public class VirtualTourML : MonoBehaviour
 				tempGlobo.GetComponent<SpriteRenderer> ().material.color = roleScene.bannerColor; //Color del banner
 				tempTextMeshBanner.color = Utilities.setColorByBackGround(roleScene.bannerColor, tempTextMeshBanner);
 				Transform tempLogoContainer = banner.transform.Find ("logo_container");
-				Transform tempLogoContainerId = tempLogoContainer.transform.Find ("logo_container_id");
+				Transform tempLogoContainerId = tempLogoContainer.Find ("logo_container_id");
 
 				tempTextMeshBanner.transform.localPosition = Vector3.zero;
-				tempLogoContainer.transform.localPosition = Vector3.zero;
+				tempLogoContainer.localPosition = Vector3.zero;
 
 				tempGlobo.position = tempTextMeshBanner.GetComponent<Renderer> ().bounds.center;
 				float tempStimeX = ((tempTextMeshBanner.GetComponent<Renderer> ().bounds.extents.x / tempGlobo.GetComponent<SpriteRenderer>().bounds.extents.x) + (((tempLogoContainer.GetComponent<Renderer> ().bounds.extents.x * 4) / (tempGlobo.GetComponent<SpriteRenderer>().bounds.extents.x * 2))));
 				float tempStimeY = tempLogoContainer.GetComponent<Renderer> ().bounds.extents.y / tempGlobo.GetComponent<SpriteRenderer>().bounds.extents.y;
-				tempGlobo.transform.localScale = new Vector3 (tempGlobo.transform.localScale.x * tempStimeX, tempGlobo.transform.localScale.y * (tempStimeY + (tempStimeY/4)), 1);
+				tempGlobo.localScale = new Vector3 (tempGlobo.localScale.x * tempStimeX, tempGlobo.localScale.y * (tempStimeY + (tempStimeY/4)), 1);
 
-				tempGlobo.transform.localPosition = Vector3.zero;
+				tempGlobo.localPosition = Vector3.zero;
 
-				tempLogoContainer.transform.Translate(new Vector3((tempGlobo.GetComponent<Renderer> ().bounds.size.x / 2) - (tempLogoContainer.GetComponent<Renderer> ().bounds.size.x / 1.5f), 0f, 0.2f), Space.Self);
+				tempLogoContainer.Translate(new Vector3((tempGlobo.GetComponent<Renderer> ().bounds.size.x / 2) - (tempLogoContainer.GetComponent<Renderer> ().bounds.size.x / 1.5f), 0f, 0.2f), Space.Self);
 
-				tempTextMeshBanner.transform.localPosition = tempLogoContainer.transform.localPosition;
+				tempTextMeshBanner.transform.localPosition = tempLogoContainer.localPosition;
 
 				tempTextMeshBanner.transform.Translate(new Vector3(-tempLogoContainer.GetComponent<Renderer>().bounds.size.x * 0.7f, 0f, 0), Space.Self);
 
@@ -1465,8 +1465,8 @@ public class VirtualTourML : MonoBehaviour
 				Transform tempSprite = OUTDoorPatches [i].transform.Find ("globo");
 				// Banners are turned 180 degrees about Y every frame so their text reads correctly
 				// from the camera's side.
-				tempTextMeshBanner.transform.localRotation = Quaternion.Euler (new Vector3 (0, -180f, 0));
-				tempSprite.transform.localRotation = Quaternion.Euler (new Vector3 (0, -180f, 0));
+				tempTextMeshBanner.localRotation = Quaternion.Euler (new Vector3 (0, -180f, 0));
+				tempSprite.localRotation = Quaternion.Euler (new Vector3 (0, -180f, 0));
 			}
 		}
 	}
@@ -1582,7 +1582,7 @@ public class VirtualTourML : MonoBehaviour
         Vector3 tempPosScreen = cameraPrincipal.WorldToScreenPoint(GameObject.Find("user_nav").transform.position);
         flotatingPanelUserAdjust.transform.position = tempPosScreen;
 
-		user_nav.gameObject.SetActive(false);
+		user_nav.SetActive(false);
 
         acceptPosition.SetActive(true);
 		// The first page of the side list is filled only once. lastPageIndex is 0 until
@@ -1596,13 +1596,13 @@ public class VirtualTourML : MonoBehaviour
 		this.GetComponent<ObtenerCoordenadasDalveza>().deshabilitar_coordenadas = true;
 
 		/* Asigna posiciones para los elementos de ajuste manual del usuario */
-		v3_posicion_inicial = t_gps_loc.transform.localPosition;
+		v3_posicion_inicial = t_gps_loc.localPosition;
 
 		situarFlechasAjuste();
 		ajusteManualUsuario = true;
 		// Only one of the two agents is active at a time. The pin's agent drives placement, and
 		// the navigator rides along as its child at zero offset.
-		nav_navegante.GetComponent<NavMeshAgent>().enabled = false;
+		nav_navegante.enabled = false;
 		obj_flechas_ajuste_usuario.GetComponent<NavMeshAgent>().enabled = true;
 		
 		//Mueve al navmesh mas cercano el objeto de ajuste de usuario y lo reordena en la jerarquia mientras se realiza el ajuste de usuario
@@ -1632,21 +1632,21 @@ public class VirtualTourML : MonoBehaviour
 	public void situarFlechasAjuste()
 	{
 		pin.SetActive (true);
-		user_nav.gameObject.SetActive (false);
+		user_nav.SetActive (false);
 		obj_flechas_ajuste_usuario.transform.localPosition = new Vector3(nav_navegante.transform.localPosition.x, nav_navegante.transform.localPosition.y - 0.056f, nav_navegante.transform.localPosition.z);
 	}
 
     public void ajusteTerminadoTrue()
     {
-		user_nav.gameObject.SetActive(true);
+		user_nav.SetActive(true);
         pin.SetActive(false);
         flotatingPanelUserAdjust.SetActive(false);
         ajusteManualUsuario = false;
 		roleScene.disabledDetectOutUser();
-        ui_ajuste_us.gameObject.SetActive(false);
+        ui_ajuste_us.SetActive(false);
 
 		// The accepted pin pose becomes the new start location for routing.
-		t_gps_loc.transform.localPosition = obj_flechas_ajuste_usuario.transform.localPosition;
+		t_gps_loc.localPosition = obj_flechas_ajuste_usuario.transform.localPosition;
 		v3_posicion_inicial = obj_flechas_ajuste_usuario.transform.localPosition;
 		ui_run.SetActive(true);
 
@@ -1755,8 +1755,8 @@ public class VirtualTourML : MonoBehaviour
 			construido = false;
 		}
 
-		cameraPrincipal.transform.position = cm_objet_transform_3.transform.position;
-		cameraPrincipal.transform.rotation = cm_objet_transform_3.transform.rotation;
+		cameraPrincipal.transform.position = cm_objet_transform_3.position;
+		cameraPrincipal.transform.rotation = cm_objet_transform_3.rotation;
 
 		Destroy(linerender.GetComponent<LineRenderer>());
 
@@ -1776,7 +1776,7 @@ public class VirtualTourML : MonoBehaviour
 
 		if (ajusteManualUsuario) {
 
-			nav_navegante.GetComponent<NavMeshAgent> ().enabled = false;
+			nav_navegante.enabled = false;
 		}
 	}
 
@@ -1827,16 +1827,16 @@ public class VirtualTourML : MonoBehaviour
 		placeToShow = GameObject.FindGameObjectsWithTag("objetivo");
 
 
-		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find("pos_" + pisoActual).transform.position; // nivel en que empieza inicialmente
-		Debug.Log("gps antes de la asignacion  " + t_gps_loc.transform.position);
+		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find("pos_" + pisoActual).position; // nivel en que empieza inicialmente
+		Debug.Log("gps antes de la asignacion  " + t_gps_loc.position);
 		// getXY returns two values. Index 1 is used as the world x, and the negated index 0 as the
 		// world z. The height comes from the starting floor's marker.
 		nav_navegante.transform.position = new Vector3((float)returnedData[1], lvlHeightForRunUser.y,
 			(float)(-returnedData[0]));
-		t_gps_loc.transform.position = new Vector3((float)returnedData[1], lvlHeightForRunUser.y, (float)(-returnedData[0]));
+		t_gps_loc.position = new Vector3((float)returnedData[1], lvlHeightForRunUser.y, (float)(-returnedData[0]));
 		obj_flechas_ajuste_usuario.transform.position = new Vector3((float)returnedData[1], lvlHeightForRunUser.y, (float)(-returnedData[0]));
 
-		Debug.Log("gps luego de la asignacion  " + t_gps_loc.transform.position);
+		Debug.Log("gps luego de la asignacion  " + t_gps_loc.position);
 		Debug.Log("Nav luego de la asignacion  " + nav_navegante.transform.position);
 		/** posicionar cámara **/
 		cam_preview.depth = -2f;
@@ -1872,12 +1872,12 @@ public class VirtualTourML : MonoBehaviour
 
 		ajusteManualUsuario = false;
 
-		ui_run.gameObject.SetActive(false);
-		ui_menu.gameObject.SetActive(false);
-		ui_menu_list.gameObject.SetActive(false);
-		speechPanel.gameObject.SetActive(false);
+		ui_run.SetActive(false);
+		ui_menu.SetActive(false);
+		ui_menu_list.SetActive(false);
+		speechPanel.SetActive(false);
 		// recentralizar usuario en el centro de los pasillos ok
-		ui_ajuste_us.gameObject.SetActive(true);
+		ui_ajuste_us.SetActive(true);
 
 		// eventos de controles de botones de aplicación
 
@@ -1921,14 +1921,14 @@ public class VirtualTourML : MonoBehaviour
 		{
 			// Pause sets the speed to zero instead of setting isStopped. 0.8 must match the run
 			// speed set in runComponents.
-			nav_navegante.GetComponent<NavMeshAgent>().speed = 0.8f;
+			nav_navegante.speed = 0.8f;
 			pause = false;
 			ico_pause_play.GetComponent<Image>().sprite = sp_pause;
 			lbl_pause_play.text = "Detener";
 		}
 		else
 		{
-			nav_navegante.GetComponent<NavMeshAgent>().speed = 0.0f;
+			nav_navegante.speed = 0.0f;
 			pause = true;
 			ico_pause_play.GetComponent<Image>().sprite = sp_reload;
 			lbl_pause_play.text = "Caminar";
@@ -2027,7 +2027,7 @@ public class VirtualTourML : MonoBehaviour
 			//Ocultar parcialmente los pisos
 			if (pisoActual == (i + 1))
 			{
-				if (!stateAR) pisos[i].gameObject.SetActive(true);
+				if (!stateAR) pisos[i].SetActive(true);
 
 				// The route line is rebuilt once per floor change. control_linea_piso remembers
 				// the floor it was last drawn for, and the stairs prompt is re-armed.
@@ -2039,7 +2039,7 @@ public class VirtualTourML : MonoBehaviour
 				}
 			}
 			else {
-				pisos[i].gameObject.SetActive(false);
+				pisos[i].SetActive(false);
 			}
 
 			lbl_piso_actual_run.text = Utilities.getLevelName(pisoActual, infoLevel);
@@ -2191,25 +2191,25 @@ public class VirtualTourML : MonoBehaviour
 						float distanceRunTotalToMove = ((totalDistanceRoute) * (movePorcentageByScreenCamera / 100)); // se busca saber la longitud total del camino que se recorre y se coloca en el desplazamiento percentaje dado al scroll.
 
 						Vector3 cameraPos = cameraPrincipal.gameObject.transform.position;
-						float distanceCameraToFirstMiddlePoint = Vector3.Distance(cameraPos, cm_objet_transform.transform.position);
-						float distanceFirstMiddlePointToSecondMiddlePoint = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position);
-						float distanceAnimationTotalRun = (Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position)) + (Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position));
+						float distanceCameraToFirstMiddlePoint = Vector3.Distance(cameraPos, cm_objet_transform.position);
+						float distanceFirstMiddlePointToSecondMiddlePoint = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
+						float distanceAnimationTotalRun = (Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position)) + (Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position));
 						float distanceFaltante = 0;
 						// The camera path has two legs, from cm_objet_transform to _2 and from _2
 						// to _3. This picks the leg the camera is on and blends the pitch linearly
 						// along that leg.
 						if (distanceCameraToFirstMiddlePoint <= distanceFirstMiddlePointToSecondMiddlePoint)
 						{
-							float totalDistance = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position);
-							float distance = Vector3.Distance(cm_objet_transform.transform.position, cameraPos);
+							float totalDistance = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
+							float distance = Vector3.Distance(cm_objet_transform.position, cameraPos);
 							distanceFaltante = distance;
 							// percentageMove is how far along the current leg the camera is. The
 							// pitch is interpolated by the same fraction. For example, halfway
 							// along a leg whose ends differ by 20 degrees adds 10 degrees.
 							float percentageMove = (distance * 100) / totalDistance;
-							float sumRotate = cm_objet_transform_2.transform.localRotation.eulerAngles.x - cm_objet_transform.transform.localRotation.eulerAngles.x;
+							float sumRotate = cm_objet_transform_2.localRotation.eulerAngles.x - cm_objet_transform.localRotation.eulerAngles.x;
 							float sumRotatePercentage = (sumRotate * percentageMove) / 100;
-							float sumPreviusRotation = cm_objet_transform.transform.localRotation.eulerAngles.x;
+							float sumPreviusRotation = cm_objet_transform.localRotation.eulerAngles.x;
 							float rotationFinalToCameraEuler = sumRotatePercentage + sumPreviusRotation;
 							Vector3 rotationToMoveCamera = new Vector3(rotationFinalToCameraEuler, 0f, 0f);
 							cameraPrincipal.gameObject.transform.localRotation = Quaternion.Euler(rotationToMoveCamera);
@@ -2220,42 +2220,42 @@ public class VirtualTourML : MonoBehaviour
 								// The 1-unit guard stops the camera before it reaches the leg's
 								// start point. Without it, the normalised direction would flip and
 								// the camera would oscillate.
-								if (Vector3.Distance(cm_objet_transform.transform.position, cameraPos) >= 1.0f)
+								if (Vector3.Distance(cm_objet_transform.position, cameraPos) >= 1.0f)
 								{
-									Vector3 dir = (cm_objet_transform.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+									Vector3 dir = (cm_objet_transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 									cameraPrincipal.gameObject.transform.localPosition -= dir * distanceRunTotalToMove;
 								}
 							}
 							else
 							{
-								Vector3 dir = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+								Vector3 dir = (cm_objet_transform_2.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 								cameraPrincipal.gameObject.transform.localPosition += dir * distanceRunTotalToMove;
 							}
 
 						}
 						else
 						{
-							float totalDistance = Vector3.Distance(cm_objet_transform_3.transform.position, cm_objet_transform_2.transform.position);
-							float distance = Vector3.Distance(cm_objet_transform_2.transform.position, cameraPos);
+							float totalDistance = Vector3.Distance(cm_objet_transform_3.position, cm_objet_transform_2.position);
+							float distance = Vector3.Distance(cm_objet_transform_2.position, cameraPos);
 							distanceFaltante = distanceFirstMiddlePointToSecondMiddlePoint + distance;
 							float percentageMove = (distance * 100) / totalDistance;
-							float sumRotate = cm_objet_transform_3.transform.localRotation.eulerAngles.x - cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+							float sumRotate = cm_objet_transform_3.localRotation.eulerAngles.x - cm_objet_transform_2.localRotation.eulerAngles.x;
 							float sumRotatePercentage = (sumRotate * percentageMove) / 100;
-							float sumPreviusRotation = cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+							float sumPreviusRotation = cm_objet_transform_2.localRotation.eulerAngles.x;
 							float rotationFinalToCameraEuler = sumRotatePercentage + sumPreviusRotation;
 							Vector3 rotationToMoveCamera = new Vector3(rotationFinalToCameraEuler, 0f, 0f);
 							cameraPrincipal.gameObject.transform.localRotation = Quaternion.Euler(rotationToMoveCamera);
 
 							if (deltaMagnitudeDiff < 0)
 							{
-								Vector3 dir = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+								Vector3 dir = (cm_objet_transform_2.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 								cameraPrincipal.gameObject.transform.localPosition -= dir * distanceRunTotalToMove;
 							}
 							else
 							{
-								if (Vector3.Distance(cm_objet_transform_3.transform.position, cameraPos) >= 1.0f)
+								if (Vector3.Distance(cm_objet_transform_3.position, cameraPos) >= 1.0f)
 								{
-									Vector3 dir = (cm_objet_transform_3.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+									Vector3 dir = (cm_objet_transform_3.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 									cameraPrincipal.gameObject.transform.localPosition += dir * distanceRunTotalToMove;
 
 								}
@@ -2300,10 +2300,10 @@ public class VirtualTourML : MonoBehaviour
 
 						// t_gps_loc copies the pin's local pose every frame of the adjustment, so
 						// the position the user accepts is exactly where the pin was left.
-						Vector3 obj_transform_position = obj_flechas_ajuste_usuario.gameObject.transform.localPosition;
-						Quaternion obj_transform_rotation = obj_flechas_ajuste_usuario.gameObject.transform.localRotation;
-						t_gps_loc.transform.localPosition = obj_transform_position;
-						t_gps_loc.transform.localRotation = obj_transform_rotation;
+						Vector3 obj_transform_position = obj_flechas_ajuste_usuario.transform.localPosition;
+						Quaternion obj_transform_rotation = obj_flechas_ajuste_usuario.transform.localRotation;
+						t_gps_loc.localPosition = obj_transform_position;
+						t_gps_loc.localRotation = obj_transform_rotation;
 					}
 				}
 
@@ -2324,25 +2324,25 @@ public class VirtualTourML : MonoBehaviour
 					Vector3 cameraPos2 = cameraPrincipal.gameObject.transform.position;
 					Vector3 rotateCamera = cameraPrincipal.gameObject.transform.localRotation.eulerAngles;
 					
-					Vector3 rotateYObj = cm_objet_transform.transform.rotation.eulerAngles;
+					Vector3 rotateYObj = cm_objet_transform.rotation.eulerAngles;
 					
-					Vector3 rotateYObj_2 = cm_objet_transform_2.transform.rotation.eulerAngles;
+					Vector3 rotateYObj_2 = cm_objet_transform_2.rotation.eulerAngles;
 					
-					Vector3 rotateYObj_3 = cm_objet_transform_3.transform.rotation.eulerAngles;
+					Vector3 rotateYObj_3 = cm_objet_transform_3.rotation.eulerAngles;
 					
-					float distanceCameraToFirstMiddlePoint = Vector3.Distance(cameraPos2, cm_objet_transform.transform.position);
-					float distanceFirstMiddlePointToSecondMiddlePoint = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position);
+					float distanceCameraToFirstMiddlePoint = Vector3.Distance(cameraPos2, cm_objet_transform.position);
+					float distanceFirstMiddlePointToSecondMiddlePoint = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
 					float distanceFaltante = 0;
-					float distanceAnimationTotalRun = distanceFirstMiddlePointToSecondMiddlePoint + (Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position));
+					float distanceAnimationTotalRun = distanceFirstMiddlePointToSecondMiddlePoint + (Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position));
 					if (distanceCameraToFirstMiddlePoint <= distanceFirstMiddlePointToSecondMiddlePoint)
 					{
 						float totalDistance = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
 						float distance = Vector3.Distance(cm_objet_transform.position, cameraPos2);
 						distanceFaltante = distance;
 						float percentageMove = (distance * 100) / totalDistance;
-						float sumRotate = cm_objet_transform_2.transform.localRotation.eulerAngles.x - cm_objet_transform.transform.localRotation.eulerAngles.x;
+						float sumRotate = cm_objet_transform_2.localRotation.eulerAngles.x - cm_objet_transform.localRotation.eulerAngles.x;
 						float sumRotatePercentage = (sumRotate * percentageMove) / 100;
-						float sumPreviusRotation = cm_objet_transform.transform.localRotation.eulerAngles.x;
+						float sumPreviusRotation = cm_objet_transform.localRotation.eulerAngles.x;
 						float rotationFinalToCameraEuler = sumRotatePercentage + sumPreviusRotation;
 						Vector3 rotationToMoveCamera = new Vector3(rotationFinalToCameraEuler, 0f, 0f);
 						cameraPrincipal.gameObject.transform.localRotation = Quaternion.Euler(rotationToMoveCamera);
@@ -2350,9 +2350,9 @@ public class VirtualTourML : MonoBehaviour
 						if (deltaMagnitudeDiff2 < 0)
 						{
 
-							if (Vector3.Distance(cm_objet_transform.transform.position, cameraPos2) >= 1.0f)
+							if (Vector3.Distance(cm_objet_transform.position, cameraPos2) >= 1.0f)
 							{
-								Vector3 dir = (cm_objet_transform.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+								Vector3 dir = (cm_objet_transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 								// This pinch path moves by the raw pixel delta divided by one
 								// sixtieth of the screen size. On a 2560-pixel screen, a
 								// 42.7-pixel pinch moves the camera 1 unit.
@@ -2361,7 +2361,7 @@ public class VirtualTourML : MonoBehaviour
 						}
 						else
 						{
-							Vector3 dir = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+							Vector3 dir = (cm_objet_transform_2.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 							cameraPrincipal.gameObject.transform.localPosition += dir * (deltaMagnitudeDiff2 / (screenSize / 60));
 						}
 
@@ -2372,23 +2372,23 @@ public class VirtualTourML : MonoBehaviour
 						float distance = Vector3.Distance(cm_objet_transform_2.position, cameraPos2);
 						distanceFaltante = distanceFirstMiddlePointToSecondMiddlePoint + distance;
 						float percentageMove = (distance * 100) / totalDistance;
-						float sumRotate = cm_objet_transform_3.transform.localRotation.eulerAngles.x - cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+						float sumRotate = cm_objet_transform_3.localRotation.eulerAngles.x - cm_objet_transform_2.localRotation.eulerAngles.x;
 						float sumRotatePercentage = (sumRotate * percentageMove) / 100;
-						float sumPreviusRotation = cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+						float sumPreviusRotation = cm_objet_transform_2.localRotation.eulerAngles.x;
 						float rotationFinalToCameraEuler = sumRotatePercentage + sumPreviusRotation;
 						Vector3 rotationToMoveCamera = new Vector3(rotationFinalToCameraEuler, 0f, 0f);
 						cameraPrincipal.gameObject.transform.localRotation = Quaternion.Euler(rotationToMoveCamera);
 
 						if (deltaMagnitudeDiff2 < 0)
 						{
-							Vector3 dir = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+							Vector3 dir = (cm_objet_transform_2.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 							cameraPrincipal.gameObject.transform.localPosition -= dir * (deltaMagnitudeDiff2 / (screenSize / 60));
 						}
 						else
 						{
-							if (Vector3.Distance(cm_objet_transform_3.transform.position, cameraPos2) >= 1.0f)
+							if (Vector3.Distance(cm_objet_transform_3.position, cameraPos2) >= 1.0f)
 							{
-								Vector3 dir = (cm_objet_transform_3.transform.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
+								Vector3 dir = (cm_objet_transform_3.localPosition - cameraPrincipal.gameObject.transform.localPosition).normalized;
 								cameraPrincipal.gameObject.transform.localPosition += dir * (deltaMagnitudeDiff2 / (screenSize / 60));
 
 							}
@@ -2510,7 +2510,7 @@ public class VirtualTourML : MonoBehaviour
 					{
 						Texture2D tempText = roleScene.imgLogos[dataForLoadTempImgLogo.fileName];
 						Image tempImgLogo = browseImageLogo.gameObject.GetComponent<Image>();
-						tempImgLogo.gameObject.GetComponent<Image>().sprite = Sprite.Create(tempText, new Rect(0f, 0f, tempText.width, tempText.height), new Vector2(0f, 0f));
+						tempImgLogo.sprite = Sprite.Create(tempText, new Rect(0f, 0f, tempText.width, tempText.height), new Vector2(0f, 0f));
 					}
 					else
 					{
@@ -2549,7 +2549,7 @@ public class VirtualTourML : MonoBehaviour
 		}
 		Texture2D tempText = roleScene.imgLogos[fileName];
 		Image tempImgLogo = imgLogoSelection.gameObject.GetComponent<Image>();
-		tempImgLogo.gameObject.GetComponent<Image>().sprite = Sprite.Create(tempText, new Rect(0f, 0f, tempText.width, tempText.height), new Vector2(0f, 0f));
+		tempImgLogo.sprite = Sprite.Create(tempText, new Rect(0f, 0f, tempText.width, tempText.height), new Vector2(0f, 0f));
 	}
 
 	private void newRedirect()
@@ -2560,7 +2560,7 @@ public class VirtualTourML : MonoBehaviour
 		cm_objet_transform_3 = Utilities.findOnScene("cm_objet_transform_3").GetComponent<Transform>();
 
 		//total distance of transform Begin starTransform to end transform
-		totalDistanceRoute = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position) + Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position);
+		totalDistanceRoute = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position) + Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position);
 
 		prefab_checkPoint = Resources.Load<GameObject>("prefabs/checkPoint");
 
@@ -2612,7 +2612,7 @@ public class VirtualTourML : MonoBehaviour
 		btn_pause_play = Utilities.findOnScene("btn_pause_play").GetComponent<Button>();
 		btn_restar_rec = Utilities.findOnScene("btn_reiniciar").GetComponent<Button>();
 
-		user_nav.gameObject.SetActive(true);
+		user_nav.SetActive(true);
 
 		btn_back_ajuste_us.onClick.AddListener(delegate {
 			toCorrectLevel();
@@ -2623,7 +2623,7 @@ public class VirtualTourML : MonoBehaviour
 		});
 
 		// Calcula los pisos existentes segun los objetos cargados en la escena
-		n_levels = cnt_levels.gameObject.transform.childCount;
+		n_levels = cnt_levels.transform.childCount;
 		calculateLevelOfPlaces();
 		createListAreasNavMesh(n_levels, areasNavMeshCurrentScene);
 		pisos = new List<GameObject>();
@@ -2680,7 +2680,7 @@ public class VirtualTourML : MonoBehaviour
 					headItemPlcaeCategory.SetActive(false);
 					errorListPanel.SetActive(true);
 					Sprite loaderInternetProblem = Resources.Load<Sprite>("UI/utils/img_internet_error");
-					imgListCategoryErrorType.GetComponent<Image>().sprite = loaderInternetProblem;
+					imgListCategoryErrorType.sprite = loaderInternetProblem;
 					lblListCategoryErrorType.text = errorTypes.getError(errorCode) + ". Desliza hacia abajo para refrescar";
                 }
                 else
@@ -2713,7 +2713,7 @@ public class VirtualTourML : MonoBehaviour
 						headItemPlcaeCategory.SetActive(false);
 						errorListPanel.SetActive(true);
 						Sprite loaderInternetProblem = Resources.Load<Sprite>("UI/utils/img_internet_error");
-						imgListCategoryErrorType.GetComponent<Image>().sprite = loaderInternetProblem;
+						imgListCategoryErrorType.sprite = loaderInternetProblem;
 						lblListCategoryErrorType.text = errorTypes.getError(errorCode) + ". Desliza hacia abajo para refrescar";
 					}
 
@@ -2770,7 +2770,7 @@ public class VirtualTourML : MonoBehaviour
 		// permite destruir la lista si esta generando un evento de error 
 		headItemPlcaeCategory.SetActive(true);
 		errorListPanel.SetActive(false);
-		imgListCategoryErrorType.GetComponent<Image>().sprite = null;
+		imgListCategoryErrorType.sprite = null;
 		lblListCategoryErrorType.text = string.Empty;
 		currentDataCategoryOpen.state = false;
 		ui_menu_list.SetActive(false);
@@ -2852,7 +2852,7 @@ public class VirtualTourML : MonoBehaviour
 			headItemPlcaeCategory.SetActive(false);
 			errorListPanel.SetActive(true);
             Sprite loaderInternetProblem = Resources.Load<Sprite>("UI/utils/img_empy_place");
-			imgListCategoryErrorType.GetComponent<Image>().sprite = loaderInternetProblem;
+			imgListCategoryErrorType.sprite = loaderInternetProblem;
 			lblListCategoryErrorType.text = "No hay lugares disponibles. Desliza hacia abajo para refrescar";
 			refreshList = false;
 		} else {
@@ -2908,21 +2908,21 @@ public class VirtualTourML : MonoBehaviour
 				tempGlobo.GetComponent<SpriteRenderer> ().material.color = roleScene.bannerColor; //Color del banner
 				tempTextMeshBanner.color = Utilities.setColorByBackGround(roleScene.bannerColor, tempTextMeshBanner);
 				Transform tempLogoContainer = banner.transform.Find ("logo_container");
-				Transform tempLogoContainerId = tempLogoContainer.transform.Find ("logo_container_id");
+				Transform tempLogoContainerId = tempLogoContainer.Find ("logo_container_id");
 
 				tempTextMeshBanner.transform.localPosition = Vector3.zero;
-				tempLogoContainer.transform.localPosition = Vector3.zero;
+				tempLogoContainer.localPosition = Vector3.zero;
 
 				tempGlobo.position = tempTextMeshBanner.GetComponent<Renderer> ().bounds.center;
 				float tempStimeX = ((tempTextMeshBanner.GetComponent<Renderer> ().bounds.extents.x / tempGlobo.GetComponent<SpriteRenderer> ().bounds.extents.x) + (((tempLogoContainer.GetComponent<Renderer> ().bounds.extents.x * 4) / (tempGlobo.GetComponent<SpriteRenderer> ().bounds.extents.x * 2))));
 				float tempStimeY = tempLogoContainer.GetComponent<Renderer> ().bounds.extents.y / tempGlobo.GetComponent<SpriteRenderer> ().bounds.extents.y;
-				tempGlobo.transform.localScale = new Vector3 (tempGlobo.transform.localScale.x * tempStimeX, tempGlobo.transform.localScale.y * (tempStimeY + (tempStimeY/4)), 1);
+				tempGlobo.localScale = new Vector3 (tempGlobo.localScale.x * tempStimeX, tempGlobo.localScale.y * (tempStimeY + (tempStimeY/4)), 1);
 
-				tempGlobo.transform.localPosition = Vector3.zero;
+				tempGlobo.localPosition = Vector3.zero;
 
-				tempLogoContainer.transform.Translate (new Vector3 ((tempGlobo.GetComponent<Renderer> ().bounds.size.x / 2) - (tempLogoContainer.GetComponent<Renderer> ().bounds.size.x / 1.5f), 0f, 0.2f), Space.Self);
+				tempLogoContainer.Translate (new Vector3 ((tempGlobo.GetComponent<Renderer> ().bounds.size.x / 2) - (tempLogoContainer.GetComponent<Renderer> ().bounds.size.x / 1.5f), 0f, 0.2f), Space.Self);
 
-				tempTextMeshBanner.transform.localPosition = tempLogoContainer.transform.localPosition;
+				tempTextMeshBanner.transform.localPosition = tempLogoContainer.localPosition;
 
 				tempTextMeshBanner.transform.Translate (new Vector3 (-tempLogoContainer.GetComponent<Renderer> ().bounds.size.x*0.7f, 0f, 0), Space.Self);
 
@@ -3010,7 +3010,7 @@ public class VirtualTourML : MonoBehaviour
 			sayStairs = false;
 			pisoLocal = Utilities.findOnScene(local).GetComponent<places_info>().level;
 			//Mover el destino a la ubicación del usuario
-			t_gps_loc.transform.position = nav_navegante.transform.position;
+			t_gps_loc.position = nav_navegante.transform.position;
 			reiniciarRecorrido();
             menuListIsOpen = false; // reestablecer al dar accept al nuevo camino
         }
@@ -3108,14 +3108,14 @@ public class VirtualTourML : MonoBehaviour
 	/// <param name="pa">it's for get current object id</param> 
 	public void setPosForLevel(int pa)
 	{
-		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find ("pos_" + pisoActual).transform.position;
-		t_gps_loc.transform.position = new Vector3(ubicacion_default.position.x, lvlHeightForRunUser.y, ubicacion_default.position.z);
+		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find ("pos_" + pisoActual).position;
+		t_gps_loc.position = new Vector3(ubicacion_default.position.x, lvlHeightForRunUser.y, ubicacion_default.position.z);
 		obj_flechas_ajuste_usuario.transform.position = new Vector3(ubicacion_default.position.x, lvlHeightForRunUser.y, ubicacion_default.position.z);
 
 		for (int i = 0; i < n_levels; i++)
 		{
 			if (pa != (i + 1))
-				pisos[i].gameObject.SetActive(false);
+				pisos[i].SetActive(false);
 		}
 	}
 
@@ -3125,28 +3125,28 @@ public class VirtualTourML : MonoBehaviour
 	/// <param name="pa">it's for get current object id</param> 
 	public void setPosForLevelTGPS(int pa)
 	{
-		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find("pos_" + pisoActual).transform.position;
+		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find("pos_" + pisoActual).position;
 
-		t_gps_loc.transform.position = new Vector3(t_gps_loc.transform.position.x, lvlHeightForRunUser.y, t_gps_loc.transform.position.z);
+		t_gps_loc.position = new Vector3(t_gps_loc.position.x, lvlHeightForRunUser.y, t_gps_loc.position.z);
 		// The pin's agent is disabled while it moves between floors, so it is placed exactly
 		// instead of being clamped to the old floor's mesh.
 		obj_flechas_ajuste_usuario.GetComponent<NavMeshAgent>().enabled = false;
-		obj_flechas_ajuste_usuario.transform.position = new Vector3(t_gps_loc.transform.position.x, lvlHeightForRunUser.y, t_gps_loc.transform.position.z);
+		obj_flechas_ajuste_usuario.transform.position = new Vector3(t_gps_loc.position.x, lvlHeightForRunUser.y, t_gps_loc.position.z);
 		obj_flechas_ajuste_usuario.GetComponent<NavMeshAgent>().enabled = true;
 		// The navigator follows the floor change only before the route is built. Once running, it
 		// keeps its own path.
 		if (!construido)
 		{
-			nav_navegante.GetComponent<NavMeshAgent>().enabled = false;
-			nav_navegante.transform.position = t_gps_loc.transform.position;
-			nav_navegante.GetComponent<NavMeshAgent>().enabled = true;
+			nav_navegante.enabled = false;
+			nav_navegante.transform.position = t_gps_loc.position;
+			nav_navegante.enabled = true;
 			showCurrentLevel();
 		}
 
 		for (int i = 0; i < n_levels; i++)
 		{
 			if (pa != (i + 1))
-				pisos[i].gameObject.SetActive(false);
+				pisos[i].SetActive(false);
 		}
 
 	}
@@ -3173,16 +3173,16 @@ public class VirtualTourML : MonoBehaviour
 		construido = false;
 
 		//ocultar runing
-		ui_ruta.gameObject.SetActive(false);
+		ui_ruta.SetActive(false);
 		//Visible Select Piso
-		ui_select_piso.gameObject.SetActive(true);
+		ui_select_piso.SetActive(true);
 		//Ocultar camara en plano
-		cam_preview.GetComponent<Camera>().depth = 0f;
+		cam_preview.depth = 0f;
 		//Elegir Piso
 		this.GetComponent<ElegirPiso>().toCorrectLevel();
 		this.GetComponent<ElegirPiso>().estado_selector_de_pisos = true;
 		runing = false;
-		user_nav.gameObject.SetActive(true);
+		user_nav.SetActive(true);
 		roleScene.talk("SELECT_LEVEL");
 		runDone = true;
 		CancelInvoke("placeToSpeak");

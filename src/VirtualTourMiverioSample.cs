@@ -271,7 +271,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
                 //reset view main
                 headItemPlcaeCategory.SetActive(true);
                 errorListPanel.SetActive(false);
-                imgListCategoryErrorType.GetComponent<Image>().sprite = null;
+                imgListCategoryErrorType.sprite = null;
                 lblListCategoryErrorType.text = string.Empty;
                 refreshList = true;
                 loaderListMenuItem.SetActive(true);
@@ -312,7 +312,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
                     headItemPlcaeCategory.SetActive(false);
                     errorListPanel.SetActive(true);
                     Sprite loadedErrorImg = Resources.Load<Sprite>("UI/utils/img_internet_error");
-                    imgListCategoryErrorType.GetComponent<Image>().sprite = loadedErrorImg;
+                    imgListCategoryErrorType.sprite = loadedErrorImg;
                     lblListCategoryErrorType.text = errorTypes.getError(errorCode) + ". Desliza hacia abajo para refrescar";
                 }
                 else
@@ -352,7 +352,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
                         headItemPlcaeCategory.SetActive(false);
                         errorListPanel.SetActive(true);
                         Sprite loadedErrorImg = Resources.Load<Sprite>("UI/utils/img_internet_error");
-                        imgListCategoryErrorType.GetComponent<Image>().sprite = loadedErrorImg;
+                        imgListCategoryErrorType.sprite = loadedErrorImg;
                         lblListCategoryErrorType.text = errorTypes.getError(errorCode) + ". Desliza hacia abajo para refrescar";
                     }
                 }
@@ -466,8 +466,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         // END ACTIONS FOR BUTTON
 
-        t_gps_loc.transform.position = new Vector3(0, t_gps_loc.position.y, 0);
-        t_gps_loc.transform.position = new Vector3(ubicacion_default.position.x, t_gps_loc.position.y, ubicacion_default.position.z);
+        t_gps_loc.position = new Vector3(0, t_gps_loc.position.y, 0);
+        t_gps_loc.position = new Vector3(ubicacion_default.position.x, t_gps_loc.position.y, ubicacion_default.position.z);
         vistaresuelta = true;
 
         //inicializar en el ui ruta icono resume
@@ -546,17 +546,17 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         btnUseChiva = Utilities.findOnScene("btnUseChiva").GetComponent<Button>();
 
-        btnUseNav.GetComponent<Button>().onClick.AddListener(() =>
+        btnUseNav.onClick.AddListener(() =>
         {
             ajusteTerminadoTrue(0);
         });
 
-        btnUseCar.GetComponent<Button>().onClick.AddListener(() =>
+        btnUseCar.onClick.AddListener(() =>
         {
             ajusteTerminadoTrue(1);
         });
 
-        btnUseChiva.GetComponent<Button>().onClick.AddListener(() =>
+        btnUseChiva.onClick.AddListener(() =>
         {
             ajusteTerminadoTrue(2);
         });
@@ -642,7 +642,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         // The camera rail length is the sum of its two segments. The pinch zoom step is a percent
         // of this length.
-        totalDistanceRoute = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position) + Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position);
+        totalDistanceRoute = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position) + Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position);
 
 
         prefab_checkPoint = Resources.Load<GameObject>("prefabs/checkPoint");
@@ -703,7 +703,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         double[] posicion_org = GetComponent<Ubicar_Dalveza>().getXY(coordenadasOriginales.longitude, coordenadasOriginales.latitude);
         nav_navegante.transform.position = new Vector3((float)posicion_org[1], nav_navegante.transform.position.y, (float)-posicion_org[0]);
-        t_gps_loc.transform.position = new Vector3((float)posicion_org[1], t_gps_loc.position.y, (float)-posicion_org[0]);
+        t_gps_loc.position = new Vector3((float)posicion_org[1], t_gps_loc.position.y, (float)-posicion_org[0]);
         obj_flechas_ajuste_usuario.transform.position = new Vector3((float)posicion_org[1], t_gps_loc.position.y, (float)-posicion_org[0]);
         datosIniciados = true;
         nav_navegante.speed = 0.8f;
@@ -948,7 +948,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
                     {
                         Texture2D tempTxt2d_ = roleScene.imgLogos[dataForLoad.fileName];
                         Image tempImgLogoSelection = imgLogoSelection.gameObject.GetComponent<Image>();
-                        tempImgLogoSelection.gameObject.GetComponent<Image>().sprite = Sprite.Create(tempTxt2d_, new Rect(0, 0, tempTxt2d_.width, tempTxt2d_.height), new Vector2(0, 0));
+                        tempImgLogoSelection.sprite = Sprite.Create(tempTxt2d_, new Rect(0, 0, tempTxt2d_.width, tempTxt2d_.height), new Vector2(0, 0));
                     }
                     else
                     {
@@ -1016,7 +1016,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         }
         yield return new WaitForSeconds(.1f);
         GetComponent<ObtenerCoordenadasDalveza>().deshabilitar_coordenadas = true;
-        v3_posicion_inicial = t_gps_loc.transform.localPosition;
+        v3_posicion_inicial = t_gps_loc.localPosition;
         situarFlechasAjuste();
         ajusteManualUsuario = true;
 
@@ -1062,7 +1062,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         }
         Texture2D tempText = roleScene.imgLogos[fileName];
         Image tempImgLogo = imgLogoSelection.gameObject.GetComponent<Image>();
-        tempImgLogo.gameObject.GetComponent<Image>().sprite = Sprite.Create(tempText, new Rect(0, 0, tempText.width, tempText.height), new Vector2(0, 0));
+        tempImgLogo.sprite = Sprite.Create(tempText, new Rect(0, 0, tempText.width, tempText.height), new Vector2(0, 0));
 
     }
 
@@ -1202,7 +1202,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
             headItemPlcaeCategory.SetActive(false);
             errorListPanel.SetActive(true);
             Sprite notPlaceDataAvalible = Resources.Load<Sprite>("UI/utils/img_empy_place");
-            imgListCategoryErrorType.GetComponent<Image>().sprite = notPlaceDataAvalible;
+            imgListCategoryErrorType.sprite = notPlaceDataAvalible;
             lblListCategoryErrorType.text = "No hay lugares disponibles. Desliza hacia abajo para refrescar";
             refreshList = false;
         }
@@ -1251,7 +1251,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
                 //logocontainer
                 Transform logo_container = letrero_id_logo_.transform.Find("logo_container");
-                Transform logo_container_id = logo_container.transform.Find("logo_container_id");
+                Transform logo_container_id = logo_container.Find("logo_container_id");
 
                 letrero_lbl.transform.localPosition = Vector3.zero;
                 logo_container.localPosition = Vector3.zero;
@@ -1260,17 +1260,17 @@ public class VirtualTourMiverioSample : MonoBehaviour
                 // width, plus twice the logo width over the balloon width. Its y scale grows by
                 // the logo-to-balloon height ratio times 1.25. Bounds are read after each move, so
                 // the order of these steps matters.
-                globo.transform.position = letrero_lbl.GetComponent<Renderer>().bounds.center;
+                globo.position = letrero_lbl.GetComponent<Renderer>().bounds.center;
 
                 float dvScalaX = letrero_lbl.GetComponent<Renderer>().bounds.extents.x / globo.GetComponent<SpriteRenderer>().bounds.extents.x + (logo_container.GetComponent<Renderer>().bounds.extents.x * 4) / (globo.GetComponent<SpriteRenderer>().bounds.extents.x * 2);
                 float dvScalaY = logo_container.GetComponent<Renderer>().bounds.extents.y / globo.GetComponent<SpriteRenderer>().bounds.extents.y;     //aditor for children text side.    
-                globo.localScale = new Vector3(globo.transform.localScale.x * dvScalaX, globo.transform.localScale.y * (dvScalaY + (dvScalaY / 4)), 1);
-                globo.transform.localPosition = Vector3.zero;
+                globo.localScale = new Vector3(globo.localScale.x * dvScalaX, globo.localScale.y * (dvScalaY + (dvScalaY / 4)), 1);
+                globo.localPosition = Vector3.zero;
                 // The logo is moved to the right edge of the balloon, less 2/3 of the logo width,
                 // and 0.2 forward so it draws in front. The text then sits 0.7 of the logo width
                 // to its left.
-                logo_container.transform.Translate(new Vector3((globo.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f));
-                letrero_lbl.transform.localPosition = logo_container.transform.localPosition;
+                logo_container.Translate(new Vector3((globo.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f));
+                letrero_lbl.transform.localPosition = logo_container.localPosition;
                 letrero_lbl.transform.Translate(new Vector3(-logo_container.GetComponent<Renderer>().bounds.size.x * 0.7f, 0, 0));
 
                 letrero_id_logo_.tag = "letreros";
@@ -1378,7 +1378,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
             nombre_local = nombre_objetivo;
             lbl_direccion.text = nombre_objetivo;
             local = id_especial_place;
-            t_gps_loc.transform.position = nav_navegante.transform.position;
+            t_gps_loc.position = nav_navegante.transform.position;
             reiniciarRecorrido();
             menuListIsOpen = false;
         }
@@ -1518,7 +1518,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
     {
         headItemPlcaeCategory.SetActive(true);
         errorListPanel.SetActive(false);
-        imgListCategoryErrorType.GetComponent<Image>().sprite = null;
+        imgListCategoryErrorType.sprite = null;
         lblListCategoryErrorType.text = string.Empty;
         ui_menu_list.SetActive(false);
         ui_menu.SetActive(true);
@@ -1534,17 +1534,17 @@ public class VirtualTourMiverioSample : MonoBehaviour
     {
         if (pause)
         {
-            nav_navegante.GetComponent<NavMeshAgent>().speed = currentSpeed;
+            nav_navegante.speed = currentSpeed;
             pause = false;
             ico_pause_play.GetComponent<Image>().sprite = sp_pause;
             lbl_pause_play.text = "Detener";
-            cameraPrincipal.transform.localPosition = new Vector3(cm_objet_transform.transform.localPosition.x, cm_objet_transform.transform.localPosition.y, cm_objet_transform.transform.localPosition.z);
-            cameraPrincipal.transform.localRotation = Quaternion.Euler(cm_objet_transform.transform.localRotation.eulerAngles);
+            cameraPrincipal.transform.localPosition = new Vector3(cm_objet_transform.localPosition.x, cm_objet_transform.localPosition.y, cm_objet_transform.localPosition.z);
+            cameraPrincipal.transform.localRotation = Quaternion.Euler(cm_objet_transform.localRotation.eulerAngles);
             init = true;
         }
         else
         {
-            nav_navegante.GetComponent<NavMeshAgent>().speed = 0;
+            nav_navegante.speed = 0;
             pause = true;
             ico_pause_play.GetComponent<Image>().sprite = sp_reload;
             lbl_pause_play.text = "Caminar";
@@ -1606,8 +1606,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
             }
 
             LookToCamTurn();
-            t_gps_loc.transform.localPosition = obj_flechas_ajuste_usuario.transform.localPosition;
-            t_gps_loc.transform.localRotation = obj_flechas_ajuste_usuario.transform.localRotation;
+            t_gps_loc.localPosition = obj_flechas_ajuste_usuario.transform.localPosition;
+            t_gps_loc.localRotation = obj_flechas_ajuste_usuario.transform.localRotation;
 
         }
         if (Input.GetKeyDown(KeyCode.Escape))
@@ -1680,7 +1680,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
                                 isLeaveStation = true;
                                 currentSpeed = 4f;
                                 nav_navegante.speed = currentSpeed;
-                                sceneController.GetComponent<SceneController>().textToSpeech("Ahora te irás en la chiva hasta tu destino");
+                                sceneController.textToSpeech("Ahora te irás en la chiva hasta tu destino");
                                 break;
                             case 1:
                                 stateChiveTravel = 2;
@@ -1690,13 +1690,13 @@ public class VirtualTourMiverioSample : MonoBehaviour
                                 isLeaveStation = false;
                                 currentSpeed = 0.8f;
                                 nav_navegante.speed = currentSpeed;
-                                sceneController.GetComponent<SceneController>().textToSpeech("Debes seguir tu recorrido a pie.");
+                                sceneController.textToSpeech("Debes seguir tu recorrido a pie.");
                                 break;
                             case 2:
                                 // Clearing this flag lets the pause and arrival block below hand
                                 // the camera over to free look.
                                 havePendingObjetive = false;
-                                sceneController.GetComponent<SceneController>().textToSpeech("Has llegado a tu destino.");
+                                sceneController.textToSpeech("Has llegado a tu destino.");
                                 break;
                         }
                     }
@@ -1747,8 +1747,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
                     //transform planes with trace
                     userChiva.gameObject.SetActive(false);
                     userCar.gameObject.SetActive(false);
-                    cameraPrincipal.transform.position = new Vector3(user_nav.transform.position.x, user_nav.transform.position.y, user_nav.transform.position.z);
-                    cameraPrincipal.transform.localRotation = Quaternion.Euler(user_nav.transform.localRotation.eulerAngles);
+                    cameraPrincipal.transform.position = new Vector3(user_nav.position.x, user_nav.position.y, user_nav.position.z);
+                    cameraPrincipal.transform.localRotation = Quaternion.Euler(user_nav.localRotation.eulerAngles);
                 }
 
                 if (menuListIsOpen == false && menuOpen == false)
@@ -1945,7 +1945,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         LineRenderer line = linerender.GetComponent<LineRenderer>();
         if (line == null)
         {
-            line = linerender.gameObject.AddComponent<LineRenderer>();
+            line = linerender.AddComponent<LineRenderer>();
             line.material = mat_linea;
             // The width is 0.3 at both ends. Local space is used because the points are children
             // of linerender.
@@ -2014,7 +2014,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
             coordLineasObj[0] = new GameObject();
             coordLineasObj[1] = new GameObject();
             coordLineasObj[0].transform.position = nav_navegante.transform.position;
-            coordLineasObj[1].transform.position = objetivo_actual.transform.position;
+            coordLineasObj[1].transform.position = objetivo_actual.position;
             coordLineasObj[0].transform.SetParent(linerender.transform);
             coordLineasObj[1].transform.SetParent(linerender.transform);
             coordLineasObj[0].tag = "puntos_linea";
@@ -2043,8 +2043,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
         estado_principal_recorrido = false;
         nav_navegante.enabled = false;
         nav_navegante.transform.position = new Vector3(t_gps_loc.position.x, nav_navegante.transform.position.y, t_gps_loc.position.z);
-        cameraPrincipal.transform.position = cm_objet_transform.transform.position;
-        cameraPrincipal.transform.rotation = cm_objet_transform.transform.rotation;
+        cameraPrincipal.transform.position = cm_objet_transform.position;
+        cameraPrincipal.transform.rotation = cm_objet_transform.rotation;
         Direccionar(local);
         estado_principal_recorrido = true;
         nav_navegante.enabled = true;
@@ -2105,20 +2105,20 @@ public class VirtualTourMiverioSample : MonoBehaviour
                 letrero_lbl.color = Utilities.setColorByBackGround(roleScene.bannerColor, letrero_lbl);
                 //logocontainer
                 Transform logo_container = letrero_id_logo_.transform.Find("logo_container");
-                Transform logo_container_id = logo_container.transform.Find("logo_container_id");
+                Transform logo_container_id = logo_container.Find("logo_container_id");
 
 
                 letrero_lbl.transform.localPosition = Vector3.zero;
                 logo_container.localPosition = Vector3.zero;
-                globo.transform.position = letrero_lbl.GetComponent<Renderer>().bounds.center;
+                globo.position = letrero_lbl.GetComponent<Renderer>().bounds.center;
 
                 float dvScalaX = letrero_lbl.GetComponent<Renderer>().bounds.extents.x / globo.GetComponent<SpriteRenderer>().bounds.extents.x + (logo_container.GetComponent<Renderer>().bounds.extents.x * 4) / (globo.GetComponent<SpriteRenderer>().bounds.extents.x * 2);
                 float dvScalaY = logo_container.GetComponent<Renderer>().bounds.extents.y / globo.GetComponent<SpriteRenderer>().bounds.extents.y;     //aditor for children text side.    
-                globo.localScale = new Vector3(globo.transform.localScale.x * dvScalaX, globo.transform.localScale.y * (dvScalaY + (dvScalaY / 4)), 1);
+                globo.localScale = new Vector3(globo.localScale.x * dvScalaX, globo.localScale.y * (dvScalaY + (dvScalaY / 4)), 1);
 
-                globo.transform.localPosition = Vector3.zero;
-                logo_container.transform.Translate(new Vector3((globo.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f));
-                letrero_lbl.transform.localPosition = logo_container.transform.localPosition;
+                globo.localPosition = Vector3.zero;
+                logo_container.Translate(new Vector3((globo.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f));
+                letrero_lbl.transform.localPosition = logo_container.localPosition;
                 letrero_lbl.transform.Translate(new Vector3(-logo_container.GetComponent<Renderer>().bounds.size.x * 0.7f, 0, 0));
 
                 letrero_id_logo_.tag = "letreros";
@@ -2138,24 +2138,24 @@ public class VirtualTourMiverioSample : MonoBehaviour
                 TextMesh letrero_lbl = letrero_id_logo_2.transform.Find("lbl").GetComponent<TextMesh>();
                 letrero_lbl.text = locales_incializacion_[i].datos_sucursal.companysubsidiary_name + "\n" + locales_incializacion_[i].datos_lugar.place_name_id;
                 Transform globo = letrero_id_logo_2.transform.Find("globo");
-                globo.GetComponent<SpriteRenderer>().material.color = roleScene.GetComponent<RoleScene>().bannerColor;
+                globo.GetComponent<SpriteRenderer>().material.color = roleScene.bannerColor;
                 letrero_lbl.color = Utilities.setColorByBackGround(roleScene.bannerColor, letrero_lbl);
                 //logocontainer
                 Transform logo_container = letrero_id_logo_2.transform.Find("logo_container");
-                Transform logo_container_id = logo_container.transform.Find("logo_container_id");
+                Transform logo_container_id = logo_container.Find("logo_container_id");
 
 
                 letrero_lbl.transform.localPosition = Vector3.zero;
                 logo_container.localPosition = Vector3.zero;
-                globo.transform.position = letrero_lbl.GetComponent<Renderer>().bounds.center;
+                globo.position = letrero_lbl.GetComponent<Renderer>().bounds.center;
 
                 float dvScalaX = letrero_lbl.GetComponent<Renderer>().bounds.extents.x / globo.GetComponent<SpriteRenderer>().bounds.extents.x + (logo_container.GetComponent<Renderer>().bounds.extents.x * 4) / (globo.GetComponent<SpriteRenderer>().bounds.extents.x * 2);
                 float dvScalaY = logo_container.GetComponent<Renderer>().bounds.extents.y / globo.GetComponent<SpriteRenderer>().bounds.extents.y;     //aditor for children text side.    
-                globo.localScale = new Vector3(globo.transform.localScale.x * dvScalaX, globo.transform.localScale.y * (dvScalaY + (dvScalaY / 4)), 1);
+                globo.localScale = new Vector3(globo.localScale.x * dvScalaX, globo.localScale.y * (dvScalaY + (dvScalaY / 4)), 1);
 
-                globo.transform.localPosition = Vector3.zero;
-                logo_container.transform.Translate(new Vector3((globo.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f));
-                letrero_lbl.transform.localPosition = logo_container.transform.localPosition;
+                globo.localPosition = Vector3.zero;
+                logo_container.Translate(new Vector3((globo.GetComponent<Renderer>().bounds.size.x / 2) - (logo_container.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f));
+                letrero_lbl.transform.localPosition = logo_container.localPosition;
                 letrero_lbl.transform.Translate(new Vector3(-logo_container.GetComponent<Renderer>().bounds.size.x * 0.7f, 0, 0));
 
                 letrero_id_logo_2.tag = "letreros";
@@ -2219,7 +2219,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
             for (int i = 0; i < letreros.Length; i++)
             {
 
-                if (letreros[i].gameObject.GetComponentInChildren<MeshRenderer>().isVisible)
+                if (letreros[i].GetComponentInChildren<MeshRenderer>().isVisible)
                 {
                     visible++;
                     letreros[i].transform.LookAt(cameraPrincipal.transform.position);
@@ -2253,8 +2253,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
             {
                 Transform lbl = letreros[i].transform.Find("lbl");
                 Transform globo = letreros[i].transform.Find("globo");
-                lbl.transform.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
-                globo.transform.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
+                lbl.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
+                globo.localRotation = Quaternion.Euler(new Vector3(0, -180, 0));
             }
         }
     }
@@ -2463,22 +2463,22 @@ public class VirtualTourMiverioSample : MonoBehaviour
                         float percentZoomStep = deltaMagnitudeDiff * 3 * 100 / Screen.width;
                         float zoomStep = totalDistanceRoute * (percentZoomStep / 100);
                         Vector3 camPosition = cameraPrincipal.transform.position;
-                        float distanceCamToStart = Vector3.Distance(camPosition, cm_objet_transform.transform.position);
-                        float firstSegment = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position);
-                        float totalSegments = firstSegment + Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position);
+                        float distanceCamToStart = Vector3.Distance(camPosition, cm_objet_transform.position);
+                        float firstSegment = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
+                        float totalSegments = firstSegment + Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position);
                         float travelledDistance = 0;
                         // The camera is on the first rail segment while it is no farther from the
                         // start than that segment's length. The pitch is blended between the two
                         // end poses by how far along it is.
                         if (distanceCamToStart <= firstSegment)
                         {
-                            float segmentLength = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position);
-                            float distanceOnSegment = Vector3.Distance(cm_objet_transform.transform.position, camPosition);
+                            float segmentLength = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
+                            float distanceOnSegment = Vector3.Distance(cm_objet_transform.position, camPosition);
                             travelledDistance = distanceOnSegment;
                             float percentOnSegment = distanceOnSegment * 100 / segmentLength;
-                            float rotationRange = cm_objet_transform_2.transform.localRotation.eulerAngles.x - cm_objet_transform.transform.localRotation.eulerAngles.x;
+                            float rotationRange = cm_objet_transform_2.localRotation.eulerAngles.x - cm_objet_transform.localRotation.eulerAngles.x;
                             float rotationStep = rotationRange * percentOnSegment / 100;
-                            float rotationBase = cm_objet_transform.transform.localRotation.eulerAngles.x;
+                            float rotationBase = cm_objet_transform.localRotation.eulerAngles.x;
                             float rotationX = rotationStep + rotationBase;
                             cameraPrincipal.transform.localRotation = Quaternion.Euler(new Vector3(rotationX, 0, 0));
                             if (deltaMagnitudeDiff < 0)
@@ -2486,37 +2486,37 @@ public class VirtualTourMiverioSample : MonoBehaviour
                                 // Zooming back toward the start stops within 1 unit of it, and
                                 // zooming toward the last pose stops within 1 unit of that. The
                                 // other directions have no stop here.
-                                if (Vector3.Distance(cm_objet_transform.transform.position, camPosition) >= 1)
+                                if (Vector3.Distance(cm_objet_transform.position, camPosition) >= 1)
                                 {
-                                    Vector3 direction = (cm_objet_transform.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                    Vector3 direction = (cm_objet_transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
                                     cameraPrincipal.transform.localPosition -= direction * zoomStep;
                                 }
                             }
                             else
                             {
-                                Vector3 direction = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                Vector3 direction = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
                                 cameraPrincipal.transform.localPosition += direction * zoomStep;
                             }
                         }
                         else
                         {
-                            float segmentLength = Vector3.Distance(cm_objet_transform_3.transform.position, cm_objet_transform_2.transform.position);
-                            float distanceOnSegment = Vector3.Distance(cm_objet_transform_2.transform.position, camPosition);
+                            float segmentLength = Vector3.Distance(cm_objet_transform_3.position, cm_objet_transform_2.position);
+                            float distanceOnSegment = Vector3.Distance(cm_objet_transform_2.position, camPosition);
                             travelledDistance = firstSegment + distanceOnSegment;
                             float percentOnSegment = distanceOnSegment * 100 / segmentLength;
-                            float rotationRange = cm_objet_transform_3.transform.localRotation.eulerAngles.x - cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+                            float rotationRange = cm_objet_transform_3.localRotation.eulerAngles.x - cm_objet_transform_2.localRotation.eulerAngles.x;
                             float rotationStep = rotationRange * percentOnSegment / 100;
-                            float rotationBase = cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+                            float rotationBase = cm_objet_transform_2.localRotation.eulerAngles.x;
                             float rotationX = rotationStep + rotationBase;
                             cameraPrincipal.transform.localRotation = Quaternion.Euler(new Vector3(rotationX, 0, 0));
                             if (deltaMagnitudeDiff < 0)
                             {
-                                Vector3 direction = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                Vector3 direction = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
                                 cameraPrincipal.transform.localPosition -= direction * zoomStep;
                             }
-                            else if (Vector3.Distance(cm_objet_transform_3.transform.position, camPosition) >= 1)
+                            else if (Vector3.Distance(cm_objet_transform_3.position, camPosition) >= 1)
                             {
-                                Vector3 direction = (cm_objet_transform_3.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                Vector3 direction = (cm_objet_transform_3.localPosition - cameraPrincipal.transform.localPosition).normalized;
                                 cameraPrincipal.transform.localPosition += direction * zoomStep;
                             }
                         }
@@ -2633,12 +2633,12 @@ public class VirtualTourMiverioSample : MonoBehaviour
                 est2 = getNearStationOfFinalObjetive(objetivo_actual.gameObject, est2);
                 objetiveAbsolute = objetivo_actual.gameObject;
                 objetivo_actual = est1.transform;
-                sceneController.GetComponent<SceneController>().textToSpeech("Primero te llevaré hasta la estacion de Chiva mas cercana");
+                sceneController.textToSpeech("Primero te llevaré hasta la estacion de Chiva mas cercana");
             }
             else
             {
                 typeMovilTour = 0;
-                sceneController.GetComponent<SceneController>().textToSpeech("Ups, no puedes llegar en chiva a tu destino, pues esta muy cerca de ti.");
+                sceneController.textToSpeech("Ups, no puedes llegar en chiva a tu destino, pues esta muy cerca de ti.");
             }
         }
         else
@@ -2653,7 +2653,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         ui_ajuste_us.SetActive(false);
         ajusteManualUsuario = false;
         obj_flechas_ajuste_usuario.GetComponentInChildren<SpriteRenderer>().enabled = false;
-        v3_posicion_inicial = t_gps_loc.transform.localPosition;
+        v3_posicion_inicial = t_gps_loc.localPosition;
         ui_run.SetActive(true);
         construido = true;
         // Clearing vistaresuelta starts the intro camera flight toward cm_objet_transform in

@@ -259,7 +259,7 @@ public class VirtualTourSL : MonoBehaviour
             {
                 headItemPlcaeCategory.SetActive(true);
                 errorListPanel.SetActive(false);
-                imgListCategoryErrorType.GetComponent<Image>().sprite = null;
+                imgListCategoryErrorType.sprite = null;
                 lblListCategoryErrorType.text = string.Empty;
                 // refreshList stays true until the request ends, so a release is handled once per
                 // reload.
@@ -298,7 +298,7 @@ public class VirtualTourSL : MonoBehaviour
                     headItemPlcaeCategory.SetActive(false);
                     errorListPanel.SetActive(true);
                     Sprite sp_img_internet_error = Resources.Load<Sprite>("UI/utils/img_internet_error");
-                    imgListCategoryErrorType.GetComponent<Image>().sprite = sp_img_internet_error;
+                    imgListCategoryErrorType.sprite = sp_img_internet_error;
                     lblListCategoryErrorType.text = errorTypes.getError(errorCode) + ". Desliza hacia abajo para refrescar";
                 }
                 else
@@ -332,7 +332,7 @@ public class VirtualTourSL : MonoBehaviour
                         headItemPlcaeCategory.SetActive(false);
                         errorListPanel.SetActive(true);
                         Sprite sp_img_internet_error = Resources.Load<Sprite>("UI/utils/img_internet_error");
-                        imgListCategoryErrorType.GetComponent<Image>().sprite = sp_img_internet_error;
+                        imgListCategoryErrorType.sprite = sp_img_internet_error;
                         lblListCategoryErrorType.text = errorTypes.getError(errorCode) + ". Desliza hacia abajo para refrescar";
                     }
                 }
@@ -408,8 +408,8 @@ public class VirtualTourSL : MonoBehaviour
         btn_pause_play = Utilities.findOnScene("btn_pause_play").GetComponent<Button>();
         btn_restar_rec = Utilities.findOnScene("btn_reiniciar").GetComponent<Button>();
         btn_back_run.onClick.AddListener(() => { adjustUserPosition(); });
-        t_gps_loc.transform.position = new Vector3(0, t_gps_loc.position.y, 0);
-        t_gps_loc.transform.position = new Vector3(ubicacion_default.position.x, t_gps_loc.position.y, ubicacion_default.position.z);
+        t_gps_loc.position = new Vector3(0, t_gps_loc.position.y, 0);
+        t_gps_loc.position = new Vector3(ubicacion_default.position.x, t_gps_loc.position.y, ubicacion_default.position.z);
         vistaresuelta = true;
         sceneController = Utilities.findOnScene("SceneController").GetComponent<SceneController>();
         ubc = GetComponent<Ubicar_Dalveza>();
@@ -577,7 +577,7 @@ public class VirtualTourSL : MonoBehaviour
         cm_objet_transform_3 = Utilities.findOnScene("cm_objet_transform_3").GetComponent<Transform>();
         // Total length of the two-segment camera rail. Pinch zoom moves the camera a share of
         // this.
-        totalDistanceRoute = Vector3.Distance(cm_objet_transform.transform.position, cm_objet_transform_2.transform.position) + Vector3.Distance(cm_objet_transform_2.transform.position, cm_objet_transform_3.transform.position);
+        totalDistanceRoute = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position) + Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position);
         prefab_checkPoint = Resources.Load<GameObject>("prefabs/checkPoint");
         itemSelectionPlace = Resources.Load<GameObject>("prefabs/userManualPosition/itemSelectionPlace");
         dinamicPanelSelectionPlace = Utilities.findOnScene("dinamicPanelSelectionPlace");
@@ -608,13 +608,13 @@ public class VirtualTourSL : MonoBehaviour
         ico_speech.GetComponent<Animation>().enabled = true;
         ico_imageMic.GetComponent<RectTransform>().localScale = new Vector2(0.6f, 0.6f);
         ico_imageMic.GetComponent<Image>().sprite = sp_stop;
-        sceneController.GetComponent<SceneController>().speechRecognition();
+        sceneController.speechRecognition();
     }
 
     public void speechrecognitionOff()
     {
         if (sceneController.authMic && sceneController.authSpeech) {
-            sceneController.GetComponent<SceneController>().stopRecordingSpeechUnity();
+            sceneController.stopRecordingSpeechUnity();
             ico_speech.GetComponent<Animation>().enabled = false;
             ico_speech.GetComponent<RectTransform>().sizeDelta = new Vector2(150, 150);
             ico_speech.GetComponent<Image>().color = Color.white;
@@ -628,7 +628,7 @@ public class VirtualTourSL : MonoBehaviour
     }
 
     public void toogleSpeechRecognition(){
-        sceneController.GetComponent<SceneController>().speechRecognition();
+        sceneController.speechRecognition();
     }
 
     private void newRedirect()
@@ -729,7 +729,7 @@ public class VirtualTourSL : MonoBehaviour
         placeToShow = GameObject.FindGameObjectsWithTag("objetivo");
         ui_ruta.SetActive(true);
         ui_run.SetActive(false);
-        speechPanel.gameObject.SetActive(false);
+        speechPanel.SetActive(false);
         ui_ajuste_us.SetActive(true);
         StartCoroutine(startUserManualAdjustment());
 
@@ -1019,7 +1019,7 @@ public class VirtualTourSL : MonoBehaviour
                     {
                         Texture2D textImg = roleScene.imgLogos[temDataInfo.fileName];
                         UnityEngine.UI.Image logoImg = imgLogoSelection.gameObject.GetComponent<Image>();
-                        logoImg.gameObject.GetComponent<Image>().sprite = Sprite.Create(textImg, new Rect(0, 0, textImg.width, textImg.height), new Vector2());
+                        logoImg.sprite = Sprite.Create(textImg, new Rect(0, 0, textImg.width, textImg.height), new Vector2());
                     }
                     else
                     {
@@ -1080,7 +1080,7 @@ public class VirtualTourSL : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         // GPS-driven coordinates are turned off while the user places themselves by hand.
         GetComponent<ObtenerCoordenadasDalveza>().deshabilitar_coordenadas = true;
-        v3_posicion_inicial = t_gps_loc.transform.localPosition;
+        v3_posicion_inicial = t_gps_loc.localPosition;
         situarFlechasAjuste();
         ajusteManualUsuario = true;
         nav_navegante.enabled = false;
@@ -1103,7 +1103,7 @@ public class VirtualTourSL : MonoBehaviour
         }
         Texture2D tempText = roleScene.imgLogos[fileName];
         UnityEngine.UI.Image tempImgLogo = imgLogoSelection.gameObject.GetComponent<Image>();
-        tempImgLogo.gameObject.GetComponent<Image>().sprite = Sprite.Create(tempText, new Rect(0, 0, tempText.width, tempText.height), new Vector2());
+        tempImgLogo.sprite = Sprite.Create(tempText, new Rect(0, 0, tempText.width, tempText.height), new Vector2());
     }
 
     private void dowloadImgPlaceLogoExterna(string _id_logo_letrero, string _extention, string _id_logo_url)
@@ -1244,7 +1244,7 @@ public class VirtualTourSL : MonoBehaviour
             headItemPlcaeCategory.SetActive(false);
             errorListPanel.SetActive(true);
             Sprite sp_img_ubic_planos_error = Resources.Load<Sprite>("UI/utils/img_empy_place");
-            imgListCategoryErrorType.GetComponent<Image>().sprite=sp_img_ubic_planos_error;
+            imgListCategoryErrorType.sprite=sp_img_ubic_planos_error;
             lblListCategoryErrorType.text="No hay lugares disponibles. Desliza hacia abajo para refrescar";
             refreshList = false;
         }else{
@@ -1282,11 +1282,11 @@ public class VirtualTourSL : MonoBehaviour
                             globo_tienda.GetComponent<SpriteRenderer>().material.color = roleScene.bannerColor;
                             lbl_tienda.color = Utilities.setColorByBackGround(roleScene.bannerColor,lbl_tienda);
                             Transform logo_conteiner_prfb = letrerobase.transform.Find("logo_container");
-                            Transform logo_conteiner = logo_conteiner_prfb.transform.Find("logo_container_id");
+                            Transform logo_conteiner = logo_conteiner_prfb.Find("logo_container_id");
 
                             lbl_tienda.transform.localPosition = Vector3.zero;
                             logo_conteiner_prfb.localPosition = Vector3.zero;
-                            globo_tienda.transform.position = lbl_tienda.GetComponent<Renderer>().bounds.center;
+                            globo_tienda.position = lbl_tienda.GetComponent<Renderer>().bounds.center;
 
                             
                             // Stretches the balloon to fit the text plus the logo. Example: text
@@ -1297,13 +1297,13 @@ public class VirtualTourSL : MonoBehaviour
 
                             // Height fits the logo with 25% extra margin, that is the ratio ×
                             // 1.25.
-                            globo_tienda.localScale = new Vector3(globo_tienda.transform.localScale.x * scale_x, globo_tienda.transform.localScale.y * (scale_y + (scale_y / 4)), 1);
-                            globo_tienda.transform.localPosition = Vector3.zero;
+                            globo_tienda.localScale = new Vector3(globo_tienda.localScale.x * scale_x, globo_tienda.localScale.y * (scale_y + (scale_y / 4)), 1);
+                            globo_tienda.localPosition = Vector3.zero;
                             // The logo is pushed to the balloon's right edge and 0.2 forward so it
                             // draws in front. The text is then shifted left by 0.7 logo widths so
                             // they do not overlap.
-                            logo_conteiner_prfb.transform.Translate(new Vector3((globo_tienda.GetComponent<Renderer>().bounds.size.x / 2) - (logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
-                            lbl_tienda.transform.localPosition = logo_conteiner_prfb.transform.localPosition;
+                            logo_conteiner_prfb.Translate(new Vector3((globo_tienda.GetComponent<Renderer>().bounds.size.x / 2) - (logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
+                            lbl_tienda.transform.localPosition = logo_conteiner_prfb.localPosition;
                             lbl_tienda.transform.Translate(new Vector3(-(logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x * 0.7f), 0, 0), Space.World);
                             letrerobase.tag = "letreros";
                             // The "<place_id>_letrero" name is how showNearTooltip finds a place's
@@ -1535,7 +1535,7 @@ public class VirtualTourSL : MonoBehaviour
     private void closeMenuList(){
         headItemPlcaeCategory.SetActive(true);
         errorListPanel.SetActive(false);
-        imgListCategoryErrorType.GetComponent<Image>().sprite=null;
+        imgListCategoryErrorType.sprite=null;
         lblListCategoryErrorType.text=string.Empty;
         ui_menu_list.SetActive(false);
         ui_menu.SetActive(true);
@@ -1605,8 +1605,8 @@ public class VirtualTourSL : MonoBehaviour
                 DelegateManager.setPointToLook(cameraPrincipal.transform.position);
                 // While adjusting, the GPS marker copies the arrows, so reiniciarRecorrido starts
                 // the route from the position the user chose.
-                t_gps_loc.transform.localPosition = obj_flechas_ajuste_usuario.transform.localPosition;
-                t_gps_loc.transform.localRotation = obj_flechas_ajuste_usuario.transform.localRotation;
+                t_gps_loc.localPosition = obj_flechas_ajuste_usuario.transform.localPosition;
+                t_gps_loc.localRotation = obj_flechas_ajuste_usuario.transform.localRotation;
             }
             if (construido)
             {
@@ -1732,7 +1732,7 @@ public class VirtualTourSL : MonoBehaviour
                 if (user_nav.gameObject.activeInHierarchy)
                 {
                     user_nav.gameObject.SetActive(false);
-                    cameraPrincipal.transform.position = new Vector3(user_nav.transform.position.x, user_nav.transform.position.y, user_nav.transform.position.z);
+                    cameraPrincipal.transform.position = new Vector3(user_nav.position.x, user_nav.position.y, user_nav.position.z);
                 }
                 camara360();
             }
@@ -1746,7 +1746,7 @@ public class VirtualTourSL : MonoBehaviour
                     if (user_nav.gameObject.activeInHierarchy)
                     {
                         user_nav.gameObject.SetActive(false);
-                        cameraPrincipal.transform.position = new Vector3(user_nav.transform.position.x, user_nav.transform.position.y, user_nav.transform.position.z);
+                        cameraPrincipal.transform.position = new Vector3(user_nav.position.x, user_nav.position.y, user_nav.position.z);
                     }
                     if (!menuListIsOpen && !menuOpen)
                     {
@@ -1764,8 +1764,8 @@ public class VirtualTourSL : MonoBehaviour
                     pause = true;
                     PausePlay();
                     user_nav.gameObject.SetActive(true);
-                    cameraPrincipal.transform.localPosition = new Vector3(cm_objet_transform.transform.localPosition.x, cm_objet_transform.transform.localPosition.y, cm_objet_transform.transform.localPosition.z);
-                    cameraPrincipal.transform.localRotation = Quaternion.Euler(cm_objet_transform.transform.localRotation.eulerAngles);
+                    cameraPrincipal.transform.localPosition = new Vector3(cm_objet_transform.localPosition.x, cm_objet_transform.localPosition.y, cm_objet_transform.localPosition.z);
+                    cameraPrincipal.transform.localRotation = Quaternion.Euler(cm_objet_transform.localRotation.eulerAngles);
                     init = true;
                 }
             }
@@ -1842,7 +1842,7 @@ public class VirtualTourSL : MonoBehaviour
         LineRenderer linea = linerender.GetComponent<LineRenderer>();
         if (linea == null)
         {
-            linea = linerender.gameObject.AddComponent<LineRenderer>();
+            linea = linerender.AddComponent<LineRenderer>();
             linea.material = mat_linea;
             linea.startWidth = 0.3f;
             linea.endWidth = 0.3f;
@@ -1929,7 +1929,7 @@ public class VirtualTourSL : MonoBehaviour
                 coordLineasObj[0] = new GameObject();
                 coordLineasObj[1] = new GameObject();
                 coordLineasObj[0].transform.position = nav_navegante.transform.position;
-                coordLineasObj[1].transform.position = objetivo_actual.transform.position;
+                coordLineasObj[1].transform.position = objetivo_actual.position;
                 coordLineasObj[0].transform.SetParent(linerender.transform);
                 coordLineasObj[1].transform.SetParent(linerender.transform);
                 coordLineasObj[0].tag = "puntos_linea";
@@ -2027,20 +2027,20 @@ public class VirtualTourSL : MonoBehaviour
                 globo_tienda.GetComponent<SpriteRenderer>().material.color = roleScene.bannerColor;
                 lbl_tienda.color = Utilities.setColorByBackGround(roleScene.bannerColor,lbl_tienda);
                 Transform logo_conteiner_prfb = letrerobase.transform.Find("logo_container");
-                Transform logo_conteiner = logo_conteiner_prfb.transform.Find("logo_container_id");
+                Transform logo_conteiner = logo_conteiner_prfb.Find("logo_container_id");
 
                 lbl_tienda.transform.localPosition = Vector3.zero;
                 logo_conteiner_prfb.localPosition = Vector3.zero;
-                globo_tienda.transform.position = lbl_tienda.GetComponent<Renderer>().bounds.center;
+                globo_tienda.position = lbl_tienda.GetComponent<Renderer>().bounds.center;
 
                 
                 float scale_x = lbl_tienda.GetComponent<Renderer>().bounds.extents.x / globo_tienda.GetComponent<SpriteRenderer>().bounds.extents.x + ((logo_conteiner_prfb.GetComponent<Renderer>().bounds.extents.x * 4) / (globo_tienda.GetComponent<SpriteRenderer>().bounds.extents.x * 2));
                 float scale_y = logo_conteiner_prfb.GetComponent<Renderer>().bounds.extents.y / globo_tienda.GetComponent<SpriteRenderer>().bounds.extents.y;
 
-                globo_tienda.localScale = new Vector3(globo_tienda.transform.localScale.x * scale_x, globo_tienda.transform.localScale.y * (scale_y + (scale_y / 4)), 1);
-                globo_tienda.transform.localPosition = Vector3.zero;
-                logo_conteiner_prfb.transform.Translate(new Vector3((globo_tienda.GetComponent<Renderer>().bounds.size.x / 2) - (logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
-                lbl_tienda.transform.localPosition = logo_conteiner_prfb.transform.localPosition;
+                globo_tienda.localScale = new Vector3(globo_tienda.localScale.x * scale_x, globo_tienda.localScale.y * (scale_y + (scale_y / 4)), 1);
+                globo_tienda.localPosition = Vector3.zero;
+                logo_conteiner_prfb.Translate(new Vector3((globo_tienda.GetComponent<Renderer>().bounds.size.x / 2) - (logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
+                lbl_tienda.transform.localPosition = logo_conteiner_prfb.localPosition;
                 lbl_tienda.transform.Translate(new Vector3(-(logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x * 0.7f), 0, 0), Space.World);
                 letrerobase.tag = "letreros";
                 letrerobase.name = locales_incializacion_[i].datos_lugar.place_id + "_letrero";
@@ -2059,22 +2059,22 @@ public class VirtualTourSL : MonoBehaviour
                 TextMesh lbl_tienda = letrerobase.transform.Find("lbl").GetComponent<TextMesh>();
                 lbl_tienda.text = locales_incializacion_[i].datos_sucursal.companysubsidiary_name + "\n" + locales_incializacion_[i].datos_lugar.place_name_id;
                 Transform globo_tienda = letrerobase.transform.Find("globo");
-                globo_tienda.GetComponent<SpriteRenderer>().material.color = roleScene.GetComponent<RoleScene>().bannerColor;
+                globo_tienda.GetComponent<SpriteRenderer>().material.color = roleScene.bannerColor;
                 lbl_tienda.color = Utilities.setColorByBackGround(roleScene.bannerColor,lbl_tienda);
                 Transform logo_conteiner_prfb = letrerobase.transform.Find("logo_container");
-                Transform logo_conteiner = logo_conteiner_prfb.transform.Find("logo_container_id");
+                Transform logo_conteiner = logo_conteiner_prfb.Find("logo_container_id");
 
                 lbl_tienda.transform.localPosition = Vector3.zero;
                 logo_conteiner_prfb.localPosition = Vector3.zero;
-                globo_tienda.transform.position = lbl_tienda.GetComponent<Renderer>().bounds.center;
+                globo_tienda.position = lbl_tienda.GetComponent<Renderer>().bounds.center;
 
                 float scale_x = lbl_tienda.GetComponent<Renderer>().bounds.extents.x / globo_tienda.GetComponent<SpriteRenderer>().bounds.extents.x + ((logo_conteiner_prfb.GetComponent<Renderer>().bounds.extents.x * 4) / (globo_tienda.GetComponent<SpriteRenderer>().bounds.extents.x * 2));
                 float scale_y = logo_conteiner_prfb.GetComponent<Renderer>().bounds.extents.y / globo_tienda.GetComponent<SpriteRenderer>().bounds.extents.y;
 
-                globo_tienda.localScale = new Vector3(globo_tienda.transform.localScale.x * scale_x, globo_tienda.transform.localScale.y * (scale_y + (scale_y / 4)), 1);
-                globo_tienda.transform.localPosition = Vector3.zero;
-                logo_conteiner_prfb.transform.Translate(new Vector3((globo_tienda.GetComponent<Renderer>().bounds.size.x / 2) - (logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
-                lbl_tienda.transform.localPosition = logo_conteiner_prfb.transform.localPosition;
+                globo_tienda.localScale = new Vector3(globo_tienda.localScale.x * scale_x, globo_tienda.localScale.y * (scale_y + (scale_y / 4)), 1);
+                globo_tienda.localPosition = Vector3.zero;
+                logo_conteiner_prfb.Translate(new Vector3((globo_tienda.GetComponent<Renderer>().bounds.size.x / 2) - (logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x / 1.5f), 0, 0.2f), Space.World);
+                lbl_tienda.transform.localPosition = logo_conteiner_prfb.localPosition;
                 lbl_tienda.transform.Translate(new Vector3(-(logo_conteiner_prfb.GetComponent<Renderer>().bounds.size.x * 0.7f), 0, 0), Space.World);
                 letrerobase.tag = "letreros";
                 // Second banners use the "_2" suffix names so their logo targets differ from the
@@ -2161,8 +2161,8 @@ public class VirtualTourSL : MonoBehaviour
                 Transform _t_globo = _globoArray[a].transform.Find("globo");
                 // Text and balloon are turned 180° each frame so they face the camera side rather
                 // than showing their backs.
-                _t_txt.transform.localRotation = Quaternion.Euler(new Vector3(0, -180f, 0));
-                _t_globo.transform.localRotation = Quaternion.Euler(new Vector3(0, -180f, 0));
+                _t_txt.localRotation = Quaternion.Euler(new Vector3(0, -180f, 0));
+                _t_globo.localRotation = Quaternion.Euler(new Vector3(0, -180f, 0));
             }
         }
     }
@@ -2371,9 +2371,9 @@ public class VirtualTourSL : MonoBehaviour
                         // 10-unit segment is 40%, so pitch = start pitch + 40% of the pitch
                         // difference.
                         float currentRet01 = (currentDis * 100) / lastLevelDistance;
-                        float retLevel = cm_objet_transform_2.transform.localRotation.eulerAngles.x - cm_objet_transform.transform.localRotation.eulerAngles.x;
+                        float retLevel = cm_objet_transform_2.localRotation.eulerAngles.x - cm_objet_transform.localRotation.eulerAngles.x;
                         float retActual = (retLevel * currentRet01) / 100;
-                        float initialRet = cm_objet_transform.transform.localRotation.eulerAngles.x;
+                        float initialRet = cm_objet_transform.localRotation.eulerAngles.x;
                         float rotationXcm_objet_transform = retActual + initialRet;
                         Vector3 newRotCm = new Vector3(rotationXcm_objet_transform, 0, 0);
                         cameraPrincipal.transform.localRotation = Quaternion.Euler(newRotCm);
@@ -2383,13 +2383,13 @@ public class VirtualTourSL : MonoBehaviour
                             // It stops at 1 unit from it.
                             if (Vector3.Distance(cm_objet_transform.position, camp) >= 1)
                             {
-                                Vector3 cnmxx = (cm_objet_transform.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                Vector3 cnmxx = (cm_objet_transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
                                 cameraPrincipal.transform.localPosition -= cnmxx * Moving;
                             }
                         }
                         else
                         {
-                            Vector3 cnmx = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                            Vector3 cnmx = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
                             cameraPrincipal.transform.localPosition += cnmx * Moving;
                         }
                     }
@@ -2399,15 +2399,15 @@ public class VirtualTourSL : MonoBehaviour
                         float currentDis = Vector3.Distance(cm_objet_transform_2.position, camp);
                         newLevelDis =  distance2 + currentDis;
                         float currentRet01 = (currentDis * 100) / lastLevelDistance;
-                        float retLevel = cm_objet_transform_3.transform.localRotation.eulerAngles.x - cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+                        float retLevel = cm_objet_transform_3.localRotation.eulerAngles.x - cm_objet_transform_2.localRotation.eulerAngles.x;
                         float retActual = (retLevel * currentRet01) / 100;
-                        float initialRet = cm_objet_transform_2.transform.localRotation.eulerAngles.x;
+                        float initialRet = cm_objet_transform_2.localRotation.eulerAngles.x;
                         float rotationXcm_objet_transform = retActual + initialRet;
                         Vector3 newRotCm = new Vector3(rotationXcm_objet_transform, 0, 0);
                         cameraPrincipal.transform.localRotation = Quaternion.Euler(newRotCm);
                         if (input < 0)
                         {
-                            Vector3 cnmxx = (cm_objet_transform_2.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                            Vector3 cnmxx = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
                             cameraPrincipal.transform.localPosition -= cnmxx * Moving;
                         }
                         else
@@ -2416,7 +2416,7 @@ public class VirtualTourSL : MonoBehaviour
                             // It stops at 1 unit from it.
                             if (Vector3.Distance(cm_objet_transform_3.position, camp) >= 1)
                             {
-                                Vector3 cnmx = (cm_objet_transform_3.transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                Vector3 cnmx = (cm_objet_transform_3.localPosition - cameraPrincipal.transform.localPosition).normalized;
                                 cameraPrincipal.transform.localPosition += cnmx * Moving;
                             }
                         }
@@ -2507,7 +2507,7 @@ public class VirtualTourSL : MonoBehaviour
         pin.SetActive(false);
         ui_ajuste_us.SetActive(false);
         ajusteManualUsuario = false;
-        v3_posicion_inicial = t_gps_loc.transform.localPosition;
+        v3_posicion_inicial = t_gps_loc.localPosition;
         ui_run.SetActive(true);
         construido = true;
         vistaresuelta = false;
