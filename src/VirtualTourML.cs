@@ -228,7 +228,7 @@ public class VirtualTourML : MonoBehaviour
 		Input.location.Start();
 		Input.compass.enabled = true;
 		pathCompare = false;
-		float _dpi = (float)Screen.dpi;
+		float _dpi = Screen.dpi;
 		// dpi_variant is relative to 240 dpi. For example, a 480-dpi screen gives 0.5.
 		dpi_variant = 240f / _dpi;
 

@@ -966,7 +966,7 @@ public class VirtualTourSL : MonoBehaviour
         }
         else
         {
-            GameObject itemSelectionPlaceInstantiate = GameObject.Instantiate(itemSelectionPlace) as GameObject;
+            GameObject itemSelectionPlaceInstantiate = GameObject.Instantiate(itemSelectionPlace);
             itemSelectionPlaceInstantiate.GetComponent<RectTransform>().sizeDelta = new Vector2(itemSelectionPlaceInstantiate.GetComponent<RectTransform>().sizeDelta.x,dinamicPanelSelectionPlace.GetComponent<RectTransform>().rect.height);
             // Remembers the prefab's own width so mode 1 of setParenToAllItemsSelection can
             // restore it.
@@ -1268,7 +1268,7 @@ public class VirtualTourSL : MonoBehaviour
                         // banner yet, so reopening a category does not duplicate signs.
                         if(!Utilities.findOnScene(categorias_especiales[i].datos_lugar.place_id+"_letrero") && tempARPlaceObj!=null){
 
-                            GameObject letrerobase = GameObject.Instantiate(prefabBannerColor) as GameObject;
+                            GameObject letrerobase = GameObject.Instantiate(prefabBannerColor);
                             letrerobase.transform.SetParent(tempARPlaceObj.transform.parent);
                             letrerobase.transform.localScale = scale_for_cam_ini;
                             letrerobase.AddComponent<TooltipData>().url_logo = categorias_especiales[i].datos_sucursal.companysubsidiary_image_url;
@@ -1314,7 +1314,7 @@ public class VirtualTourSL : MonoBehaviour
                             logo_conteiner.name = _id_logo_letrero;
                         }
                         GameObject item_place_menu_container = Resources.Load<GameObject>("prefabs/item_place_menu");
-                        GameObject item_place_menu = GameObject.Instantiate(item_place_menu_container) as GameObject;
+                        GameObject item_place_menu = GameObject.Instantiate(item_place_menu_container);
                             Text lbl_descript_item = item_place_menu.transform.Find("lbl_descript_item").GetComponent<Text>();
                             lbl_descript_item.text = categorias_especiales[i].datos_sucursal.companysubsidiary_name + " " + categorias_especiales[i].datos_lugar.place_name_id;
                             item_place_menu.transform.SetParent(list_place_category.transform);
@@ -1451,7 +1451,7 @@ public class VirtualTourSL : MonoBehaviour
             // Every category button captures its own copies of the id, icon id and name. Capturing
             // the loop index would give every button the last category.
             GameObject item_category_menu_container = Resources.Load<GameObject>("prefabs/item_category_menu");
-            GameObject item_category_menu = GameObject.Instantiate(item_category_menu_container) as GameObject;
+            GameObject item_category_menu = GameObject.Instantiate(item_category_menu_container);
             Text lbl_descript_item = item_category_menu.transform.Find("lbl_descript_item").GetComponent<Text>();
             GameObject ico_item = item_category_menu.transform.Find("ico_item").gameObject;
             ico_item.GetComponent<Image>().sprite=sp_oval_dashed;
@@ -2012,7 +2012,7 @@ public class VirtualTourSL : MonoBehaviour
             //primer letrero
             if (temp != null)
             {
-                GameObject letrerobase = GameObject.Instantiate(prefabBannerColor) as GameObject;
+                GameObject letrerobase = GameObject.Instantiate(prefabBannerColor);
                 letrerobase.transform.SetParent(temp.transform.parent);
                 // The first banner starts at the difference between the initial and run scales.
                 // The second banner uses the initial scale. escalarLetreros later sets every
@@ -2050,7 +2050,7 @@ public class VirtualTourSL : MonoBehaviour
             //segundo letrero
             if (temp_2 != null)
             {
-                GameObject letrerobase = GameObject.Instantiate(prefabBannerColor) as GameObject;
+                GameObject letrerobase = GameObject.Instantiate(prefabBannerColor);
                 letrerobase.transform.SetParent(temp_2.transform.parent);
                 letrerobase.transform.localScale = scale_for_cam_ini;
                 letrerobase.AddComponent<TooltipData>().url_logo = locales_incializacion_[i].datos_sucursal.companysubsidiary_image_url;
