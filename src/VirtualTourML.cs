@@ -3368,7 +3368,7 @@ public class VirtualTourML : MonoBehaviour
 
 		// The struct is reset so that a pull-to-refresh before any category is opened does
 		// nothing.
-		currentDataCategoryOpen = default(CurrentDataCategory);
+		currentDataCategoryOpen = default;
 		currentDataCategoryOpen.state = false;
         headItemPlcaeCategory = Utilities.findOnScene("headItemPlcaeCategory");
 

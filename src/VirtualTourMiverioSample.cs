@@ -519,7 +519,7 @@ public class VirtualTourMiverioSample : MonoBehaviour
         uiLoader.SetActive(false);
         roleScene = Utilities.findOnScene("SceneController").GetComponent<RoleScene>();
         roleScene.enabledDetectOutUser();
-        currentDataCategoryOpen = default(CurrentDataCategory);
+        currentDataCategoryOpen = default;
         currentDataCategoryOpen.state = false;
         headItemPlcaeCategory = Utilities.findOnScene("headItemPlcaeCategory");
         imgListCategoryErrorType = Utilities.findOnScene("imgListCategoryErrorType").GetComponent<Image>();
