@@ -718,11 +718,11 @@ public class VirtualTourSL : MonoBehaviour
         Input.compass.enabled = true;
         Input.gyro.enabled = true;
 
-        float _w = 1440; float _h = 2560;
+        float acuracyWidth = 1440; float acuracyHeight = 2560;
         // Scales raw pixel deltas against a 1440 × 2560 reference screen. On a 1440 px wide screen
         // acuracy_transf_w is 0.01, and on 720 px it is 0.02, so the same physical swipe gives the
         // same result on both.
-        acuracy_transf_w = (_w * 0.01f) / Screen.width; acuracy_transf_h = (_h * 0.01f) / Screen.height;
+        acuracy_transf_w = (acuracyWidth * 0.01f) / Screen.width; acuracy_transf_h = (acuracyHeight * 0.01f) / Screen.height;
 
         ajusteManualUsuario = false;
 
@@ -805,27 +805,27 @@ public class VirtualTourSL : MonoBehaviour
     private void setParenToAllItemsSelection(int type){
         switch (type){
             case 1: 
-                foreach(GameObject _go in goItemSelectionPlace.Values){
-                    _go.GetComponent<Image>().enabled = true;
-                    _go.transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = false;
+                foreach(GameObject item in goItemSelectionPlace.Values){
+                    item.GetComponent<Image>().enabled = true;
+                    item.transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = false;
                     // Side-bar items get back the width they had when created and the bar's
                     // height, because the search list may have resized them.
-                    _go.GetComponent<RectTransform>().sizeDelta = new Vector2(initialHorizontalWidthForItemsSelect,dinamicPanelSelectionPlace.GetComponent<RectTransform>().rect.height);
-                    _go.transform.SetParent(dinamicPanelSelectionPlace.transform);
+                    item.GetComponent<RectTransform>().sizeDelta = new Vector2(initialHorizontalWidthForItemsSelect,dinamicPanelSelectionPlace.GetComponent<RectTransform>().rect.height);
+                    item.transform.SetParent(dinamicPanelSelectionPlace.transform);
                 }
             break;
             case 2:
-                foreach(GameObject _go in goItemSelectionPlace.Values){
-                    _go.GetComponent<Image>().enabled = false;
-                    _go.transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = true;
-                    _go.transform.SetParent(dinamicPanelSerchPlaces.transform);
+                foreach(GameObject item in goItemSelectionPlace.Values){
+                    item.GetComponent<Image>().enabled = false;
+                    item.transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = true;
+                    item.transform.SetParent(dinamicPanelSerchPlaces.transform);
                 }
             break;
             case 3:
-                foreach(GameObject _go in goItemSelectionPlace.Values){
-                    _go.GetComponent<Image>().enabled = true;
-                    _go.transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = true;
-                    _go.transform.SetParent(null);
+                foreach(GameObject item in goItemSelectionPlace.Values){
+                    item.GetComponent<Image>().enabled = true;
+                    item.transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = true;
+                    item.transform.SetParent(null);
                 }
             break;
         }
@@ -850,15 +850,15 @@ public class VirtualTourSL : MonoBehaviour
                 );
                 if (placesFilterByName.Count > 0)
                 {
-                    foreach(Locales l in placesFilterByName){
-                        if(goItemSelectionPlace.ContainsKey(l.datos_lugar.place_id)){
-                            goItemSelectionPlace[l.datos_lugar.place_id].GetComponent<Image>().enabled = false;
-                            goItemSelectionPlace[l.datos_lugar.place_id].transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = true;
-                            goItemSelectionPlace[l.datos_lugar.place_id].transform.SetParent(dinamicPanelSerchPlaces.transform);
+                    foreach(Locales place in placesFilterByName){
+                        if(goItemSelectionPlace.ContainsKey(place.datos_lugar.place_id)){
+                            goItemSelectionPlace[place.datos_lugar.place_id].GetComponent<Image>().enabled = false;
+                            goItemSelectionPlace[place.datos_lugar.place_id].transform.Find("lineInterval").gameObject.GetComponent<Image>().enabled = true;
+                            goItemSelectionPlace[place.datos_lugar.place_id].transform.SetParent(dinamicPanelSerchPlaces.transform);
                         }else{
                             // Matches without an item yet are created here. modeSelection is 2, so
                             // they go straight into the search list.
-                            createSelectionPlaceItem(placesOfThisBigSurface.IndexOf(l));
+                            createSelectionPlaceItem(placesOfThisBigSurface.IndexOf(place));
                         }
                     }
                 }else{
@@ -916,8 +916,8 @@ public class VirtualTourSL : MonoBehaviour
         // Names are stored as "name\nplace id". Only the first line is spoken.
         if (placeNameToSpeak.Contains("\n"))
         {
-            string[] tempS = placeNameToSpeak.Split('\n');
-            placeNameToSpeak = tempS[0];
+            string[] nameFilter = placeNameToSpeak.Split('\n');
+            placeNameToSpeak = nameFilter[0];
         }
         if (!placeNameToSpeak.Equals(string.Empty))
         {
@@ -1113,7 +1113,7 @@ public class VirtualTourSL : MonoBehaviour
 
     private void moveUserBySelection(string idSelectionPlace)
     {
-        GameObject onbjtw = Utilities.findOnScene(idSelectionPlace);
+        GameObject selectedPlace = Utilities.findOnScene(idSelectionPlace);
             // Same reason: the arrows' agent is turned off for the teleport to the chosen place,
             // then on again so it re-attaches to the NavMesh.
             obj_flechas_ajuste_usuario.GetComponent<NavMeshAgent>().enabled = false;
@@ -1487,8 +1487,8 @@ public class VirtualTourSL : MonoBehaviour
         // Child 0 of the list is kept, because it is the header. The other rows are detached
         // rather than destroyed, so cached rows in item_group_categories can be shown again.
         while(list_place_category.transform.childCount > 1){
-            Transform t = list_place_category.transform.GetChild(1);
-            t.SetParent(null);
+            Transform item = list_place_category.transform.GetChild(1);
+            item.SetParent(null);
         }
     }
 
@@ -2005,22 +2005,22 @@ public class VirtualTourSL : MonoBehaviour
     {
         for (int i = 0; i < locales_incializacion_.Count; i++)
         {
-            GameObject temp = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id);
+            GameObject placeObject = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id);
             //segundo letrero
-            GameObject temp_2 = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id + "_2");
+            GameObject secondPlaceObject = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id + "_2");
 
             //primer letrero
-            if (temp != null)
+            if (placeObject != null)
             {
                 GameObject letrerobase = GameObject.Instantiate(prefabBannerColor);
-                letrerobase.transform.SetParent(temp.transform.parent);
+                letrerobase.transform.SetParent(placeObject.transform.parent);
                 // The first banner starts at the difference between the initial and run scales.
                 // The second banner uses the initial scale. escalarLetreros later sets every
                 // banner to one scale.
                 letrerobase.transform.localScale = scale_for_cam_ini-scale_for_cam_run;
                 letrerobase.AddComponent<TooltipData>().url_logo = locales_incializacion_[i].datos_sucursal.companysubsidiary_image_url;
                 letrerobase.GetComponent<TooltipData>().solicitud_descarga = false;
-                letrerobase.transform.localPosition = new Vector3(temp.transform.localPosition.x, temp.transform.localPosition.y + 12.84f, temp.transform.localPosition.z);
+                letrerobase.transform.localPosition = new Vector3(placeObject.transform.localPosition.x, placeObject.transform.localPosition.y + 12.84f, placeObject.transform.localPosition.z);
                 TextMesh lbl_tienda = letrerobase.transform.Find("lbl").GetComponent<TextMesh>();
                 lbl_tienda.text = locales_incializacion_[i].datos_sucursal.companysubsidiary_name + "\n" + locales_incializacion_[i].datos_lugar.place_name_id;
                 Transform globo_tienda = letrerobase.transform.Find("globo");
@@ -2048,14 +2048,14 @@ public class VirtualTourSL : MonoBehaviour
                 logo_conteiner.name = _id_logo_letrero;
             }
             //segundo letrero
-            if (temp_2 != null)
+            if (secondPlaceObject != null)
             {
                 GameObject letrerobase = GameObject.Instantiate(prefabBannerColor);
-                letrerobase.transform.SetParent(temp_2.transform.parent);
+                letrerobase.transform.SetParent(secondPlaceObject.transform.parent);
                 letrerobase.transform.localScale = scale_for_cam_ini;
                 letrerobase.AddComponent<TooltipData>().url_logo = locales_incializacion_[i].datos_sucursal.companysubsidiary_image_url;
                 letrerobase.GetComponent<TooltipData>().solicitud_descarga = false;
-                letrerobase.transform.localPosition = new Vector3(temp_2.transform.localPosition.x, temp_2.transform.localPosition.y + 12.84f, temp_2.transform.localPosition.z);
+                letrerobase.transform.localPosition = new Vector3(secondPlaceObject.transform.localPosition.x, secondPlaceObject.transform.localPosition.y + 12.84f, secondPlaceObject.transform.localPosition.z);
                 TextMesh lbl_tienda = letrerobase.transform.Find("lbl").GetComponent<TextMesh>();
                 lbl_tienda.text = locales_incializacion_[i].datos_sucursal.companysubsidiary_name + "\n" + locales_incializacion_[i].datos_lugar.place_name_id;
                 Transform globo_tienda = letrerobase.transform.Find("globo");
@@ -2354,8 +2354,8 @@ public class VirtualTourSL : MonoBehaviour
                     float relativamente = input * 3 * 100 / Screen.width;
                     float Moving = totalDistanceRoute * (relativamente / 100);
 
-                    Vector3 camp = cameraPrincipal.transform.position;
-                    float distance1 = Vector3.Distance(camp, cm_objet_transform.position);
+                    Vector3 cameraPos = cameraPrincipal.transform.position;
+                    float distance1 = Vector3.Distance(cameraPos, cm_objet_transform.position);
                     float distance2 = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
                     float distance3 = distance2 + Vector3.Distance(cm_objet_transform_2.position, cm_objet_transform_3.position);
                     float newLevelDis = 0;
@@ -2365,7 +2365,7 @@ public class VirtualTourSL : MonoBehaviour
                     if (distance1 <= distance2)
                     {
                         float lastLevelDistance = Vector3.Distance(cm_objet_transform.position, cm_objet_transform_2.position);
-                        float currentDis = Vector3.Distance(cm_objet_transform.position, camp);
+                        float currentDis = Vector3.Distance(cm_objet_transform.position, cameraPos);
                         newLevelDis = currentDis;
                         // Fraction along the segment as a percentage. Example: 4 units into a
                         // 10-unit segment is 40%, so pitch = start pitch + 40% of the pitch
@@ -2381,22 +2381,22 @@ public class VirtualTourSL : MonoBehaviour
                         {
                             // Keeps the camera from being pulled back past the first rail point.
                             // It stops at 1 unit from it.
-                            if (Vector3.Distance(cm_objet_transform.position, camp) >= 1)
+                            if (Vector3.Distance(cm_objet_transform.position, cameraPos) >= 1)
                             {
-                                Vector3 cnmxx = (cm_objet_transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
-                                cameraPrincipal.transform.localPosition -= cnmxx * Moving;
+                                Vector3 direction = (cm_objet_transform.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                cameraPrincipal.transform.localPosition -= direction * Moving;
                             }
                         }
                         else
                         {
-                            Vector3 cnmx = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
-                            cameraPrincipal.transform.localPosition += cnmx * Moving;
+                            Vector3 direction = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                            cameraPrincipal.transform.localPosition += direction * Moving;
                         }
                     }
                     else
                     {
                         float lastLevelDistance = Vector3.Distance(cm_objet_transform_3.position, cm_objet_transform_2.position);
-                        float currentDis = Vector3.Distance(cm_objet_transform_2.position, camp);
+                        float currentDis = Vector3.Distance(cm_objet_transform_2.position, cameraPos);
                         newLevelDis =  distance2 + currentDis;
                         float currentRet01 = (currentDis * 100) / lastLevelDistance;
                         float retLevel = cm_objet_transform_3.localRotation.eulerAngles.x - cm_objet_transform_2.localRotation.eulerAngles.x;
@@ -2407,17 +2407,17 @@ public class VirtualTourSL : MonoBehaviour
                         cameraPrincipal.transform.localRotation = Quaternion.Euler(newRotCm);
                         if (input < 0)
                         {
-                            Vector3 cnmxx = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
-                            cameraPrincipal.transform.localPosition -= cnmxx * Moving;
+                            Vector3 direction = (cm_objet_transform_2.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                            cameraPrincipal.transform.localPosition -= direction * Moving;
                         }
                         else
                         {
                             // Keeps the camera from being pushed forward past the last rail point.
                             // It stops at 1 unit from it.
-                            if (Vector3.Distance(cm_objet_transform_3.position, camp) >= 1)
+                            if (Vector3.Distance(cm_objet_transform_3.position, cameraPos) >= 1)
                             {
-                                Vector3 cnmx = (cm_objet_transform_3.localPosition - cameraPrincipal.transform.localPosition).normalized;
-                                cameraPrincipal.transform.localPosition += cnmx * Moving;
+                                Vector3 direction = (cm_objet_transform_3.localPosition - cameraPrincipal.transform.localPosition).normalized;
+                                cameraPrincipal.transform.localPosition += direction * Moving;
                             }
                         }
                     }
