@@ -542,8 +542,8 @@ public class VirtualTourML : MonoBehaviour
 
 	private void pullToRefreshSerchPanel()
     {
-        float test = dinamicPanelSerchPlaces.transform.GetComponent<RectTransform>().sizeDelta.y;
-		float test2 = dinamicPanelSerchPlaces.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
+        float panelHeight = dinamicPanelSerchPlaces.transform.GetComponent<RectTransform>().sizeDelta.y;
+		float containerHeight = dinamicPanelSerchPlaces.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
         if (dinamicPanelSerchPlaces.transform.GetComponent<RectTransform>().sizeDelta.y >= dinamicPanelSerchPlaces.transform.parent.GetComponent<RectTransform>().sizeDelta.y)
         {
 			dinamicPanelSerchPlaces.transform.GetComponent<RectTransform>().GetWorldCorners(worldCornersRectDinamicSerch);
@@ -899,30 +899,30 @@ public class VirtualTourML : MonoBehaviour
 	/// <param name="piso_ac">it's for get current level id</param> 
 	public void Direccionar(string _id_obj, int piso_ac)
 	{
-		Transform obj_id = null; //Transform where the user must go
+		Transform target = null; //Transform where the user must go
 
-		Transform obj_id_ = Utilities.findOnScene(_id_obj).GetComponent<Transform>();
+		Transform placeObject = Utilities.findOnScene(_id_obj).GetComponent<Transform>();
 
-		Transform obj_id__ = null;
+		Transform secondPlaceObject = null;
 
 		// Lookup of the optional second entrance is expected to fail for places without one. The
-		// exception is swallowed and obj_id__ stays null.
+		// exception is swallowed and secondPlaceObject stays null.
 		try {
-			obj_id__ = Utilities.findOnScene (_id_obj + "_2").GetComponent<Transform> (); 
+			secondPlaceObject = Utilities.findOnScene (_id_obj + "_2").GetComponent<Transform> (); 
 
 		} catch {
 
 			Debug.Log ("No hay asignados pasillos de frente");
 		}
 
-		if (obj_id_ != null) {
+		if (placeObject != null) {
 
 
-			if (obj_id__ != null) {
+			if (secondPlaceObject != null) {
 
 				//Verifica Vectores
-				Vector3 DifVectorA = obj_id_.position - nav_navegante.transform.position;
-				Vector3 DifVectorB = obj_id__.position - nav_navegante.transform.position;
+				Vector3 DifVectorA = placeObject.position - nav_navegante.transform.position;
+				Vector3 DifVectorB = secondPlaceObject.position - nav_navegante.transform.position;
 				//Hayar la magnitud
 
 				float magnitudVectorA = DifVectorA.magnitude;
@@ -930,24 +930,24 @@ public class VirtualTourML : MonoBehaviour
 
 				// When a place has a second entrance named with the "_2" suffix, the one closer to
 				// the agent in a straight line is used.
-				if (magnitudVectorA < magnitudVectorB) obj_id = obj_id_;
-				else								   obj_id = obj_id__;
+				if (magnitudVectorA < magnitudVectorB) target = placeObject;
+				else								   target = secondPlaceObject;
 
 			} else {
 
-				obj_id = obj_id_;
+				target = placeObject;
 			}
 
 
-			if (obj_id.GetComponent<places_info> ()) {
-				int target_lvl = obj_id.GetComponent<places_info> ().level;
-				objetivo_actual = solvedPathForTarget(piso_ac, target_lvl, obj_id);
+			if (target.GetComponent<places_info> ()) {
+				int target_lvl = target.GetComponent<places_info> ().level;
+				objetivo_actual = solvedPathForTarget(piso_ac, target_lvl, target);
 
 
-			} else if (obj_id.GetComponent<StairData>()) { // si el objetivo es de tipo PacthStairDown o Up
+			} else if (target.GetComponent<StairData>()) { // si el objetivo es de tipo PacthStairDown o Up
 
-				int target_lvl = obj_id.GetComponent<StairData>().levelStair;
-				objetivo_actual = solvedPathForTarget(piso_ac, target_lvl, obj_id);
+				int target_lvl = target.GetComponent<StairData>().levelStair;
+				objetivo_actual = solvedPathForTarget(piso_ac, target_lvl, target);
 
 			}
 
@@ -1299,12 +1299,12 @@ public class VirtualTourML : MonoBehaviour
             }
 			if (Input.touchCount > 0){// rotar camara por medio de puming del mouse or virtual joystick rotation
 				DelegateManager.setPointToLook(cameraPrincipal.transform.position);
-				Vector3 item = Input.GetTouch(0).deltaPosition;
+				Vector3 delta = Input.GetTouch(0).deltaPosition;
 				// The touch rotation gain comes from acuracy_transf_w/h, which runComponents sets
 				// relative to a 1440×2560 screen. On that screen each factor is 0.01, so the gain
 				// is 0.2 degrees per pixel of drag.
-				cameraPrincipal.transform.Rotate(item.y * (acuracy_transf_h*20) , 0f, 0f, Space.Self);
-				cameraPrincipal.transform.Rotate(0f, -item.x * (acuracy_transf_w * 20), 0f, Space.World);
+				cameraPrincipal.transform.Rotate(delta.y * (acuracy_transf_h*20) , 0f, 0f, Space.Self);
+				cameraPrincipal.transform.Rotate(0f, -delta.x * (acuracy_transf_w * 20), 0f, Space.World);
 			}
 		}
 	}
@@ -1317,19 +1317,19 @@ public class VirtualTourML : MonoBehaviour
 
 		for (int i = 0; i < locales_incializacion_.Count; i++) {
 
-			GameObject placees0 = GameObject.Find (locales_incializacion_ [i].datos_lugar.place_id);
-			GameObject placees1 = GameObject.Find (locales_incializacion_ [i].datos_lugar.place_id + "_2");
+			GameObject placeObject = GameObject.Find (locales_incializacion_ [i].datos_lugar.place_id);
+			GameObject secondPlaceObject = GameObject.Find (locales_incializacion_ [i].datos_lugar.place_id + "_2");
 
-			if (placees0 != null) {
+			if (placeObject != null) {
 				GameObject banner = GameObject.Instantiate (prefabBannerColor);
-				banner.transform.SetParent (placees0.transform.parent);
+				banner.transform.SetParent (placeObject.transform.parent);
 				banner.transform.localScale = scale_for_cam_ini;
 				banner.AddComponent<TooltipData>().url_logo = locales_incializacion_ [i].datos_sucursal.companysubsidiary_image_url;
 				// solicitud_descarga stays false until the banner first comes within radioDetect.
 				// The logo is then requested only once.
 				banner.GetComponent<TooltipData>().solicitud_descarga = false;
 				// Banners sit 12.84 units above their place marker, in the marker parent's space.
-				banner.transform.localPosition = new Vector3 (placees0.transform.localPosition.x, placees0.transform.localPosition.y + 12.84f, placees0.transform.localPosition.z);
+				banner.transform.localPosition = new Vector3 (placeObject.transform.localPosition.x, placeObject.transform.localPosition.y + 12.84f, placeObject.transform.localPosition.z);
 
 				//Aplica cambios y actualización al texto		
 				TextMesh tempTextMeshBanner = banner.transform.Find ("lbl").GetComponent<TextMesh> ();
@@ -1367,13 +1367,13 @@ public class VirtualTourML : MonoBehaviour
 
 			}
 
-			if (placees1 != null) {
+			if (secondPlaceObject != null) {
 				GameObject banner = GameObject.Instantiate (prefabBannerColor);
-				banner.transform.SetParent (placees1.transform.parent);
+				banner.transform.SetParent (secondPlaceObject.transform.parent);
 				banner.transform.localScale = scale_for_cam_ini;
 				banner.AddComponent<TooltipData>().url_logo = locales_incializacion_ [i].datos_sucursal.companysubsidiary_image_url;
 				banner.GetComponent<TooltipData>().solicitud_descarga = false;
-				banner.transform.localPosition = new Vector3 (placees1.transform.localPosition.x, placees1.transform.localPosition.y + 12.84f, placees1.transform.localPosition.z);
+				banner.transform.localPosition = new Vector3 (secondPlaceObject.transform.localPosition.x, secondPlaceObject.transform.localPosition.y + 12.84f, secondPlaceObject.transform.localPosition.z);
 
 				//Aplica cambios y actualización al texto		
 				TextMesh tempTextMeshBanner = banner.transform.Find ("lbl").GetComponent<TextMesh> ();
@@ -2015,10 +2015,10 @@ public class VirtualTourML : MonoBehaviour
 
 	public void showCurrentLevel()
 	{
-		int av = 0;
+		int detectedLevel = 0;
 
 		//Marcar el siguiente piso en el compass
-		av = this.GetComponent<level_act>().get_lvl_act();
+		detectedLevel = this.GetComponent<level_act>().get_lvl_act();
 
 
 		for (int i = 0; i < n_levels; i++)
@@ -2046,12 +2046,12 @@ public class VirtualTourML : MonoBehaviour
 
 		}
 		//Assign Level to LocationGps
-		if (av != 0)
+		if (detectedLevel != 0)
 		{
 			lbl_piso_actual_run.text = Utilities.getLevelName(pisoActual, infoLevel);
 			// The floor comes from level_act when it reports one. A value of 0 means no reading,
 			// and the current floor is kept.
-			pisoActual = av;
+			pisoActual = detectedLevel;
 		}
 	}
 
@@ -2280,18 +2280,18 @@ public class VirtualTourML : MonoBehaviour
 					{
 						if (Input.touchCount > 0)
 						{
-							Vector3 itm2 = (Vector3)Input.GetTouch(0).deltaPosition;
+							Vector3 fingerDelta = (Vector3)Input.GetTouch(0).deltaPosition;
 							if (sensorCompass && sensorGyro)
 							{
 								if (Input.touchCount == 1)
-									obj_flechas_ajuste_usuario.transform.Translate(-itm2.x / (screenSize / 20), 0f, -itm2.y / (screenSize / 20), Space.Self);
+									obj_flechas_ajuste_usuario.transform.Translate(-fingerDelta.x / (screenSize / 20), 0f, -fingerDelta.y / (screenSize / 20), Space.Self);
 							}
 							else
 							{
 								if (Input.touchCount == 1)
-									obj_flechas_ajuste_usuario.transform.Translate(0f, 0f, -itm2.y / (screenSize/30), Space.Self);
+									obj_flechas_ajuste_usuario.transform.Translate(0f, 0f, -fingerDelta.y / (screenSize/30), Space.Self);
 								if (Input.touchCount == 2)
-									obj_flechas_ajuste_usuario.transform.Rotate(0f, itm2.x / (screenSize/9), 0f, Space.Self);
+									obj_flechas_ajuste_usuario.transform.Rotate(0f, fingerDelta.x / (screenSize/9), 0f, Space.Self);
 							}
 						}
 
@@ -2851,8 +2851,8 @@ public class VirtualTourML : MonoBehaviour
 			loaderListMenu.SetActive(false);
 			headItemPlcaeCategory.SetActive(false);
 			errorListPanel.SetActive(true);
-            Sprite loaderInternetProblem = Resources.Load<Sprite>("UI/utils/img_empy_place");
-			imgListCategoryErrorType.sprite = loaderInternetProblem;
+            Sprite emptyPlaceImage = Resources.Load<Sprite>("UI/utils/img_empy_place");
+			imgListCategoryErrorType.sprite = emptyPlaceImage;
 			lblListCategoryErrorType.text = "No hay lugares disponibles. Desliza hacia abajo para refrescar";
 			refreshList = false;
 		} else {
@@ -2890,15 +2890,15 @@ public class VirtualTourML : MonoBehaviour
 			// Banners are created only for places that have none yet. The _letrero name suffix is
 			// the check.
 			bool letreroHasBeenCreated = Utilities.findOnScene(categorias_especiales[i].datos_lugar.place_id + "_letrero") != null;
-			GameObject letrero = GameObject.Find (categorias_especiales [i].datos_lugar.place_id);
-			if (!letreroHasBeenCreated && letrero != null) {
+			GameObject placeObject = GameObject.Find (categorias_especiales [i].datos_lugar.place_id);
+			if (!letreroHasBeenCreated && placeObject != null) {
 				GameObject banner = GameObject.Instantiate (prefabBannerColor);
-				banner.transform.SetParent (letrero.transform.parent);
+				banner.transform.SetParent (placeObject.transform.parent);
 				banner.transform.localScale = scale_for_cam_ini;
 
 				banner.AddComponent<TooltipData>().url_logo = categorias_especiales[i].datos_sucursal.companysubsidiary_image_url;
 				banner.GetComponent<TooltipData>().solicitud_descarga = false;
-                banner.transform.localPosition = new Vector3 (letrero.transform.localPosition.x, letrero.transform.localPosition.y + 12.84f, letrero.transform.localPosition.z);
+                banner.transform.localPosition = new Vector3 (placeObject.transform.localPosition.x, placeObject.transform.localPosition.y + 12.84f, placeObject.transform.localPosition.z);
 
                 //Aplica cambios y actualiza texto		
                 TextMesh tempTextMeshBanner = banner.transform.Find ("lbl").GetComponent<TextMesh> ();
@@ -2975,12 +2975,12 @@ public class VirtualTourML : MonoBehaviour
 
 	private void destroyAllItemPlaceList()
     {
-		GameObject[] cnt_observer = GameObject.FindGameObjectsWithTag("item_category_menu");
-		if (cnt_observer.Length > 0)
+		GameObject[] allItemCategory = GameObject.FindGameObjectsWithTag("item_category_menu");
+		if (allItemCategory.Length > 0)
 		{
-			for (int i = 0; i < cnt_observer.Length; i++)
+			for (int i = 0; i < allItemCategory.Length; i++)
 			{
-				Destroy(cnt_observer[i]);
+				Destroy(allItemCategory[i]);
 			}
 		}
 	}
@@ -3105,8 +3105,8 @@ public class VirtualTourML : MonoBehaviour
 	/// <summary>  
 	/// Assign a position to the elevator player in raw level
 	/// </summary>  
-	/// <param name="pa">it's for get current object id</param> 
-	public void setPosForLevel(int pa)
+	/// <param name="piso">it's for get current object id</param> 
+	public void setPosForLevel(int piso)
 	{
 		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find ("pos_" + pisoActual).position;
 		t_gps_loc.position = new Vector3(ubicacion_default.position.x, lvlHeightForRunUser.y, ubicacion_default.position.z);
@@ -3114,7 +3114,7 @@ public class VirtualTourML : MonoBehaviour
 
 		for (int i = 0; i < n_levels; i++)
 		{
-			if (pa != (i + 1))
+			if (piso != (i + 1))
 				pisos[i].SetActive(false);
 		}
 	}
@@ -3122,8 +3122,8 @@ public class VirtualTourML : MonoBehaviour
 	/// <summary>  
 	/// Assign a position and direction to the elevator player in raw level
 	/// </summary>  
-	/// <param name="pa">it's for get current object id</param> 
-	public void setPosForLevelTGPS(int pa)
+	/// <param name="piso">it's for get current object id</param> 
+	public void setPosForLevelTGPS(int piso)
 	{
 		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find("pos_" + pisoActual).position;
 
@@ -3145,7 +3145,7 @@ public class VirtualTourML : MonoBehaviour
 
 		for (int i = 0; i < n_levels; i++)
 		{
-			if (pa != (i + 1))
+			if (piso != (i + 1))
 				pisos[i].SetActive(false);
 		}
 
