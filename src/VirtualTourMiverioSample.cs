@@ -475,13 +475,13 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         if (btn_inf != null)
         {
-            Sprite ico_lm = Resources.Load<Sprite>("UI/ui_ruta/ico_info");
-            btn_inf.GetComponent<Image>().sprite = ico_lm;
+            Sprite sp_info = Resources.Load<Sprite>("UI/ui_ruta/ico_info");
+            btn_inf.GetComponent<Image>().sprite = sp_info;
         }
 
         //deshabilitar objetivo requerido no existe
-        GameObject spawn = GameObject.Find("" + local);
-        if (spawn == null)
+        GameObject localObjetivoGo = GameObject.Find("" + local);
+        if (localObjetivoGo == null)
         {
             panel_emergente_devolver.SetActive(true);
             Destroy(ui_ruta);
@@ -715,11 +715,11 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         // The ratio is reference size times 0.01 over the screen size. For example, 1440 * 0.01 /
         // 1080 gives about 0.0133 per pixel.
-        float altoItemGruop = 1440;
-        float anchoItemGruop = 2560;
+        float acuracyWidth = 1440;
+        float acuracyHeight = 2560;
 
-        acuracy_transf_w = (altoItemGruop * .01f) / Screen.width;
-        acuracy_transf_h = (anchoItemGruop * .01f) / Screen.height;
+        acuracy_transf_w = (acuracyWidth * .01f) / Screen.width;
+        acuracy_transf_h = (acuracyHeight * .01f) / Screen.height;
         ajusteManualUsuario = false;
 
         ui_ruta.SetActive(true);
@@ -1036,11 +1036,11 @@ public class VirtualTourMiverioSample : MonoBehaviour
         // from where adjustment started.
         StartCoroutine(detectUserMove(tempPos));
     }
-    IEnumerator detectUserMove(Vector3 _obj_flechas_ajuste_usuario)
+    IEnumerator detectUserMove(Vector3 arrowsStartPosition)
     {
         // The accept icon appears only after the arrows have moved 2 units from where they
         // started. The loop yields once per frame.
-        while (Vector3.Distance(_obj_flechas_ajuste_usuario, obj_flechas_ajuste_usuario.transform.position) < 2)
+        while (Vector3.Distance(arrowsStartPosition, obj_flechas_ajuste_usuario.transform.position) < 2)
         {
             yield return false;
         }
@@ -1226,21 +1226,21 @@ public class VirtualTourMiverioSample : MonoBehaviour
 
         for (int i = 0; i < categorias_especiales.Count; i++)
         {
-            GameObject categoria_especial_c = GameObject.Find(categorias_especiales[i].datos_lugar.place_id);
+            GameObject placeObject = GameObject.Find(categorias_especiales[i].datos_lugar.place_id);
 
             // A sign is only made when none exists under the name place_id + "_letrero" and the
             // place object is in the scene. This avoids duplicates with the signs from
             // UbicarLetreros.
-            if (!Utilities.findOnScene(categorias_especiales[i].datos_lugar.place_id + "_letrero") && categoria_especial_c != null)
+            if (!Utilities.findOnScene(categorias_especiales[i].datos_lugar.place_id + "_letrero") && placeObject != null)
             {
                 GameObject letrero_id_logo_ = Instantiate(prefabBannerColor);
 
-                letrero_id_logo_.transform.SetParent(categoria_especial_c.transform.parent);
+                letrero_id_logo_.transform.SetParent(placeObject.transform.parent);
                 letrero_id_logo_.transform.localScale = scale_for_cam_ini;
                 letrero_id_logo_.AddComponent<TooltipData>().url_logo = categorias_especiales[i].datos_sucursal.companysubsidiary_image_url;
                 letrero_id_logo_.GetComponent<TooltipData>().solicitud_descarga = false;
                 // Signs float 12.84 local units above the place object's pivot.
-                letrero_id_logo_.transform.localPosition = new Vector3(categoria_especial_c.transform.localPosition.x, categoria_especial_c.transform.localPosition.y + 12.84f, categoria_especial_c.transform.localPosition.z);
+                letrero_id_logo_.transform.localPosition = new Vector3(placeObject.transform.localPosition.x, placeObject.transform.localPosition.y + 12.84f, placeObject.transform.localPosition.z);
 
                 //letrero
                 TextMesh letrero_lbl = letrero_id_logo_.transform.Find("lbl").GetComponent<TextMesh>();
@@ -1345,12 +1345,12 @@ public class VirtualTourMiverioSample : MonoBehaviour
             }
             if (Input.touchCount > 0)
             {
-                Vector3 latir = Input.GetTouch(0).deltaPosition;
+                Vector3 delta = Input.GetTouch(0).deltaPosition;
                 // Vertical drag turns around the camera's own x axis, while horizontal drag turns
                 // around world up, which keeps the horizon level. The factor of 20 scales the
                 // per-pixel accuracy values.
-                cameraPrincipal.transform.Rotate(new Vector3(latir.y * (acuracy_transf_h * 20), 0, 0), Space.Self);
-                cameraPrincipal.transform.Rotate(new Vector3(0, -latir.x * (acuracy_transf_w * 20), 0), Space.World);
+                cameraPrincipal.transform.Rotate(new Vector3(delta.y * (acuracy_transf_h * 20), 0, 0), Space.Self);
+                cameraPrincipal.transform.Rotate(new Vector3(0, -delta.x * (acuracy_transf_w * 20), 0), Space.World);
             }
         }
 
@@ -1464,8 +1464,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
     {
         while (list_place_category.transform.childCount > 1)
         {
-            Transform _clear = list_place_category.transform.GetChild(1);
-            _clear.SetParent(null);
+            Transform item = list_place_category.transform.GetChild(1);
+            item.SetParent(null);
         }
 
 
@@ -1921,14 +1921,14 @@ public class VirtualTourMiverioSample : MonoBehaviour
         nav_navegante.SetDestination(_obj);
         NavMeshHit navMeshHit;
         NavMesh.SamplePosition(nav_navegante.transform.position, out navMeshHit, 100, NavMesh.AllAreas);
-        int walkableIndex = navMeshHit.mask;
+        int walkableMask = navMeshHit.mask;
         // The mask compares against 1 << area index. For example, area index 3 gives mask 8.
-        if (walkableIndex == 1 << NavMesh.GetAreaFromName("virtualTour"))
+        if (walkableMask == 1 << NavMesh.GetAreaFromName("virtualTour"))
         {//car
             setUserAvatar(1);//set car
 
         }
-        else if (walkableIndex == 1 << NavMesh.GetAreaFromName("level1"))
+        else if (walkableMask == 1 << NavMesh.GetAreaFromName("level1"))
         {//city map
             setUserAvatar(0);//set person
         }
@@ -2084,16 +2084,16 @@ public class VirtualTourMiverioSample : MonoBehaviour
     {
         for (int i = 0; i < locales_incializacion_.Count; i++)
         {
-            GameObject locales_incializacion_t = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id);
-            GameObject locales_incializacion_t_2 = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id + "_2");
-            if (locales_incializacion_t != null)
+            GameObject placeObject = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id);
+            GameObject secondPlaceObject = GameObject.Find(locales_incializacion_[i].datos_lugar.place_id + "_2");
+            if (placeObject != null)
             {
                 GameObject letrero_id_logo_ = Instantiate(prefabBannerColor);
-                letrero_id_logo_.transform.SetParent(locales_incializacion_t.transform.parent);
+                letrero_id_logo_.transform.SetParent(placeObject.transform.parent);
                 letrero_id_logo_.transform.localScale = scale_for_cam_ini - scale_for_cam_run;
                 letrero_id_logo_.AddComponent<TooltipData>().url_logo = locales_incializacion_[i].datos_sucursal.companysubsidiary_image_url;
                 letrero_id_logo_.GetComponent<TooltipData>().solicitud_descarga = false;
-                letrero_id_logo_.transform.localPosition = new Vector3(locales_incializacion_t.transform.localPosition.x, locales_incializacion_t.transform.localPosition.y + 12.84f, locales_incializacion_t.transform.localPosition.z);
+                letrero_id_logo_.transform.localPosition = new Vector3(placeObject.transform.localPosition.x, placeObject.transform.localPosition.y + 12.84f, placeObject.transform.localPosition.z);
                 //letrero
                 TextMesh letrero_lbl = letrero_id_logo_.transform.Find("lbl").GetComponent<TextMesh>();
 
@@ -2126,14 +2126,14 @@ public class VirtualTourMiverioSample : MonoBehaviour
                 string tempLogo = locales_incializacion_[i].datos_lugar.place_id + "logo";
                 logo_container_id.name = tempLogo;//web managment
             }
-            if (locales_incializacion_t_2 != null)
+            if (secondPlaceObject != null)
             {
                 GameObject letrero_id_logo_2 = Instantiate(prefabBannerColor);
-                letrero_id_logo_2.transform.SetParent(locales_incializacion_t_2.transform.parent);
+                letrero_id_logo_2.transform.SetParent(secondPlaceObject.transform.parent);
                 letrero_id_logo_2.transform.localScale = scale_for_cam_ini;
                 letrero_id_logo_2.AddComponent<TooltipData>().url_logo = locales_incializacion_[i].datos_sucursal.companysubsidiary_image_url;
                 letrero_id_logo_2.GetComponent<TooltipData>().solicitud_descarga = false;
-                letrero_id_logo_2.transform.localPosition = new Vector3(locales_incializacion_t_2.transform.localPosition.x, locales_incializacion_t_2.transform.localPosition.y + 12.84f, locales_incializacion_t_2.transform.localPosition.z);
+                letrero_id_logo_2.transform.localPosition = new Vector3(secondPlaceObject.transform.localPosition.x, secondPlaceObject.transform.localPosition.y + 12.84f, secondPlaceObject.transform.localPosition.z);
                 //letrero
                 TextMesh letrero_lbl = letrero_id_logo_2.transform.Find("lbl").GetComponent<TextMesh>();
                 letrero_lbl.text = locales_incializacion_[i].datos_sucursal.companysubsidiary_name + "\n" + locales_incializacion_[i].datos_lugar.place_name_id;
@@ -2240,8 +2240,8 @@ public class VirtualTourMiverioSample : MonoBehaviour
         Debug.LogError("saved data in cache");
         AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        var callStatic = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
-        callStatic.CallStatic("ReturnToMainActivity", activity);
+        var playerActivityClass = new AndroidJavaClass("com.lantedex.unity.UnityPlayerActivity");
+        playerActivityClass.CallStatic("ReturnToMainActivity", activity);
     }
     //ROTATE AND SCALA LETREROS
     private void rotarLetreros()
@@ -2383,21 +2383,21 @@ public class VirtualTourMiverioSample : MonoBehaviour
                         initialRotationEuler = Vector3.zero;
                         rotatingGesture = false;
                         //code to handle move on grids surfaces
-                        Vector3 latir = Input.GetTouch(0).deltaPosition;
+                        Vector3 delta = Input.GetTouch(0).deltaPosition;
                         // Pan scale: the drag is divided by a tenth of the screen width. For
                         // example, on a 1080 px screen a 108 px drag gives 1, which means 50 units
                         // per second times deltaTime, plus a term that grows with zoomDif and the
                         // surface area.
                         float dpiFactor = Screen.width * .1f; //20 pixels 1/10 in inch
-                        float x = -latir.y / dpiFactor;
-                        float y = -latir.x / dpiFactor;
+                        float deltaMoveY = -delta.y / dpiFactor;
+                        float deltaMoveX = -delta.x / dpiFactor;
                         ///meters for inch
-                        float inchMovementX = (50 * x);
+                        float inchMovementX = (50 * deltaMoveY);
                         // The finger's y maps to local x and its x maps to local z, with both
                         // inverted, so the map moves with the finger.
-                        float inchMovementY = (50 * y);                //diameter of panel universe
-                        float distanceMoveCenterCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * y);
-                        float distanceMoveLeftCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * x);
+                        float inchMovementY = (50 * deltaMoveX);                //diameter of panel universe
+                        float distanceMoveCenterCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * deltaMoveX);
+                        float distanceMoveLeftCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * deltaMoveY);
 
                         if (Input.GetTouch(0).phase == TouchPhase.Stationary)
                         {
