@@ -118,8 +118,7 @@ public class ElegirPiso : MonoBehaviour {
 	}
 
 	public GameObject buscarObjetosEnLaEscena(string nombre){
-		GameObject go = GameObject.Find (nombre);
-		return go;
+		return GameObject.Find (nombre);
 	}
 
 	public void assingLevelDone(){

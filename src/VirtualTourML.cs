@@ -2186,8 +2186,7 @@ public class VirtualTourML : MonoBehaviour
                         // The pinch delta becomes a percentage of the screen width, tripled. For
                         // example, a 36-pixel pinch on a 1080-pixel screen gives 10%, which moves
                         // the camera by 10% of totalDistanceRoute.
-                        float movePercentageByScreenCamera1 = (((deltaMagnitudeDiff * 3) * 100) / Screen.width);
-						float movePorcentageByScreenCamera = movePercentageByScreenCamera1;
+                        float movePorcentageByScreenCamera = (((deltaMagnitudeDiff * 3) * 100) / Screen.width);
 						float distanceRunTotalToMove = ((totalDistanceRoute) * (movePorcentageByScreenCamera / 100)); // se busca saber la longitud total del camino que se recorre y se coloca en el desplazamiento percentaje dado al scroll.
 
 						Vector3 cameraPos = cameraPrincipal.gameObject.transform.position;
