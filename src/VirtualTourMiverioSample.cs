@@ -1430,18 +1430,18 @@ public class VirtualTourMiverioSample : MonoBehaviour
         {
             /// INSTACIANDO ITEM CATEGORY
             GameObject item_category_menu_ = Resources.Load<GameObject>("prefabs/item_category_menu");
-            GameObject ins_item_place = Instantiate(item_category_menu_);
-            Text lbl_descript_item = ins_item_place.transform.Find("lbl_descript_item").GetComponent<Text>();
-            GameObject ico_item = ins_item_place.transform.Find("ico_item").gameObject;
+            GameObject ins_item_category = Instantiate(item_category_menu_);
+            Text lbl_descript_item = ins_item_category.transform.Find("lbl_descript_item").GetComponent<Text>();
+            GameObject ico_item = ins_item_category.transform.Find("ico_item").gameObject;
             ico_item.GetComponent<Image>().sprite = sp_oval_dashed;
             GameObject ico_item_category = ico_item.transform.Find("ico_item_category").gameObject;
             StartCoroutine(imagenes.downloadImgEspecialPlace(categorias_especiales_[i].companycategory_iconografia_id,
             ico_item_category));
             lbl_descript_item.text = categorias_especiales_[i].companycategory_name;
 
-            ins_item_place.transform.SetParent(grid_option_category.transform);
-            ins_item_place.transform.localScale = new Vector3(1, 1, 1);
-            Button btn_item_list = ins_item_place.GetComponent<Button>();
+            ins_item_category.transform.SetParent(grid_option_category.transform);
+            ins_item_category.transform.localScale = new Vector3(1, 1, 1);
+            Button btn_item_list = ins_item_category.GetComponent<Button>();
             string id_category = categorias_especiales_[i].companycategory_id;
             string id_category_ico = categorias_especiales_[i].companycategory_iconografia_id;
             string name_category = categorias_especiales_[i].companycategory_name;
