@@ -36,11 +36,11 @@ public static partial class Scenes
         AddExplorerObjects(scene, sc, canvas);
     }
 
-    // The objects each job's components look up in a venue scene, added from the job's own file.
+    // The objects that the tours' and the explorers' components look up in a venue scene, added from their own files.
     static partial void AddTourObjects(string scene, GameObject sceneController, GameObject canvas);
     static partial void AddExplorerObjects(string scene, GameObject sceneController, GameObject canvas);
 
-    // Each job's scenes are registered from its own file.
+    // Each group of scenes is registered from its own file.
     static partial void RegisterTours();
     static partial void RegisterExplorers();
     static partial void RegisterViews();

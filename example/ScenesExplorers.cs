@@ -1,4 +1,4 @@
-// The 3D explorers (J6, J7, J8), service type 3: on the venue world of the tours, the explorer screens,
+// The 3D explorers, service type 3: on the venue world of the tours, the explorer screens,
 // the AR, 360 and other-venue links, the stations and buses that Explorer3DSingleLevel,
 // Explorer3DMultiLevel (with the tours' floor picker) and ExplorerSingleLevelMiverio look up.
 using UnityEngine;

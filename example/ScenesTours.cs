@@ -1,4 +1,4 @@
-// The virtual tours (J3, J4, J5): the venue world shared with the explorers (places, floors, stairs,
+// The virtual tours: the venue world shared with the explorers (places, floors, stairs,
 // stations, user, navigator, camera) and the tour UI and prefabs that VirtualTourSL, VirtualTourML
 // and VirtualTourMiverioSample look up.
 using System.Collections.Generic;
