@@ -23,9 +23,9 @@ public class testing : MonoBehaviour {
 		if (NavMesh.SamplePosition(userNav.transform.position, out closestHit, 100000f, filter))
 		{
 			Debug.Log ("Nav moved");
-			userNav.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
+			userNav.enabled = false;
 			userNav.transform.position = closestHit.position;
-			userNav.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = true;
+			userNav.enabled = true;
 			Debug.Log("end nav_navegante is over navmesh");
 		}else{
 			Debug.Log ("Ni mierda");
