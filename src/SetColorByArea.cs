@@ -13,20 +13,20 @@ public class SetColorByArea : MonoBehaviour
     Material SueloMaterial;
     List<ColorByArea> colores;
     string currentCollision = string.Empty;
-    Dictionary<string, AudioClip> audioSources = new Dictionary<string, AudioClip>();
+    Dictionary<string, AudioClip> audioClips = new Dictionary<string, AudioClip>();
         
 	// Use this for initialization
 	void Start () {
-        audioSources.Add("ColExt", Resources.Load<AudioClip>("audio/ColExt"));
-        audioSources.Add("ColJar", Resources.Load<AudioClip>("audio/ColJar"));
-        audioSources.Add("ColInt", Resources.Load<AudioClip>("audio/ColInt"));
-        audioSources.Add("ColPyP", Resources.Load<AudioClip>("audio/ColPyP"));
-        audioSources.Add("ColFer", Resources.Load<AudioClip>("audio/ColFer"));
-        audioSources.Add("ColAut", Resources.Load<AudioClip>("audio/ColAut"));
-        audioSources.Add("ColIlu", Resources.Load<AudioClip>("audio/ColIlu"));
-        audioSources.Add("ColElec", Resources.Load<AudioClip>("audio/ColElec"));
-        audioSources.Add("ColHog", Resources.Load<AudioClip>("audio/ColHog"));
-        audioSources.Add("ColDec", Resources.Load<AudioClip>("audio/ColDec"));
+        audioClips.Add("ColExt", Resources.Load<AudioClip>("audio/ColExt"));
+        audioClips.Add("ColJar", Resources.Load<AudioClip>("audio/ColJar"));
+        audioClips.Add("ColInt", Resources.Load<AudioClip>("audio/ColInt"));
+        audioClips.Add("ColPyP", Resources.Load<AudioClip>("audio/ColPyP"));
+        audioClips.Add("ColFer", Resources.Load<AudioClip>("audio/ColFer"));
+        audioClips.Add("ColAut", Resources.Load<AudioClip>("audio/ColAut"));
+        audioClips.Add("ColIlu", Resources.Load<AudioClip>("audio/ColIlu"));
+        audioClips.Add("ColElec", Resources.Load<AudioClip>("audio/ColElec"));
+        audioClips.Add("ColHog", Resources.Load<AudioClip>("audio/ColHog"));
+        audioClips.Add("ColDec", Resources.Load<AudioClip>("audio/ColDec"));
         
         
         colores = new List<ColorByArea>
