@@ -139,9 +139,9 @@ public class SetColorByArea : MonoBehaviour
 /// </summary>
 public struct ColorByArea
 {
-    public ColorByArea(string z, Color32 c)
+    public ColorByArea(string zona, Color32 color)
     {
-        this.zona = z; this.color = c;
+        this.zona = zona; this.color = color;
     }
     public string zona;
     public Color32 color;
