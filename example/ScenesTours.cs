@@ -20,11 +20,11 @@ public static partial class Scenes
         EngineHost.RegisterResource("prefabs/checkPoint", Prefab("checkPoint"));
         GameObject item = Prefab("itemSelectionPlace", true, typeof(Image), typeof(Button));
         item.GetComponent<RectTransform>().sizeDelta = new Vector2(250, 100);
-        Ui2(item, "lineInterval", typeof(Image));
-        GameObject texts = Ui2(item, "textContainer");
-        Ui2(texts, "nameSelection", typeof(Text));
-        Ui2(texts, "localSelection", typeof(Text));
-        Ui2(Ui2(Ui2(item, "imgLogoSelectionContainer"), "imgLogoSelectionBorder"), "imgLogoSelection", typeof(Image));
+        UiWith(item, "lineInterval", typeof(Image));
+        GameObject texts = UiWith(item, "textContainer");
+        UiWith(texts, "nameSelection", typeof(Text));
+        UiWith(texts, "localSelection", typeof(Text));
+        UiWith(UiWith(UiWith(item, "imgLogoSelectionContainer"), "imgLogoSelectionBorder"), "imgLogoSelection", typeof(Image));
         EngineHost.RegisterResource("prefabs/userManualPosition/itemSelectionPlace", item);
         foreach (string sign in new[] { "letrero_logo", "prefabBannerColor", "letreros_logo_ar" })
         {
@@ -39,11 +39,11 @@ public static partial class Scenes
             EngineHost.RegisterResource("prefabs/" + sign, banner);
         }
         GameObject placeRow = Prefab("item_place_menu", true, typeof(Image), typeof(Button));
-        Ui2(placeRow, "lbl_descript_item", typeof(Text));
+        UiWith(placeRow, "lbl_descript_item", typeof(Text));
         EngineHost.RegisterResource("prefabs/item_place_menu", placeRow);
         GameObject category = Prefab("item_category_menu", true, typeof(Image), typeof(Button));
-        Ui2(category, "lbl_descript_item", typeof(Text));
-        Ui2(Ui2(category, "ico_item", typeof(Image)), "ico_item_category", typeof(Image));
+        UiWith(category, "lbl_descript_item", typeof(Text));
+        UiWith(UiWith(category, "ico_item", typeof(Image)), "ico_item_category", typeof(Image));
         EngineHost.RegisterResource("prefabs/item_category_menu", category);
         GameObject level = Prefab("itemSelectLevel", true, typeof(Image), typeof(Button));
         level.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 100);
@@ -58,14 +58,14 @@ public static partial class Scenes
         return go;
     }
 
-    static GameObject Ui2(GameObject parent, string name, params System.Type[] comps)
+    static GameObject UiWith(GameObject parent, string name, params System.Type[] comps)
     {
         GameObject go = Build.Ui(name, parent);
         foreach (System.Type t in comps) go.AddComponent(t);
         return go;
     }
 
-    static GameObject W(string name, Vector3 pos, GameObject parent = null)
+    static GameObject ObjAt(string name, Vector3 pos, GameObject parent = null)
     {
         GameObject go = Build.Obj(name, parent);
         go.transform.position = pos;
@@ -93,9 +93,9 @@ public static partial class Scenes
         for (int n = 1; n <= 3; n++)
         {
             Vector3 f = o + new Vector3(0, 20 * (n - 1), 0);
-            W("piso" + n, f);
-            Build.Obj("Piso " + n, W("pos_" + n, f - Vector3.up, levels));
-            GameObject volume = W(n.ToString(), f + new Vector3(0, 5, 0));
+            ObjAt("piso" + n, f);
+            Build.Obj("Piso " + n, ObjAt("pos_" + n, f - Vector3.up, levels));
+            GameObject volume = ObjAt(n.ToString(), f + new Vector3(0, 5, 0));
             volume.transform.localScale = new Vector3(200, 10, 200);
             volume.AddComponent<BoxCollider>().isTrigger = true;
             volume.AddComponent<MeshRenderer>();
@@ -108,25 +108,25 @@ public static partial class Scenes
             place.transform.position += new Vector3(0, 20 * ((place.name[3] - '1') / 2), 0);
             place.AddComponent<places_info>();
         }
-        GameObject second = W("2001_2", o + new Vector3(0, 0, 10));
+        GameObject second = ObjAt("2001_2", o + new Vector3(0, 0, 10));
         second.tag = "objetivo";
         second.AddComponent<places_info>();
         GameObject nav = GameObject.Find("nav_navegante");
         GameObject detect = Build.Obj("nav_detect_level", nav);
         detect.AddComponent<BoxCollider>();
         detect.AddComponent<Rigidbody>();
-        W("cam_preview", o + new Vector3(0, 80, -60)).AddComponent<Camera>();
+        ObjAt("cam_preview", o + new Vector3(0, 80, -60)).AddComponent<Camera>();
     }
 
     /// <summary>A floor zone round a place (SetColorByArea on its trigger, the tile it tints) and the navigator's detector that enters it.</summary>
     static void ZoneOf(string zone, string place)
     {
         Vector3 at = GameObject.Find(place).transform.position;
-        GameObject area = W(zone, at);
+        GameObject area = ObjAt(zone, at);
         area.transform.localScale = new Vector3(10, 4, 10);
         area.AddComponent<BoxCollider>().isTrigger = true;
         area.AddComponent<SetColorByArea>();
-        W(zone + "1", at - Vector3.up).AddComponent<MeshRenderer>();
+        ObjAt(zone + "1", at - Vector3.up).AddComponent<MeshRenderer>();
         GameObject detect = Build.Obj("nav_detect_level", GameObject.Find("nav_navegante"));
         detect.AddComponent<BoxCollider>();
         detect.AddComponent<Rigidbody>();
@@ -136,11 +136,11 @@ public static partial class Scenes
     static void Stations685(Vector3 o)
     {
         string[] ids = { "fake_zoo", "fake_bolera", "10922", "fake_golf", "fake_kualamana", "fake_zonae", "fake_zonaf", "fake_concha", "10924", "10919", "10921", "10920", "10923", "fake_almirante" };
-        for (int i = 0; i < ids.Length; i++) W(ids[i], o + new Vector3(-130 + 20 * i, 0, 0));
+        for (int i = 0; i < ids.Length; i++) ObjAt(ids[i], o + new Vector3(-130 + 20 * i, 0, 0));
         // The mesh's areas: the boulevard of the stations is the road ("virtualTour"), the rest is on foot ("level1").
         foreach ((string area, Vector3 size) in new[] { ("virtualTour", new Vector3(300, 1, 4)), ("level1", new Vector3(400, 1, 400)) })
         {
-            GameObject box = W(area, o);
+            GameObject box = ObjAt(area, o);
             box.transform.localScale = size;
             box.AddComponent<NavMeshArea>().areaName = area;
         }
@@ -151,7 +151,7 @@ public static partial class Scenes
 
     static void Stair(string tag, int level, Vector3 pos)
     {
-        GameObject stair = W(tag + "_" + level, pos);
+        GameObject stair = ObjAt(tag + "_" + level, pos);
         stair.tag = tag;
         stair.AddComponent<StairData>().levelStair = level;
     }
@@ -162,14 +162,14 @@ public static partial class Scenes
         GameObject picker = Build.Ui("view_select_level", canvas);
         Build.Button("btnSelectLevel", picker, "Seleccionar piso");
         Build.Button("btn_back_select_level", picker, "Salir");
-        Ui2(picker, "bg_surface_select_level", typeof(Image));
+        UiWith(picker, "bg_surface_select_level", typeof(Image));
         Build.Ui("shutter", picker);
-        GameObject box = Ui2(picker, "selectLevelContainer", typeof(ScrollRect), typeof(EventEndDrag));
+        GameObject box = UiWith(picker, "selectLevelContainer", typeof(ScrollRect), typeof(EventEndDrag));
         box.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 100);
         ScrollRect scroll = box.GetComponent<ScrollRect>();
         scroll.vertical = false;
         scroll.movementType = ScrollRect.MovementType.Unrestricted;
-        GameObject content = Ui2(box, "levelsContent", typeof(HorizontalLayoutGroup));
+        GameObject content = UiWith(box, "levelsContent", typeof(HorizontalLayoutGroup));
         content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, 100);
         content.transform.localPosition = new Vector3(300, 0, 0);
         scroll.content = content.GetComponent<RectTransform>();
@@ -179,19 +179,19 @@ public static partial class Scenes
     static void World(string scene, Vector3 o, string[] places)
     {
         for (int i = 0; i < places.Length; i++)
-            W(places[i], o + new Vector3(-25 + 10 * i, 0, i % 2 == 0 ? 8 : -8)).tag = "objetivo";
-        W("paredes", o);
-        W("Preload", o);
-        W("linerender", Vector3.zero);
-        W("ubicacion_default", o + new Vector3(0, 0, -20));
-        W("t_gps_loc", o);
-        W("compass_reference", o);
-        W("scale_for_cam_ini", o);
-        W("scale_for_cam_run", o).transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-        W("detectoutuser", o).AddComponent<DetectOutUser>();
-        W("flecha", o).AddComponent<NavMeshAgent>();
+            ObjAt(places[i], o + new Vector3(-25 + 10 * i, 0, i % 2 == 0 ? 8 : -8)).tag = "objetivo";
+        ObjAt("paredes", o);
+        ObjAt("Preload", o);
+        ObjAt("linerender", Vector3.zero);
+        ObjAt("ubicacion_default", o + new Vector3(0, 0, -20));
+        ObjAt("t_gps_loc", o);
+        ObjAt("compass_reference", o);
+        ObjAt("scale_for_cam_ini", o);
+        ObjAt("scale_for_cam_run", o).transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+        ObjAt("detectoutuser", o).AddComponent<DetectOutUser>();
+        ObjAt("flecha", o).AddComponent<NavMeshAgent>();
         Build.Obj("arrows", GameObject.Find("flecha")).AddComponent<SpriteRenderer>();
-        GameObject nav = W("nav_navegante", o);
+        GameObject nav = ObjAt("nav_navegante", o);
         nav.AddComponent<NavMeshAgent>();
         Build.Obj("user_nav", nav);
         Build.Obj("DetectPlaceReference", nav).transform.localPosition = new Vector3(0, 0, 15);
@@ -217,9 +217,9 @@ public static partial class Scenes
         Build.Field("inputUserSerchPlace", adjust);
         Build.Button("btnCleanInputSerch", adjust, "Borrar");
         GameObject bar = Build.Ui("selectionBar", adjust);
-        GameObject side = Ui2(bar, "sideList", typeof(ScrollRect));
+        GameObject side = UiWith(bar, "sideList", typeof(ScrollRect));
         side.GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 200);
-        GameObject sideContent = Ui2(side, "dinamicPanelSelectionPlace", typeof(HorizontalLayoutGroup));
+        GameObject sideContent = UiWith(side, "dinamicPanelSelectionPlace", typeof(HorizontalLayoutGroup));
         RectTransform row = sideContent.GetComponent<RectTransform>();
         row.anchorMin = row.anchorMax = row.pivot = new Vector2(0, 0.5f);
         row.anchoredPosition = Vector2.zero;
@@ -237,15 +237,15 @@ public static partial class Scenes
             Build.Button("btnUseNav", floating, "Caminar");
             Build.Button("btnIUseCar", floating, "Carro");
             Build.Button("btnUseChiva", floating, "Chiva");
-            Ui2(floating, "icoFlotatingUserAccept", typeof(Image));
-            Ui2(floating, "icoFlotatingUserInfo", typeof(Image));
+            UiWith(floating, "icoFlotatingUserAccept", typeof(Image));
+            UiWith(floating, "icoFlotatingUserInfo", typeof(Image));
         }
 
         GameObject search = Build.Ui("viewSerchPlace", root);
         Build.Button("btnCloseVIewSerchPlace", search, "Cerrar");
-        GameObject scroll = Ui2(search, "searchList", typeof(ScrollRect));
+        GameObject scroll = UiWith(search, "searchList", typeof(ScrollRect));
         scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 1500);
-        GameObject content = Ui2(scroll, "dinamicPanelSerchPlaces", typeof(VerticalLayoutGroup));
+        GameObject content = UiWith(scroll, "dinamicPanelSerchPlaces", typeof(VerticalLayoutGroup));
         scroll.GetComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
 
         GameObject run = Build.Ui("ui_run", root);
@@ -260,25 +260,25 @@ public static partial class Scenes
         Build.Text("lbl_pause_play", pause);
         Build.Button("btn_reiniciar", controls, "Reiniciar");
         if (!modes) IconButton("btn_run_xr", "ico_run_xr", controls);
-        foreach (string n in new[] { "ico_border_rect_1", "ico_border_rect_2", "ico_border_rect_5", "ico_border_rect_6", "ico_destino" }) Ui2(controls, n, typeof(Image));
+        foreach (string n in new[] { "ico_border_rect_1", "ico_border_rect_2", "ico_border_rect_5", "ico_border_rect_6", "ico_destino" }) UiWith(controls, n, typeof(Image));
 
         GameObject menu = Build.Ui("ui_menu", root);
         IconButton("btn_back_to_scene", "ico_back_to_scene", menu);
-        Ui2(menu, "bg_surface_menu", typeof(Image));
-        Ui2(menu, "grid_option_category", typeof(GridLayoutGroup));
+        UiWith(menu, "bg_surface_menu", typeof(Image));
+        UiWith(menu, "grid_option_category", typeof(GridLayoutGroup));
         Build.Ui("loaderListMenu", menu);
 
         GameObject list = Build.Ui("ui_menu_list", root);
         IconButton("btn_back_menu", "ico_back_menu", list);
         Build.Text("lbl_descript_cat_menu", list);
-        Ui2(list, "ico_estable_list", typeof(Image));
-        GameObject listView = Ui2(list, "placeList", typeof(ScrollRect));
+        UiWith(list, "ico_estable_list", typeof(Image));
+        GameObject listView = UiWith(list, "placeList", typeof(ScrollRect));
         listView.GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 1500);
-        GameObject rows = Ui2(listView, "list_place_category", typeof(VerticalLayoutGroup));
+        GameObject rows = UiWith(listView, "list_place_category", typeof(VerticalLayoutGroup));
         listView.GetComponent<ScrollRect>().content = rows.GetComponent<RectTransform>();
         Build.Ui("headItemPlcaeCategory", rows);
         GameObject error = Build.Ui("errorListPanel", list);
-        Ui2(error, "imgListCategoryErrorType", typeof(Image));
+        UiWith(error, "imgListCategoryErrorType", typeof(Image));
         Build.Text("lblListCategoryErrorType", error);
         Build.Text("lblPullToRefresh", list, "Suelta para refrescar");
         Build.Ui("loaderListMenuItem", list);
@@ -299,7 +299,7 @@ public static partial class Scenes
     static GameObject IconButton(string name, string icon, GameObject parent)
     {
         Button b = Build.Button(name, parent);
-        Ui2(b.gameObject, icon, typeof(Image));
+        UiWith(b.gameObject, icon, typeof(Image));
         return b.gameObject;
     }
 }
