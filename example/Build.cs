@@ -23,18 +23,18 @@ public static class Build
 
     public static Text Text(string name, GameObject parent, string text = "")
     {
-        Text t = Ui(name, parent).AddComponent<Text>();
-        t.text = text;
-        return t;
+        Text label = Ui(name, parent).AddComponent<Text>();
+        label.text = text;
+        return label;
     }
 
     public static Button Button(string name, GameObject parent, string label = null, bool active = true)
     {
         GameObject go = Ui(name, parent, active);
         go.AddComponent<Image>();
-        Button b = go.AddComponent<Button>();
+        Button button = go.AddComponent<Button>();
         if (label != null) Text("Text", go, label);
-        return b;
+        return button;
     }
 
     public static InputField Field(string name, GameObject parent)

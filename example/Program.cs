@@ -56,31 +56,31 @@ public static class Program
     /// <summary>One typed command.</summary>
     public static void Run(string line)
     {
-        string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (w.Length == 0) return;
-        string rest = w.Length > 1 ? line.Trim().Substring(w[0].Length).Trim() : string.Empty;
-        float F(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
-        switch (w[0])
+        string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return;
+        string rest = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : string.Empty;
+        float Number(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
+        switch (words[0])
         {
-            case "send": EngineHost.UnitySendMessage(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : string.Empty); EngineHost.Step(); break;
+            case "send": EngineHost.UnitySendMessage(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : string.Empty); EngineHost.Step(); break;
             case "click": Click(rest); EngineHost.Step(); break;
-            case "type": Find(w[1]).GetComponent<InputField>().text = string.Join(" ", w.Skip(2)); EngineHost.Step(); break;
+            case "type": Find(words[1]).GetComponent<InputField>().text = string.Join(" ", words.Skip(2)); EngineHost.Step(); break;
             case "say": NativeHost.SpeechInput = rest; break;
-            case "touch": Touches.Tap(new Vector2(F(1), F(2))); break;
-            case "drag": Touches.Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4)), w.Length > 5 ? int.Parse(w[5]) : 10); break;
-            case "pinch": Touches.Pinch(F(1), w.Length > 2 ? int.Parse(w[2]) : 10); break;
-            case "twist": Touches.Twist(F(1), w.Length > 2 ? int.Parse(w[2]) : 10); break;
-            case "gps": if (w[1] == "on" || w[1] == "off") Input.location.isEnabledByUser = w[1] == "on"; else Input.location.SetFix(F(1), F(2)); break;
+            case "touch": Touches.Tap(new Vector2(Number(1), Number(2))); break;
+            case "drag": Touches.Drag(new Vector2(Number(1), Number(2)), new Vector2(Number(3), Number(4)), words.Length > 5 ? int.Parse(words[5]) : 10); break;
+            case "pinch": Touches.Pinch(Number(1), words.Length > 2 ? int.Parse(words[2]) : 10); break;
+            case "twist": Touches.Twist(Number(1), words.Length > 2 ? int.Parse(words[2]) : 10); break;
+            case "gps": if (words[1] == "on" || words[1] == "off") Input.location.isEnabledByUser = words[1] == "on"; else Input.location.SetFix(Number(1), Number(2)); break;
             case "qr": Scenes.QrImage(rest); break;
             case "where": Console.WriteLine(rest + " " + Find(rest).transform.position + " " + Find(rest).transform.eulerAngles); break;
-            case "uidrag": Scenes.UiDrag(Find(w[1]), new Vector2(F(2), F(3))); EngineHost.Step(); break;
-            case "compass": Input.compass.trueHeading = Input.compass.magneticHeading = F(1); break;
+            case "uidrag": Scenes.UiDrag(Find(words[1]), new Vector2(Number(2), Number(3))); EngineHost.Step(); break;
+            case "compass": Input.compass.trueHeading = Input.compass.magneticHeading = Number(1); break;
             case "back": Input.PressKey(KeyCode.Escape); EngineHost.Step(); break;
-            case "frames": EngineHost.RunFrames(int.Parse(w[1])); break;
-            case "wait": EngineHost.RunSeconds(F(1)); break;
+            case "frames": EngineHost.RunFrames(int.Parse(words[1])); break;
+            case "wait": EngineHost.RunSeconds(Number(1)); break;
             case "screen": Console.Write(Screen()); break;
             case "help": Console.WriteLine("send OBJ METHOD [ARG] | click NAME | type FIELD TEXT | say TEXT | touch X Y | drag X1 Y1 X2 Y2 [FRAMES] | pinch DELTA [FRAMES] | twist DEG [FRAMES] | gps LAT LON | gps on/off | qr TEXT | where NAME | compass DEG | uidrag NAME DX DY | back | frames N | wait SECONDS | screen | quit"); break;
-            default: Console.WriteLine("? unknown command " + w[0]); break;
+            default: Console.WriteLine("? unknown command " + words[0]); break;
         }
     }
 
@@ -88,8 +88,8 @@ public static class Program
 
     static void Click(string name)
     {
-        Button b = Find(name).GetComponent<Button>() ?? throw new InvalidOperationException(name + " is not a button");
-        b.onClick.Invoke();
+        Button button = Find(name).GetComponent<Button>() ?? throw new InvalidOperationException(name + " is not a button");
+        button.onClick.Invoke();
     }
 
     /// <summary>What the screen shows: the scene, the active texts, fields and buttons under a canvas, and the texts in the world.</summary>

@@ -112,9 +112,9 @@ public static partial class Scenes
     /// <summary>A finger dragging a UI object by a distance: its drag handlers get begin, drag and end.</summary>
     public static void UiDrag(GameObject go, Vector2 delta)
     {
-        var e = new PointerEventData(null) { delta = delta };
-        foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
-        foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(e);
-        foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
+        var eventData = new PointerEventData(null) { delta = delta };
+        foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(eventData);
+        foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(eventData);
+        foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(eventData);
     }
 }

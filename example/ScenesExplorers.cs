@@ -68,14 +68,14 @@ public static partial class Scenes
     static GameObject Shared(string name, GameObject parent = null)
     {
         GameObject go = GameObject.Find(name);
-        Transform t = go == null && parent != null ? Deep(parent.transform, name) : null;
-        return go ?? t?.gameObject ?? Build.Obj(name, parent);
+        Transform child = go == null && parent != null ? Deep(parent.transform, name) : null;
+        return go ?? child?.gameObject ?? Build.Obj(name, parent);
     }
 
     static Transform Deep(Transform t, string name)
     {
         foreach (Transform c in t)
-            if ((c.name == name ? c : Deep(c, name)) is Transform f) return f;
+            if ((c.name == name ? c : Deep(c, name)) is Transform found) return found;
         return null;
     }
 
@@ -83,17 +83,17 @@ public static partial class Scenes
     {
         for (int i = 0; i < Stations.Length; i += 2)
         {
-            GameObject st = Shared(Stations[i]);
-            if (st.GetComponent<places_info>() != null) continue;
-            st.transform.position = new Vector3(3568.7f + 44 * i, 0.5f, -755.5f);
-            st.AddComponent<places_info>().nameTarget = Stations[i + 1];
+            GameObject station = Shared(Stations[i]);
+            if (station.GetComponent<places_info>() != null) continue;
+            station.transform.position = new Vector3(3568.7f + 44 * i, 0.5f, -755.5f);
+            station.AddComponent<places_info>().nameTarget = Stations[i + 1];
         }
         Shared("userCar", nav).SetActive(true);
         Shared("userChiva", nav).SetActive(true);
         for (int i = 1; i <= 4; i++)
         {
-            GameObject b = Build.Button("selectChiva" + i, view).gameObject;
-            GameObject texts = Build.Ui("textContainer", b);
+            GameObject button = Build.Button("selectChiva" + i, view).gameObject;
+            GameObject texts = Build.Ui("textContainer", button);
             Build.Text("nameSelection", texts, "Chiva " + i);
             Build.Text("localSelection", texts);
         }

@@ -27,17 +27,17 @@ public static partial class Scenes
     static void SessionData()
     {
         if (GameObject.Find("sceneDataComunication") != null) return;
-        SceneDataContainer d = Build.Obj("sceneDataComunication").AddComponent<SceneDataContainer>();
-        string S(string key) => NativeHost.Settings.TryGetValue(key, out string v) ? v : null;
-        d.sesionServType = S("type_serv");
-        d.sesion_uid = S("u_id");
-        d.sesion_token = S("token");
-        d.sesion_big_surface_id = S("big_surface_id");
-        d.local_objetivo_dalveza = S("place_id");
-        d.sensorCompass = S("check_sensor_compass");
-        d.sensorGyro = S("check_sensor_gyro");
-        d.urlEstructure = "http://content-host.example/bundles/";
-        d.coordenadasOriginales = new Coordinate { latitude = Input.location.lastData.latitude, longitude = Input.location.lastData.longitude };
+        SceneDataContainer data = Build.Obj("sceneDataComunication").AddComponent<SceneDataContainer>();
+        string Setting(string key) => NativeHost.Settings.TryGetValue(key, out string v) ? v : null;
+        data.sesionServType = Setting("type_serv");
+        data.sesion_uid = Setting("u_id");
+        data.sesion_token = Setting("token");
+        data.sesion_big_surface_id = Setting("big_surface_id");
+        data.local_objetivo_dalveza = Setting("place_id");
+        data.sensorCompass = Setting("check_sensor_compass");
+        data.sensorGyro = Setting("check_sensor_gyro");
+        data.urlEstructure = "http://content-host.example/bundles/";
+        data.coordenadasOriginales = new Coordinate { latitude = Input.location.lastData.latitude, longitude = Input.location.lastData.longitude };
     }
 
     /// <summary>Map ride: the map with its 3D control, the ride's prefabs, time-left label and buttons.</summary>

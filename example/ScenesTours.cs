@@ -74,12 +74,12 @@ public static partial class Scenes
 
     static partial void AddTourObjects(string scene, GameObject sceneController, GameObject canvas)
     {
-        if (!Venues.TryGetValue(scene, out var v)) return;
-        double[] xy = new Ubicar_Dalveza().getXY(v.lon, v.lat);
-        Vector3 o = new Vector3((float)xy[1], 0, (float)-xy[0]);
-        World(scene, o, v.places);
-        if (scene == "Venue200") Floors(o);
-        if (scene == "Venue685") Stations685(o);
+        if (!Venues.TryGetValue(scene, out var venue)) return;
+        double[] xy = new Ubicar_Dalveza().getXY(venue.lon, venue.lat);
+        Vector3 origin = new Vector3((float)xy[1], 0, (float)-xy[0]);
+        World(scene, origin, venue.places);
+        if (scene == "Venue200") Floors(origin);
+        if (scene == "Venue685") Stations685(origin);
         if (scene == "Venue100") ZoneOf("ColZap", "1003");
         if (GameObject.Find("sceneDataComunication")?.GetComponent<SceneDataContainer>().sesionServType != "1") return;
         TourUi(scene, canvas);
@@ -87,35 +87,35 @@ public static partial class Scenes
     }
 
     /// <summary>Three floors 20 units apart: floor objects, height marks with the floor names, level volumes, stairs between them.</summary>
-    static void Floors(Vector3 o)
+    static void Floors(Vector3 origin)
     {
         GameObject levels = Build.Obj("cnt_levels");
         for (int n = 1; n <= 3; n++)
         {
-            Vector3 f = o + new Vector3(0, 20 * (n - 1), 0);
-            ObjAt("piso" + n, f);
-            Build.Obj("Piso " + n, ObjAt("pos_" + n, f - Vector3.up, levels));
-            GameObject volume = ObjAt(n.ToString(), f + new Vector3(0, 5, 0));
+            Vector3 floor = origin + new Vector3(0, 20 * (n - 1), 0);
+            ObjAt("piso" + n, floor);
+            Build.Obj("Piso " + n, ObjAt("pos_" + n, floor - Vector3.up, levels));
+            GameObject volume = ObjAt(n.ToString(), floor + new Vector3(0, 5, 0));
             volume.transform.localScale = new Vector3(200, 10, 200);
             volume.AddComponent<BoxCollider>().isTrigger = true;
             volume.AddComponent<MeshRenderer>();
             volume.AddComponent<ColliderDetectLevel>();
-            if (n < 3) Stair("StairUp", n, f + new Vector3(30, 0, 0));
-            if (n > 1) Stair("StairDown", n, f + new Vector3(30, 0, 0));
+            if (n < 3) Stair("StairUp", n, floor + new Vector3(30, 0, 0));
+            if (n > 1) Stair("StairDown", n, floor + new Vector3(30, 0, 0));
         }
         foreach (GameObject place in GameObject.FindGameObjectsWithTag("objetivo"))
         {
             place.transform.position += new Vector3(0, 20 * ((place.name[3] - '1') / 2), 0);
             place.AddComponent<places_info>();
         }
-        GameObject second = ObjAt("2001_2", o + new Vector3(0, 0, 10));
+        GameObject second = ObjAt("2001_2", origin + new Vector3(0, 0, 10));
         second.tag = "objetivo";
         second.AddComponent<places_info>();
         GameObject nav = GameObject.Find("nav_navegante");
         GameObject detect = Build.Obj("nav_detect_level", nav);
         detect.AddComponent<BoxCollider>();
         detect.AddComponent<Rigidbody>();
-        ObjAt("cam_preview", o + new Vector3(0, 80, -60)).AddComponent<Camera>();
+        ObjAt("cam_preview", origin + new Vector3(0, 80, -60)).AddComponent<Camera>();
     }
 
     /// <summary>A floor zone round a place (SetColorByArea on its trigger, the tile it tints) and the navigator's detector that enters it.</summary>
@@ -133,14 +133,14 @@ public static partial class Scenes
     }
 
     /// <summary>The 14 shuttle stations of venue 685 along its boulevard, its road and foot areas, and the car and shuttle the navigator shows.</summary>
-    static void Stations685(Vector3 o)
+    static void Stations685(Vector3 origin)
     {
         string[] ids = { "fake_zoo", "fake_bolera", "10922", "fake_golf", "fake_kualamana", "fake_zonae", "fake_zonaf", "fake_concha", "10924", "10919", "10921", "10920", "10923", "fake_almirante" };
-        for (int i = 0; i < ids.Length; i++) ObjAt(ids[i], o + new Vector3(-130 + 20 * i, 0, 0));
+        for (int i = 0; i < ids.Length; i++) ObjAt(ids[i], origin + new Vector3(-130 + 20 * i, 0, 0));
         // The mesh's areas: the boulevard of the stations is the road ("virtualTour"), the rest is on foot ("level1").
         foreach ((string area, Vector3 size) in new[] { ("virtualTour", new Vector3(300, 1, 4)), ("level1", new Vector3(400, 1, 400)) })
         {
-            GameObject box = ObjAt(area, o);
+            GameObject box = ObjAt(area, origin);
             box.transform.localScale = size;
             box.AddComponent<NavMeshArea>().areaName = area;
         }
@@ -176,22 +176,22 @@ public static partial class Scenes
     }
 
     /// <summary>The venue's world: place objects in a row either side of a corridor, the user, the navigator with its camera rail.</summary>
-    static void World(string scene, Vector3 o, string[] places)
+    static void World(string scene, Vector3 origin, string[] places)
     {
         for (int i = 0; i < places.Length; i++)
-            ObjAt(places[i], o + new Vector3(-25 + 10 * i, 0, i % 2 == 0 ? 8 : -8)).tag = "objetivo";
-        ObjAt("paredes", o);
-        ObjAt("Preload", o);
+            ObjAt(places[i], origin + new Vector3(-25 + 10 * i, 0, i % 2 == 0 ? 8 : -8)).tag = "objetivo";
+        ObjAt("paredes", origin);
+        ObjAt("Preload", origin);
         ObjAt("linerender", Vector3.zero);
-        ObjAt("ubicacion_default", o + new Vector3(0, 0, -20));
-        ObjAt("t_gps_loc", o);
-        ObjAt("compass_reference", o);
-        ObjAt("scale_for_cam_ini", o);
-        ObjAt("scale_for_cam_run", o).transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-        ObjAt("detectoutuser", o).AddComponent<DetectOutUser>();
-        ObjAt("flecha", o).AddComponent<NavMeshAgent>();
+        ObjAt("ubicacion_default", origin + new Vector3(0, 0, -20));
+        ObjAt("t_gps_loc", origin);
+        ObjAt("compass_reference", origin);
+        ObjAt("scale_for_cam_ini", origin);
+        ObjAt("scale_for_cam_run", origin).transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+        ObjAt("detectoutuser", origin).AddComponent<DetectOutUser>();
+        ObjAt("flecha", origin).AddComponent<NavMeshAgent>();
         Build.Obj("arrows", GameObject.Find("flecha")).AddComponent<SpriteRenderer>();
-        GameObject nav = ObjAt("nav_navegante", o);
+        GameObject nav = ObjAt("nav_navegante", origin);
         nav.AddComponent<NavMeshAgent>();
         Build.Obj("user_nav", nav);
         Build.Obj("DetectPlaceReference", nav).transform.localPosition = new Vector3(0, 0, 15);
@@ -298,8 +298,8 @@ public static partial class Scenes
 
     static GameObject IconButton(string name, string icon, GameObject parent)
     {
-        Button b = Build.Button(name, parent);
-        UiWith(b.gameObject, icon, typeof(Image));
-        return b.gameObject;
+        Button button = Build.Button(name, parent);
+        UiWith(button.gameObject, icon, typeof(Image));
+        return button.gameObject;
     }
 }

@@ -15,13 +15,13 @@ public static partial class Scenes
     /// <summary>Writes a PNG holding a QR code of the text under persistentDataPath and makes it the camera's image.</summary>
     public static string QrImage(string text)
     {
-        ZXing.Common.BitMatrix m = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 240, 240);
-        byte[] grey = new byte[m.Width * m.Height];
-        for (int y = 0; y < m.Height; y++)
-            for (int x = 0; x < m.Width; x++) grey[y * m.Width + x] = m[x, y] ? (byte)0 : (byte)255;
+        ZXing.Common.BitMatrix matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 240, 240);
+        byte[] grey = new byte[matrix.Width * matrix.Height];
+        for (int y = 0; y < matrix.Height; y++)
+            for (int x = 0; x < matrix.Width; x++) grey[y * matrix.Width + x] = matrix[x, y] ? (byte)0 : (byte)255;
         string path = Path.Combine(Application.persistentDataPath, "qr_" + (uint)text.GetHashCode() + ".png");
-        using (FileStream f = File.Create(path))
-            new StbImageWriteSharp.ImageWriter().WritePng(grey, m.Width, m.Height, StbImageWriteSharp.ColorComponents.Grey, f);
+        using (FileStream file = File.Create(path))
+            new StbImageWriteSharp.ImageWriter().WritePng(grey, matrix.Width, matrix.Height, StbImageWriteSharp.ColorComponents.Grey, file);
         WebCamTexture.SourceImagePath = path;
         return path;
     }
