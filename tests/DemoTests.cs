@@ -73,13 +73,13 @@ public class DemoTests
         Program.Run("compass 90");
         EngineHost.Step();
         Assert.Equal(270, GameObject.Find("arrow").transform.eulerAngles.y, 3);
-        Vector3 P(string n) => GameObject.Find(n).transform.position;
+        Vector3 At(string name) => GameObject.Find(name).transform.position;
         // North is scene +x, east scene -z, in metres (0.002 degrees of latitude ~ 221 m); the user lies inside the corners.
-        Assert.True(P("t_IzSup").x > P("t_IzInf").x && P("t_DerSup").x > P("t_DerInf").x);
-        Assert.True(P("t_DerSup").z < P("t_IzSup").z && P("t_DerInf").z < P("t_IzInf").z);
-        Assert.InRange(P("t_Us").x, P("t_IzInf").x, P("t_IzSup").x);
-        Assert.InRange(P("t_Us").z, P("t_DerSup").z, P("t_IzSup").z);
-        Assert.InRange(Vector3.Distance(P("t_IzSup"), P("t_IzInf")), 220, 222);
+        Assert.True(At("t_IzSup").x > At("t_IzInf").x && At("t_DerSup").x > At("t_DerInf").x);
+        Assert.True(At("t_DerSup").z < At("t_IzSup").z && At("t_DerInf").z < At("t_IzInf").z);
+        Assert.InRange(At("t_Us").x, At("t_IzInf").x, At("t_IzSup").x);
+        Assert.InRange(At("t_Us").z, At("t_DerSup").z, At("t_IzSup").z);
+        Assert.InRange(Vector3.Distance(At("t_IzSup"), At("t_IzInf")), 220, 222);
         Assert.Empty(EngineHost.Exceptions);
     }
 }

@@ -15,10 +15,10 @@ public static class Harness
 {
     static Harness()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
     }
 
@@ -51,9 +51,9 @@ public static class Harness
     public static string Printed(Action action)
     {
         TextWriter old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
+        var writer = new StringWriter();
+        Console.SetOut(writer);
         try { action(); } finally { Console.SetOut(old); }
-        return w.ToString();
+        return writer.ToString();
     }
 }
