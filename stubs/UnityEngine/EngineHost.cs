@@ -309,18 +309,18 @@ namespace UnityEngine
             map[src] = go;
             foreach (Component c in src.components)
             {
-                var cc = (Component)c.CloneShallow();
-                cc.gameObject = go;
-                if (cc is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.coroutines = new List<Coroutine>(); mb.invokes = new List<MonoBehaviour.InvokeEntry>(); }
-                if (cc is Transform t) { t.children = new List<Transform>(); go.transform = t; }
-                go.components.Add(cc);
-                map[c] = cc;
+                var copy = (Component)c.CloneShallow();
+                copy.gameObject = go;
+                if (copy is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.coroutines = new List<Coroutine>(); mb.invokes = new List<MonoBehaviour.InvokeEntry>(); }
+                if (copy is Transform t) { t.children = new List<Transform>(); go.transform = t; }
+                go.components.Add(copy);
+                map[c] = copy;
             }
             foreach (Transform child in src.transform.children)
             {
-                GameObject cg = CopyTree(child.gameObject, map);
-                cg.transform.parentTransform = go.transform;
-                go.transform.children.Add(cg.transform);
+                GameObject childCopy = CopyTree(child.gameObject, map);
+                childCopy.transform.parentTransform = go.transform;
+                go.transform.children.Add(childCopy.transform);
             }
             return go;
         }
@@ -333,20 +333,20 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly) continue;
-                    object v = f.GetValue(comp);
-                    if (v is Object o && map.TryGetValue(o, out Object m)) f.SetValue(comp, m);
-                    else if (v is UnityEngine.Events.UnityEventBase ev) f.SetValue(comp, ev.Copy());
-                    else if (v is IList list && f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+                    object value = f.GetValue(comp);
+                    if (value is Object original && map.TryGetValue(original, out Object mapped)) f.SetValue(comp, mapped);
+                    else if (value is UnityEngine.Events.UnityEventBase ev) f.SetValue(comp, ev.Copy());
+                    else if (value is IList list && f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
                     {
-                        var nl = (IList)Activator.CreateInstance(f.FieldType);
-                        foreach (object item in list) nl.Add(item is Object io && map.TryGetValue(io, out Object im) ? im : item);
-                        f.SetValue(comp, nl);
+                        var mappedList = (IList)Activator.CreateInstance(f.FieldType);
+                        foreach (object item in list) mappedList.Add(item is Object itemObject && map.TryGetValue(itemObject, out Object itemCopy) ? itemCopy : item);
+                        f.SetValue(comp, mappedList);
                     }
-                    else if (v is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    else if (value is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
                     {
-                        var na = (Array)arr.Clone();
-                        for (int i = 0; i < na.Length; i++) if (na.GetValue(i) is Object io && map.TryGetValue(io, out Object im)) na.SetValue(im, i);
-                        f.SetValue(comp, na);
+                        var mappedArray = (Array)arr.Clone();
+                        for (int i = 0; i < mappedArray.Length; i++) if (mappedArray.GetValue(i) is Object itemObject && map.TryGetValue(itemObject, out Object itemCopy)) mappedArray.SetValue(itemCopy, i);
+                        f.SetValue(comp, mappedArray);
                     }
                 }
             }

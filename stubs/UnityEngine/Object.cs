@@ -80,10 +80,10 @@ namespace UnityEngine
         {
             this.name = name;
             bool rect = types.Any(t => t.Name == "RectTransform");
-            Transform t0 = rect ? (Transform)Activator.CreateInstance(types.First(t => t.Name == "RectTransform")) : new Transform();
-            t0.gameObject = this;
-            components.Add(t0);
-            transform = t0;
+            Transform own = rect ? (Transform)Activator.CreateInstance(types.First(t => t.Name == "RectTransform")) : new Transform();
+            own.gameObject = this;
+            components.Add(own);
+            transform = own;
             EngineHost.AddRoot(this);
             foreach (Type t in types) if (t.Name != "RectTransform") AddComponent(t);
         }
