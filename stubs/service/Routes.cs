@@ -72,69 +72,69 @@ namespace ServiceStub
         /// <summary>Path segments after ws/ are name/value pairs (first one wins); query pairs are added.</summary>
         static Dictionary<string, string> Params(string rest, string query)
         {
-            var p = new Dictionary<string, string>();
+            var args = new Dictionary<string, string>();
             string[] seg = rest.Split('/');
-            for (int i = 0; i + 1 < seg.Length; i += 2) p.TryAdd(seg[i], Uri.UnescapeDataString(seg[i + 1]));
+            for (int i = 0; i + 1 < seg.Length; i += 2) args.TryAdd(seg[i], Uri.UnescapeDataString(seg[i + 1]));
             foreach (string pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] kv = pair.Split('=', 2);
-                p.TryAdd(Uri.UnescapeDataString(kv[0]), kv.Length > 1 ? Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "");
+                args.TryAdd(Uri.UnescapeDataString(kv[0]), kv.Length > 1 ? Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "");
             }
-            return p;
+            return args;
         }
 
-        Reply WebService(Dictionary<string, string> p)
+        Reply WebService(Dictionary<string, string> args)
         {
-            bool On(string flag) => p.TryGetValue(flag, out string v) && v == "1";
-            switch (Get(p, "ws_id"))
+            bool On(string flag) => args.TryGetValue(flag, out string v) && v == "1";
+            switch (Get(args, "ws_id"))
             {
                 case "10":
-                    if (On("data_placecaldaren")) return PlacesOfVenue(p);
-                    if (On("data_place_basic")) return PlacesOfCategory(p);
-                    if (On("data_company")) return CurrentCompany(p);
+                    if (On("data_placecaldaren")) return PlacesOfVenue(args);
+                    if (On("data_place_basic")) return PlacesOfCategory(args);
+                    if (On("data_company")) return CurrentCompany(args);
                     break;
                 case "111":
-                    if (On("data_company")) return VenueInfo(p);
-                    if (On("data_categories")) return Categories(p);
-                    if (On("data_awards")) return Awards(p, false);
+                    if (On("data_company")) return VenueInfo(args);
+                    if (On("data_categories")) return Categories(args);
+                    if (On("data_awards")) return Awards(args, false);
                     break;
                 case "178":
-                    if (On("data_prizes_actives")) return Awards(p, true);
-                    if (On("data_area")) return Areas(p);
-                    if (On("data_building")) return Buildings(p);
-                    if (On("data_find_places")) return FindPlaceOfCompany(p);
-                    if (On("data_find_companysubsidiary")) return FindPlaceOfSubsidiary(p);
+                    if (On("data_prizes_actives")) return Awards(args, true);
+                    if (On("data_area")) return Areas(args);
+                    if (On("data_building")) return Buildings(args);
+                    if (On("data_find_places")) return FindPlaceOfCompany(args);
+                    if (On("data_find_companysubsidiary")) return FindPlaceOfSubsidiary(args);
                     break;
                 case "72":
-                    return AwardWin(p);
+                    return AwardWin(args);
             }
-            return Reply.Error(404, "unknown request for ws_id " + Get(p, "ws_id"));
+            return Reply.Error(404, "unknown request for ws_id " + Get(args, "ws_id"));
         }
 
         // ws 10 data_placecaldaren: places of a venue; with data_path/1 also the place of the named sub-company.
-        Reply PlacesOfVenue(Dictionary<string, string> p)
+        Reply PlacesOfVenue(Dictionary<string, string> args)
         {
-            JsonNode venue = Venue(Get(p, "company_id"));
-            if (venue == null) return UnknownVenue(p);
+            JsonNode venue = Venue(Get(args, "company_id"));
+            if (venue == null) return UnknownVenue(args);
             var list = new JsonArray();
             foreach (JsonNode place in Arr(venue["places"]))
                 list.Add(new JsonObject { ["place"] = PlaceJson(venue, place), ["companysubsidiary"] = SubJson(place), ["company"] = CompanyJson((string)place["company"]) });
             var whisperlist = new JsonObject { ["data_placecaldaren"] = list };
-            if (Get(p, "data_path") == "1")
+            if (Get(args, "data_path") == "1")
             {
-                JsonNode target = Arr(venue["places"]).FirstOrDefault(pl => (string)pl["sub"] == Get(p, "companysubsidiary_id"));
+                JsonNode target = Arr(venue["places"]).FirstOrDefault(pl => (string)pl["sub"] == Get(args, "companysubsidiary_id"));
                 whisperlist["data_path"] = target == null ? JsonValue.Create("null") : PlaceJson(venue, target);
             }
             return Ok(new JsonObject { ["whisperlist"] = whisperlist });
         }
 
         // ws 10 data_place_basic: places of a venue in the category whose id comes Base64-encoded.
-        Reply PlacesOfCategory(Dictionary<string, string> p)
+        Reply PlacesOfCategory(Dictionary<string, string> args)
         {
-            JsonNode venue = Venue(Get(p, "company_id"));
-            if (venue == null) return UnknownVenue(p);
+            JsonNode venue = Venue(Get(args, "company_id"));
+            if (venue == null) return UnknownVenue(args);
             string categoryId;
-            try { categoryId = Encoding.UTF8.GetString(Convert.FromBase64String(Get(p, "place_category_id"))); }
+            try { categoryId = Encoding.UTF8.GetString(Convert.FromBase64String(Get(args, "place_category_id"))); }
             catch (FormatException) { return Reply.Error(404, "place_category_id is not Base64"); }
             if (!Arr(venue["categories"]).Any(c => (string)c["id"] == categoryId))
                 return Reply.Error(404, "category " + categoryId + " not found in company " + (string)venue["id"]);
@@ -145,9 +145,9 @@ namespace ServiceStub
         }
 
         // ws 10 data_company: the venue the user stands in (nearest one within its radius).
-        Reply CurrentCompany(Dictionary<string, string> p)
+        Reply CurrentCompany(Dictionary<string, string> args)
         {
-            if (!Coord(p, "user_latitude", out double lat) || !Coord(p, "user_longitude", out double lon))
+            if (!Coord(args, "user_latitude", out double lat) || !Coord(args, "user_longitude", out double lon))
                 return Reply.Error(404, "user_latitude/user_longitude missing");
             JsonNode venue = Arr(root["venues"])
                 .Select(v => (v, d: Km(lat, lon, (double)v["lat"], (double)v["lon"])))
@@ -157,20 +157,20 @@ namespace ServiceStub
         }
 
         // ws 111 data_company: venue info.
-        Reply VenueInfo(Dictionary<string, string> p)
+        Reply VenueInfo(Dictionary<string, string> args)
         {
-            JsonNode venue = Venue(Get(p, "company_id"));
-            if (venue == null) return UnknownVenue(p);
+            JsonNode venue = Venue(Get(args, "company_id"));
+            if (venue == null) return UnknownVenue(args);
             return Ok(new JsonObject { ["user"] = new JsonObject { ["data_company"] = new JsonObject { ["company"] = VenueJson(venue) } } });
         }
 
         // ws 111 data_categories: the venue's categories of category_type_id.
-        Reply Categories(Dictionary<string, string> p)
+        Reply Categories(Dictionary<string, string> args)
         {
-            JsonNode venue = Venue(Get(p, "company_id"));
-            if (venue == null) return UnknownVenue(p);
+            JsonNode venue = Venue(Get(args, "company_id"));
+            if (venue == null) return UnknownVenue(args);
             var list = new JsonArray();
-            foreach (JsonNode c in Arr(venue["categories"]).Where(c => !p.ContainsKey("category_type_id") || (string)c["type"] == p["category_type_id"]))
+            foreach (JsonNode c in Arr(venue["categories"]).Where(c => !args.ContainsKey("category_type_id") || (string)c["type"] == args["category_type_id"]))
                 list.Add(new JsonObject
                 {
                     ["companycategory_id"] = (string)c["id"],
@@ -182,16 +182,16 @@ namespace ServiceStub
         }
 
         // ws 178 data_prizes_actives (filtered by company, state and class) and ws 111 data_awards (all of the venue).
-        Reply Awards(Dictionary<string, string> p, bool filtered)
+        Reply Awards(Dictionary<string, string> args, bool filtered)
         {
-            JsonNode venue = Venue(Get(p, filtered ? "bigcompany_id" : "company_id"));
-            if (venue == null) return UnknownVenue(p);
+            JsonNode venue = Venue(Get(args, filtered ? "bigcompany_id" : "company_id"));
+            if (venue == null) return UnknownVenue(args);
             IEnumerable<JsonNode> awards = Arr(venue["awards"]);
             if (filtered)
             {
-                if (p.ContainsKey("company_id")) awards = awards.Where(a => (string)a["company"] == p["company_id"]);
-                if (p.ContainsKey("prize_state_id")) awards = awards.Where(a => (string)a["state"] == p["prize_state_id"]);
-                if (p.ContainsKey("prize_object_class")) awards = awards.Where(a => (string)a["class"] == p["prize_object_class"]);
+                if (args.ContainsKey("company_id")) awards = awards.Where(a => (string)a["company"] == args["company_id"]);
+                if (args.ContainsKey("prize_state_id")) awards = awards.Where(a => (string)a["state"] == args["prize_state_id"]);
+                if (args.ContainsKey("prize_object_class")) awards = awards.Where(a => (string)a["class"] == args["prize_object_class"]);
             }
             var list = new JsonArray();
             foreach (JsonNode a in awards) list.Add(AwardJson(venue, a));
@@ -199,10 +199,10 @@ namespace ServiceStub
         }
 
         // ws 178 data_area: the venue's floors / zones.
-        Reply Areas(Dictionary<string, string> p)
+        Reply Areas(Dictionary<string, string> args)
         {
-            JsonNode venue = Venue(Get(p, "company_id"));
-            if (venue == null) return UnknownVenue(p);
+            JsonNode venue = Venue(Get(args, "company_id"));
+            if (venue == null) return UnknownVenue(args);
             var list = new JsonArray();
             foreach (JsonNode a in Arr(venue["areas"]))
                 list.Add(new JsonObject { ["area_id"] = (string)a["id"], ["area_name"] = (string)a["name"] });
@@ -210,9 +210,9 @@ namespace ServiceStub
         }
 
         // ws 178 data_building: buildings within user_radio km of the point, nearest first.
-        Reply Buildings(Dictionary<string, string> p)
+        Reply Buildings(Dictionary<string, string> args)
         {
-            if (!Coord(p, "user_latitude", out double lat) || !Coord(p, "user_longitude", out double lon) || !Coord(p, "user_radio", out double radius))
+            if (!Coord(args, "user_latitude", out double lat) || !Coord(args, "user_longitude", out double lon) || !Coord(args, "user_radio", out double radius))
                 return Reply.Error(404, "user_latitude/user_longitude/user_radio missing");
             var list = new JsonArray();
             foreach (var (b, d) in Arr(root["buildings"]).Select(b => (b, d: Km(lat, lon, (double)b["lat"], (double)b["lon"]))).Where(x => x.d <= radius).OrderBy(x => x.d))
@@ -237,9 +237,9 @@ namespace ServiceStub
         }
 
         // ws 178 data_find_places: the (first) place of a company and the venue holding it.
-        Reply FindPlaceOfCompany(Dictionary<string, string> p)
+        Reply FindPlaceOfCompany(Dictionary<string, string> args)
         {
-            string company = Get(p, "company_id");
+            string company = Get(args, "company_id");
             foreach (JsonNode venue in Arr(root["venues"]))
                 foreach (JsonNode place in Arr(venue["places"]).Where(pl => (string)pl["company"] == company))
                     return Ok(new JsonObject { ["data"] = new JsonObject { ["data_find_places"] = new JsonObject { ["place_id"] = (string)place["id"], ["bigcompany_id"] = (string)venue["id"] } } });
@@ -247,9 +247,9 @@ namespace ServiceStub
         }
 
         // ws 178 data_find_companysubsidiary: the place of a sub-company, its venue and its company.
-        Reply FindPlaceOfSubsidiary(Dictionary<string, string> p)
+        Reply FindPlaceOfSubsidiary(Dictionary<string, string> args)
         {
-            string sub = Get(p, "companysubsidiary_id");
+            string sub = Get(args, "companysubsidiary_id");
             foreach (JsonNode venue in Arr(root["venues"]))
                 foreach (JsonNode place in Arr(venue["places"]).Where(pl => (string)pl["sub"] == sub))
                     return Ok(new JsonObject
@@ -263,12 +263,12 @@ namespace ServiceStub
         }
 
         // ws 72: a user claims an active award of a venue; each user wins a given award once.
-        Reply AwardWin(Dictionary<string, string> p)
+        Reply AwardWin(Dictionary<string, string> args)
         {
-            JsonNode venue = Venue(Get(p, "prize_bigcompany_id"));
-            if (venue == null) return Reply.Error(404, "prize_bigcompany_id " + Get(p, "prize_bigcompany_id") + " not found");
-            JsonNode award = Arr(venue["awards"]).FirstOrDefault(a => (string)a["id"] == Get(p, "prize_id"));
-            if (award == null) return Reply.Error(404, "prize_id " + Get(p, "prize_id") + " not found");
+            JsonNode venue = Venue(Get(args, "prize_bigcompany_id"));
+            if (venue == null) return Reply.Error(404, "prize_bigcompany_id " + Get(args, "prize_bigcompany_id") + " not found");
+            JsonNode award = Arr(venue["awards"]).FirstOrDefault(a => (string)a["id"] == Get(args, "prize_id"));
+            if (award == null) return Reply.Error(404, "prize_id " + Get(args, "prize_id") + " not found");
             string result, message;
             if ((string)award["state"] != "0")
             {
@@ -278,11 +278,11 @@ namespace ServiceStub
             else
             {
                 bool first;
-                lock (prizesWon) first = prizesWon.Add(Get(p, "uid") + "/" + (string)award["id"]);
+                lock (prizesWon) first = prizesWon.Add(Get(args, "uid") + "/" + (string)award["id"]);
                 result = first ? "1" : "0";
                 message = first ? "Ganaste " + (string)award["title"] : "Ya ganaste " + (string)award["title"];
             }
-            return Ok(new JsonObject { ["udata"] = new JsonObject { ["result"] = result, ["message"] = message, ["action"] = Get(p, "action") } });
+            return Ok(new JsonObject { ["udata"] = new JsonObject { ["result"] = result, ["message"] = message, ["action"] = Get(args, "action") } });
         }
 
         // content-host.example/bundles/<file>: a bundle file, or /bundles/<id>: its version JSON.
@@ -383,20 +383,20 @@ namespace ServiceStub
             ["ws_response"] = response
         });
 
-        static Reply UnknownVenue(Dictionary<string, string> p) =>
-            Reply.Error(404, "company " + Get(p, "company_id") + Get(p, "bigcompany_id") + " not found");
+        static Reply UnknownVenue(Dictionary<string, string> args) =>
+            Reply.Error(404, "company " + Get(args, "company_id") + Get(args, "bigcompany_id") + " not found");
 
         JsonNode Venue(string id) => Arr(root["venues"]).FirstOrDefault(v => (string)v["id"] == id);
 
         static IEnumerable<JsonNode> Arr(JsonNode node) => node == null ? Enumerable.Empty<JsonNode>() : node.AsArray();
 
-        static string Get(Dictionary<string, string> p, string key) => p.TryGetValue(key, out string v) ? v : "";
+        static string Get(Dictionary<string, string> args, string key) => args.TryGetValue(key, out string v) ? v : "";
 
         static string Num(double d) => d.ToString(Inv);
 
         /// <summary>Decimal numbers are read with '.' or ',' (a float's ToString in a comma culture).</summary>
-        static bool Coord(Dictionary<string, string> p, string key, out double value) =>
-            double.TryParse(Get(p, key).Replace(',', '.'), NumberStyles.Float, Inv, out value);
+        static bool Coord(Dictionary<string, string> args, string key, out double value) =>
+            double.TryParse(Get(args, key).Replace(',', '.'), NumberStyles.Float, Inv, out value);
 
         /// <summary>Haversine distance in km.</summary>
         static double Km(double lat1, double lon1, double lat2, double lon2)
