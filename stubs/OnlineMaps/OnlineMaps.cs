@@ -26,9 +26,9 @@ public class OnlineMaps : MonoBehaviour
         get => zoomValue;
         set
         {
-            int z = zoomRange != null ? zoomRange.Clamp(value) : value;
-            if (z == zoomValue) return;
-            zoomValue = z;
+            int clamped = zoomRange != null ? zoomRange.Clamp(value) : value;
+            if (clamped == zoomValue) return;
+            zoomValue = clamped;
             needRedraw = true;
             OnChangeZoom?.Invoke();
         }

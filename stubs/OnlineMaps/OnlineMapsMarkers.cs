@@ -19,9 +19,9 @@ public class OnlineMapsControlBase3D : MonoBehaviour
     {
         OnlineMaps map = GetComponent<OnlineMaps>();
         if (Input.touchCount != 2 || map == null) { pinchStart = 0; return; }
-        float d = Vector2.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position);
-        if (pinchStart == 0 || Input.GetTouch(1).phase == TouchPhase.Began) { pinchStart = d; pinchZoom = map.zoom; return; }
-        map.zoom = pinchZoom + (int)System.Math.Round(System.Math.Log(d / pinchStart, 2));
+        float spread = Vector2.Distance(Input.GetTouch(0).position, Input.GetTouch(1).position);
+        if (pinchStart == 0 || Input.GetTouch(1).phase == TouchPhase.Began) { pinchStart = spread; pinchZoom = map.zoom; return; }
+        map.zoom = pinchZoom + (int)System.Math.Round(System.Math.Log(spread / pinchStart, 2));
     }
 
     public OnlineMapsMarker3D AddMarker3D(Vector2 lngLat, GameObject prefab)

@@ -122,9 +122,9 @@ namespace ServiceStub
                 host = (host ?? "").Split(':')[0];
                 pathAndQuery = target;
             }
-            int q = pathAndQuery.IndexOf('?');
-            string path = q < 0 ? pathAndQuery : pathAndQuery.Substring(0, q);
-            string query = q < 0 ? "" : pathAndQuery.Substring(q + 1);
+            int mark = pathAndQuery.IndexOf('?');
+            string path = mark < 0 ? pathAndQuery : pathAndQuery.Substring(0, mark);
+            string query = mark < 0 ? "" : pathAndQuery.Substring(mark + 1);
             try { return data.Route(host.ToLowerInvariant(), path, query); }
             catch (Exception e) { return Reply.Error(500, e.Message); }
         }
