@@ -3104,7 +3104,7 @@ public class VirtualTourML : MonoBehaviour
 	/// <summary>  
 	/// Assign a position to the elevator player in raw level
 	/// </summary>  
-	/// <param name="piso">it's for get current object id</param> 
+	/// <param name="piso">the floor that stays shown; the other floors are hidden</param> 
 	public void setPosForLevel(int piso)
 	{
 		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find ("pos_" + pisoActual).position;
@@ -3121,7 +3121,7 @@ public class VirtualTourML : MonoBehaviour
 	/// <summary>  
 	/// Assign a position and direction to the elevator player in raw level
 	/// </summary>  
-	/// <param name="piso">it's for get current object id</param> 
+	/// <param name="piso">the floor that stays shown; the other floors are hidden</param> 
 	public void setPosForLevelTGPS(int piso)
 	{
 		Vector3 lvlHeightForRunUser = cnt_levels.transform.Find("pos_" + pisoActual).position;

@@ -2389,15 +2389,15 @@ public class VirtualTourMiverioSample : MonoBehaviour
                         // per second times deltaTime, plus a term that grows with zoomDif and the
                         // surface area.
                         float dpiFactor = Screen.width * .1f; //20 pixels 1/10 in inch
-                        float deltaMoveY = -delta.y / dpiFactor;
-                        float deltaMoveX = -delta.x / dpiFactor;
+                        float x = -delta.y / dpiFactor;
+                        float y = -delta.x / dpiFactor;
                         ///meters for inch
-                        float inchMovementX = (50 * deltaMoveY);
+                        float inchMovementX = (50 * x);
                         // The finger's y maps to local x and its x maps to local z, with both
                         // inverted, so the map moves with the finger.
-                        float inchMovementY = (50 * deltaMoveX);                //diameter of panel universe
-                        float distanceMoveCenterCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * deltaMoveX);
-                        float distanceMoveLeftCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * deltaMoveY);
+                        float inchMovementY = (50 * y);                //diameter of panel universe
+                        float distanceMoveCenterCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * y);
+                        float distanceMoveLeftCamZoom = (factorIncreaseMoveByZoom * (zoomDif / 100) * x);
 
                         if (Input.GetTouch(0).phase == TouchPhase.Stationary)
                         {
